@@ -1,0 +1,9 @@
+/// <summary>
+/// CanDeselect reports success and also allows the selection to be cleared.
+/// </summary>
+public enum AbilityReturn
+{
+    Failed,
+    Success,
+    CanDeselect
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Ordered from easiest to hardest. Integer order follows the declaration.
+/// </summary>
+public enum GameDifficulty
+{
+	VeryEasy,
+	Easy,
+	Normal,
+	Hard,
+	VeryHard
+}

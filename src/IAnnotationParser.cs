@@ -1,0 +1,7 @@
+/// <summary>
+/// Turns an annotation string into its display text.
+/// </summary>
+public interface IAnnotationParser
+{
+	string ParseAnnotation(string annotation);
+}

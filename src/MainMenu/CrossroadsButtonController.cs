@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace MainMenu
+{
+	/// <summary>
+	/// Button label and click target come from this button's sibling index among its parent's
+	/// children, so reordering buttons reorders the pages they lead to.
+	/// </summary>
+	public class CrossroadsButtonController : MonoBehaviour, ILocalizedObject
+	{
+		public CrossroadsPage _page;
+		private UnityEngine.Events.UnityAction _listener;
+		protected void Awake()
+		{
+			// Expects a child named "Text" with a Text component.
+			Text component = base.transform.Find("Text").GetComponent<Text>();
+			component.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+			this._listener = new UnityEngine.Events.UnityAction(this.OnClick);
+			Button component2 = base.GetComponent<Button>();
+			component2.onClick.AddListener(this._listener);
+		}
+		public void OnClick()
+		{
+			this._page.OnClick(base.transform.GetSiblingIndex());
+		}
+		public void OnLocalizationChange()
+		{
+			Text component = base.transform.Find("Text").GetComponent<Text>();
+			component.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace MainMenu
+{
+	/// <summary>
+	/// Base type for data passed to a page when it opens; it carries no fields of its own.
+	/// </summary>
+	public class PageContent
+	{
+	}
+}

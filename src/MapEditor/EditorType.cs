@@ -1,0 +1,12 @@
+namespace MapEditor
+{
+	/// <summary>
+	/// Selects which editing tool is active.
+	/// </summary>
+	public enum EditorType
+	{
+		TERRAIN,
+		PLAYERS,
+		RESOURCES
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Resource kinds held by a player.
+/// </summary>
+public enum ResourceType
+{
+	GOLD,
+	MANA
+}

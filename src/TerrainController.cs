@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with empty Start and Update.
+/// </summary>
+public class TerrainController : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start() {
+
+    }
+
+    // Update is called once per frame
+    void Update() {
+
+    }
+}

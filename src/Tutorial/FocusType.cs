@@ -1,0 +1,13 @@
+namespace Tutorial
+{
+	/// <summary>
+	/// Says what a tutorial step highlights.
+	/// </summary>
+	public enum FocusType
+	{
+		NONE,
+		SELECT,
+		INFO,
+		UI
+	}
+}
