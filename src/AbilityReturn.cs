@@ -5,5 +5,10 @@ public enum AbilityReturn
 {
     Failed,
     Success,
-    CanDeselect
+    CanDeselect,
+    MustWait,
+    IsActive,
+    IsCompleted,
+    CanSelectAndFollow,
+    Finished
 }

@@ -25,7 +25,7 @@ public class ArmyAdapter : DragAndDrop.Adapter
 	/// <summary>
 	/// Items are rebuilt from scratch each call; a null army leaves every slot empty.
 	/// </summary>
-	public void SetArmy(ArmyController army, IRayCastTargets targets, bool enableActivation)
+	public void SetArmy(ArmyController army, IRayCastTargets targets = null, bool enableActivation = false)
 	{
 		Clear();
 		_army = army;

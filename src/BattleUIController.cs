@@ -146,7 +146,7 @@ public class BattleUIController : GameUIController
 		headlinePrefab.transform.localScale = Vector3.one;
 
 		Titles.Message title = headlinePrefab.GetComponent<Titles.Message>();
-		title.Load(Localization.Get("$GUI_BATTLE_PLAYER_TURN", player), null);
+		title.Load(Localization.Get("$GUI_BATTLE_PLAYER_TURN", player), null, null);
 
 		// The headline is destroyed after 2 seconds, which must match the length of its animation.
 		Destroy(headlinePrefab, 2); /* magic number duration of headline animation */
@@ -461,7 +461,7 @@ public class BattleUIController : GameUIController
 		{
 			EndBattle();
 			WorldUIController.AutoResolveBattle(_participants[0]._army, _participants[1]._army);
-		}));
+		}, null));
 	}
 
 	public bool CanCast(PlayerController player)

@@ -26,8 +26,8 @@ public class EditorTown : TownController
    {
       _editorFaction = XmlHelper.GetAttr( node, "faction", null );
       _faction = new Faction( _editorFaction );
-      // A missing status attribute defaults to GOOD.
-      _status = (Status)XmlHelper.GetAttrInt( node, "status", (int)Status.GOOD );
+      // A missing status attribute defaults to Settlement.
+      _status = (Status)XmlHelper.GetAttrInt( node, "status", (int)Status.Settlement );
       DeserializeBase( node, map );
    }
 }

@@ -64,7 +64,7 @@ public class ErrorLogUploader {
             FtpClient ftpClient = new FtpClient(_host, _userName, _password);
             string[] files = Directory.GetFiles(_localLocation, "errorLog_*");
             foreach (string file in files) {
-                string location = _ftpLocation + Path.GetFileName(file);
+                string location = _ftpLocation + System.IO.Path.GetFileName(file);
                 if (ftpClient.UploadFile(location, file)) {
                     System.IO.File.Delete(file);
                 }

@@ -466,7 +466,7 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
         {
             bool moveOrAttack = (_selectedUnit && _selectedAbility == _selectedUnit.MainAttackAbility);
             AbilityReturn result = _selectedAbility.SelectTarget(hex.gameObject, this);
-            if (result == AbilityReturn.Success)
+            if (result != AbilityReturn.Failed && result != AbilityReturn.CanDeselect)
             {
                 SelectAbilityTarget(hex);
             }
@@ -474,7 +474,7 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
             {
                 ClickOther(hex);
             }
-            else if (result == AbilityReturn.Fail)
+            else if (result == AbilityReturn.Failed)
             {
                 // A failed target shows a wrong cursor, clears the path and shakes any environment
                 // on the hex.

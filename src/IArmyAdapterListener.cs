@@ -1,4 +1,4 @@
-using ArmyController;
+using static ArmyController;
 
 /// <summary>
 /// Receives item clicks, drags, moves and swaps from an army list view.

@@ -68,7 +68,7 @@ public class EffectAction : MonoBehaviour, IAction
 
     virtual public ActionState GetState()
     {
-        return IsFinished() ? ActionState.Finished : ActionState.Running;
+        return IsFinished() ? ActionState.Finished : ActionState.InProgress;
     }
 }
 

@@ -13,7 +13,7 @@ public class PassiveAbility : Ability, IPassiveSource
 	/// Order matters to callers that compare priorities; Base marks passives whose move and action
 	/// point bonuses OnCreate skips.
 	/// </summary>
-	public enum Priority { None, Spell, Artifact, Base, };
+	public enum Priority { None, Spell, Spell_External, Fortification, Artifact, Base, };
 
 	/// Units stats.
 	public int Defense;
@@ -303,7 +303,7 @@ public class PassiveAbility : Ability, IPassiveSource
 	}
 
 	/// Creates a new passive ability by name.
-	public static PassiveAbility Create (string name, IPassiveSource source)
+	public static PassiveAbility Create (string name, IPassiveSource source = null)
 	{
 		// An empty name means no passive and returns null without an XML lookup.
 		if (name.Length == 0) {

@@ -679,7 +679,7 @@ public class PlayerController : MonoBehaviour, IAnnotationParser
     {
         FortificationBuilder builder = new FortificationBuilder( this, town.GetFortificationType(), town.GetFaction() );
         builder.Build( map );
-        if ( town.GetStatus() >= TownController.Status.Castle )
+        if ( town.GetStatus() >= TownController.Status.Town )
         {
             // Hexes (4,7) and (9,7) are the fixed banner spots for castle-or-better towns on the
             // battle map.

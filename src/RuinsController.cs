@@ -47,7 +47,7 @@ public class RuinsController : ExplorablePlaceController
         // player.
         ArmyController garrison = GetGarrison(game.GetIndependents());
         WorldUIController world = game._worldUI;
-        world.WantToBattle(invader, garrison);
+        world.WantToBattle(invader, garrison, null);
     }
 
     public override void GetReward(Reward reward) {

@@ -57,7 +57,7 @@ public class TransportAction : UnitAction
 		ArmyController unit = _unit as ArmyController;
 
 		// The army pays the portal hex's move cost and drops that step from its path.
-		unit.Exhaust (_source.MoveCost ());
+		unit.Exhaust (_source.MoveCost (null));
 		if (unit.SelectedPath != null)
 			unit.SelectedPath.RemoveFirst ();
 

@@ -50,7 +50,7 @@ public class UnitAction : IAction
 
 	public virtual ActionState GetState()
 	{
-		// Finished maps to FINISH, anything else to ZERO.
-		return IsFinished() ? ActionState.FINISH : ActionState.ZERO;
+		// Finished maps to Finished, anything else to InProgress.
+		return IsFinished() ? ActionState.Finished : ActionState.InProgress;
 	}
 }

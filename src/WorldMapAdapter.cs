@@ -118,7 +118,7 @@ public class WorldMapAdapter
     if (faction == "byPlayer")
     {
       // A player without a faction gets a random one for its byPlayer town.
-      string randomFaction = (playerFaction.Get() == Faction.Enum.NONE) ? Faction.GetRandomFaction() : playerFaction.GetName();
+      string randomFaction = (playerFaction.Get() == Faction.Enum.NEUTRAL) ? Faction.GetRandomFaction() : playerFaction.GetName();
       XmlHelper.SetAttr(townNode, "faction", randomFaction);
     }
     else if (faction == "random")

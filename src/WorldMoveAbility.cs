@@ -81,7 +81,7 @@ public class WorldMoveAbility : UnitAbility
             WorldUIController aui = ui.GetComponent<WorldUIController>();
             TownController town = obj.GetComponent<TownController>();
             if (town)
-                aui.SelectTown(null);
+                aui.SelectTown(null, false);
         }
         // The active units keep this army and move on. The inactive units form a new army left on
         // the field.

@@ -29,7 +29,7 @@ public class WorldUIController : GameUIController
 
     private ArmyAction _delegateArmyAction;
 
-    public static void EventOnArmyChanged(ArmyController army)
+    public static void EventOnArmyChanged(ArmyController army = null)
     {
         WorldUIController.OnArmyChanged(army);
     }

@@ -9,7 +9,7 @@ namespace FX {
 		/// Returns null for prefabs without an Effect component. Those get a SimpleEffect instead
 		/// and are never owned by the caller.
 		/// </summary>
-		public static Effect Create(MovingUnitController unit, string name, string type) {
+		public static Effect Create(MovingUnitController unit, string name, string type = "effect") {
 			GameObject effectPrefab = UnityHelper.CreatePrefab("fx/" + name + "/" + type + "Prefab", unit.transform);
             effectPrefab.transform.localPosition = Vector3.zero;
 			Effect effect = effectPrefab.GetComponent<Effect>();

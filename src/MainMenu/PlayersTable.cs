@@ -60,10 +60,10 @@ namespace MainMenu
 		}
 		private void AdaptBonus(XmlNode player, StartBonus bonus)
 		{
-			if (bonus == StartBonus.None)
+			if (bonus == StartBonus.Random)
 			{
-				// A None bonus is replaced by a random value drawn from every enum member, which
-				// can include None again.
+				// A Random bonus is replaced by a random value drawn from every enum member, which
+				// can include Random again.
 				bonus = (StartBonus)UnityEngine.Random.Range(0, Enum.GetNames(typeof(StartBonus)).Length);
 			}
 			XmlDocument ownerDocument = player.OwnerDocument;

@@ -93,7 +93,7 @@ namespace UnitsEditor {
 				var childNode = document.CreateNode(XmlNodeType.Element, "sound", nsURI);
 				childNode.Attributes.Append(CreateAttribute(document, "position", soundEvt.GetPosition().ToString()));
 				// The name is saved without extension and read back through GetClip.
-				childNode.Attributes.Append(CreateAttribute(document, "name", Path.GetFileNameWithoutExtension(soundEvt._clip.name)));
+				childNode.Attributes.Append(CreateAttribute(document, "name", System.IO.Path.GetFileNameWithoutExtension(soundEvt._clip.name)));
 				eventNodes.Add(childNode);
 			}
 			var root = _unitNode.SelectSingleNode("events");

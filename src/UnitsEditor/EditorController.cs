@@ -61,7 +61,7 @@ namespace UnitsEditor
         private void LoadConfigs()
         {
             // Editable configs live beside the working directory, one folder per faction.
-            string configPath = Path.GetFullPath(".") + "/configs/";
+            string configPath = System.IO.Path.GetFullPath(".") + "/configs/";
             if (!Directory.Exists(configPath))
             {
                 Directory.CreateDirectory(configPath);

@@ -1,0 +1,55 @@
+// Stand-in for the Unity engine: UnityEngine.Events (UnityAction and UnityEvent). Listeners bound to an engine
+// Object are kept by Instantiate as Unity keeps persistent listeners; other runtime listeners are not copied.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase
+    {
+        protected List<Delegate> _calls = new List<Delegate>();
+
+        public void RemoveAllListeners() { _calls.Clear(); }
+        public int GetListenerCount() { return _calls.Count; }
+        protected void Add(Delegate d) { if (d != null) _calls.Add(d); }
+        protected void Remove(Delegate d) { _calls.Remove(d); }
+        protected void Fire(params object[] args) { foreach (Delegate d in _calls.ToArray()) d.DynamicInvoke(args); }
+
+        internal UnityEventBase CloneWith(Func<object, object> remap)
+        {
+            UnityEventBase copy = (UnityEventBase)MemberwiseClone();
+            copy._calls = new List<Delegate>();
+            foreach (Delegate d in _calls)
+                if (d.Target is Object) copy._calls.Add(Delegate.CreateDelegate(d.GetType(), remap(d.Target), d.Method));
+            return copy;
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { Add(call); }
+        public void RemoveListener(UnityAction call) { Remove(call); }
+        public void Invoke() { Fire(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
+        public void Invoke(T0 arg0) { Fire(arg0); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
+        public void Invoke(T0 arg0, T1 arg1) { Fire(arg0, arg1); }
+    }
+}

@@ -1,0 +1,201 @@
+// Stand-in for Unity's player: boots the game, loads a scene and drives it with commands read from standard input.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+    const string Usage = "usage: UnityPlayer <scene> [--persistent <dir>] [--seed <n>]";
+    static InputField _input;
+    static Dropdown _dropdown;
+
+    static int Main(string[] args)
+    {
+        if (args.Length == 0 || args.Length % 2 == 0) { Console.Error.WriteLine(Usage); return 2; }
+        string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityPlayer");
+        int seed = 0;
+        for (int i = 1; i < args.Length; i += 2)
+            if (args[i] == "--persistent") persistent = args[i + 1];
+            else if (args[i] == "--seed") seed = int.Parse(args[i + 1]);
+            else { Console.Error.WriteLine(Usage); return 2; }
+        Application.persistentDataPath = persistent;
+        Application.dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
+        UnityEngine.Random.InitState(seed);
+        try
+        {
+            Engine.Boot(Assembly.Load("Game"));
+            SceneManager.LoadScene(args[0]);
+            Engine.Step(1);
+        }
+        catch (Exception e) { Console.Error.WriteLine("error: " + Inner(e).Message); return 1; }
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            int sp = line.IndexOf(' ');
+            string cmd = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            if (cmd == "quit") break;
+            if (cmd.Length == 0 || cmd.StartsWith("#")) continue;
+            try { Run(cmd, rest); }
+            catch (Exception e) { Console.WriteLine("error: " + cmd + ": " + Inner(e).Message); }
+        }
+        return 0;
+    }
+
+    static Exception Inner(Exception e) { return e is TargetInvocationException && e.InnerException != null ? e.InnerException : e; }
+
+    static void Run(string cmd, string rest)
+    {
+        switch (cmd)
+        {
+            case "click": Click(Find(rest), 1); break;
+            case "longclick": Click(Find(rest), 12); break;
+            case "drag": Drag(rest); break;
+            case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Engine.Step(2); break;
+            case "type": Type(rest); break;
+            case "choose": Choose(rest); break;
+            case "tap": Tap(rest); break;
+            case "step": Engine.Step(rest.Length == 0 ? 1 : int.Parse(rest)); break;
+            case "screen": foreach (GameObject root in Roots()) Print(root, 0); break;
+            default: Console.WriteLine("error: unknown command '" + cmd + "' (click, longclick, drag, key, type, choose, tap, step, screen, quit)"); break;
+        }
+    }
+
+    static GameObject[] Roots() { return SceneManager.GetActiveScene().GetRootGameObjects(); }
+
+    // A path names objects from a scene root, '/'-separated; an active match wins over an inactive one.
+    static GameObject Lookup(string path)
+    {
+        int slash = path.IndexOf('/');
+        GameObject found = null;
+        foreach (GameObject root in Roots())
+        {
+            if (root.name != (slash < 0 ? path : path.Substring(0, slash))) continue;
+            Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
+            if (t != null && (found == null || !found.activeInHierarchy)) found = t.gameObject;
+        }
+        return found;
+    }
+
+    static GameObject Find(string path)
+    {
+        GameObject go = Lookup(path);
+        if (go == null) throw new Exception("no object at '" + path + "'");
+        if (!go.activeInHierarchy) throw new Exception("'" + path + "' is inactive");
+        return go;
+    }
+
+    static PointerEventData Pointer(Vector2 at)
+    {
+        Input.mousePosition = new Vector3(at.x, at.y, 0f);
+        return new PointerEventData { pointerId = -1, position = at, pressPosition = at };
+    }
+
+    static Vector2 At(GameObject go) { Vector3 p = go.transform.position; return new Vector2(p.x, p.y); }
+
+    static void Click(GameObject go, int frames)
+    {
+        InputField field = go.GetComponentInParent<InputField>();
+        if (field) _input = field;
+        Dropdown dropdown = go.GetComponentInParent<Dropdown>();
+        if (dropdown) _dropdown = dropdown;
+        Press(go, Pointer(At(go)), frames);
+    }
+
+    static void Press(GameObject go, PointerEventData data, int frames)
+    {
+        GameObject down = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        Engine.Step(frames);
+        ExecuteEvents.ExecuteHierarchy(down ? down : go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        Engine.Step(1);
+    }
+
+    // The two paths are split at the first space after which both name objects (names may hold spaces).
+    static void Drag(string rest)
+    {
+        GameObject from = null, to = null;
+        for (int sp = rest.IndexOf(' '); sp > 0 && to == null; sp = rest.IndexOf(' ', sp + 1))
+            if (Lookup(rest.Substring(0, sp)) != null && Lookup(rest.Substring(sp + 1).Trim()) != null)
+            {
+                from = Find(rest.Substring(0, sp));
+                to = Find(rest.Substring(sp + 1).Trim());
+            }
+        if (to == null) throw new Exception("usage: drag <path> <toPath>, both existing");
+        PointerEventData data = Pointer(At(from));
+        data.dragging = true;
+        GameObject got = ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.beginDragHandler);
+        if (!got) got = from;
+        Engine.Step(1);
+        data.position = At(to);
+        Input.mousePosition = new Vector3(data.position.x, data.position.y, 0f);
+        ExecuteEvents.ExecuteHierarchy(got, data, ExecuteEvents.dragHandler);
+        Engine.Step(1);
+        ExecuteEvents.ExecuteHierarchy(got, data, ExecuteEvents.endDragHandler);
+        Engine.Step(1);
+    }
+
+    static void Type(string text)
+    {
+        InputField field = _input && _input.gameObject.activeInHierarchy ? _input : null;
+        foreach (GameObject root in Roots()) if (field == null) field = root.GetComponentInChildren<InputField>();
+        if (field == null) throw new Exception("no active InputField");
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+        Engine.Step(1);
+    }
+
+    static void Choose(string rest)
+    {
+        int sp = rest.LastIndexOf(' ');
+        Dropdown dropdown = sp < 0 ? _dropdown : Find(rest.Substring(0, sp)).GetComponentInParent<Dropdown>();
+        if (!dropdown) throw new Exception("no Dropdown " + (sp < 0 ? "was clicked" : "at that path"));
+        _dropdown = dropdown;
+        dropdown.value = int.Parse(rest.Substring(sp + 1));
+        Engine.Step(1);
+    }
+
+    static void Tap(string rest)
+    {
+        string[] xz = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (!Camera.main) throw new Exception("no camera");
+        Vector3 s = Camera.main.WorldToScreenPoint(new Vector3(float.Parse(xz[0], CultureInfo.InvariantCulture), 0f, float.Parse(xz[1], CultureInfo.InvariantCulture)));
+        GameObject target = null;
+        foreach (GameObject root in Roots()) Receiver(root, ref target);
+        if (target == null) throw new Exception("no full-screen input receiver is active");
+        Press(target, Pointer(new Vector2(s.x, s.y)), 1);
+    }
+
+    // The topmost (last drawn) active stretched RectTransform with an enabled pointer handler.
+    static void Receiver(GameObject go, ref GameObject found)
+    {
+        if (!go.activeInHierarchy) return;
+        if (go.transform is RectTransform rt && rt.anchorMin == Vector2.zero && rt.anchorMax == new Vector2(1f, 1f)
+            && Array.Exists(go.GetComponents<Component>(), c => (c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler) && (!(c is Behaviour b) || b.enabled)))
+            found = go;
+        for (int i = 0; i < go.transform.childCount; i++) Receiver(go.transform.GetChild(i).gameObject, ref found);
+    }
+
+    static void Print(GameObject go, int depth)
+    {
+        if (!go.activeInHierarchy) return;
+        string line = new string(' ', depth * 2) + go.name;
+        Text text = go.GetComponent<Text>();
+        if (text && text.enabled) line += " \"" + (text.text ?? "").Replace("\n", "\\n") + "\"";
+        Button button = go.GetComponent<Button>();
+        if (button) line += button.interactable ? " [button]" : " [button] [disabled]";
+        InputField field = go.GetComponent<InputField>();
+        if (field) line += " [input \"" + field.text + "\"]";
+        Dropdown dropdown = go.GetComponent<Dropdown>();
+        if (dropdown) line += " [dropdown \"" + (dropdown.value >= 0 && dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "") + "\"]";
+        Toggle toggle = go.GetComponent<Toggle>();
+        if (toggle) line += toggle.isOn ? " [toggle on]" : " [toggle off]";
+        Console.WriteLine(line);
+        for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, depth + 1);
+    }
+}

@@ -1,0 +1,17 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// Test helper: boots the game on the engine stand-in with a fresh persistent folder.
+static class Scene
+{
+    public static void Boot()
+    {
+        Application.dataPath = System.AppContext.BaseDirectory.TrimEnd('/');
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = dir;
+        Engine.Boot(typeof(MainMenuScene).Assembly);
+    }
+}
