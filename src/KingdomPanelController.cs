@@ -25,7 +25,7 @@ public class KingdomPanelController : PanelController
             Destroy(child.gameObject);
         }
 
-        foreach (var army in player._armies)
+        foreach (Transform army in player._armies)
         {
             AddArmy(army);
         }

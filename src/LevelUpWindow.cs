@@ -53,7 +53,7 @@ public class LevelUpWindow : CallbackWindow {
         foreach(var passive in bonus.GetPassives()) { 
             modal._abilityName.text = passive.GetLocalizedName();
             modal._abilityType.text = Localization.Get("$GUI_MODAL_HERO_LEVEL_UP_NEW_PASSIVE", null);
-            AbilityItem.Create(modal._abilitySlot, passive, 0);
+            Modal.AbilityItem.Create(modal._abilitySlot, passive, 0);
             hasPassives = true;
         }
         // The ability block is shown only when the bonus has at least one passive.

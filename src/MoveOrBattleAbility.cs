@@ -31,7 +31,7 @@ public class MoveOrBattleAbility : WorldMoveAbility
 		}
 
 		// An occupied target hex is planned as a battle path, an empty one as a plain move.
-		bool result = this.FindAndAssignPath(ui, hex, myArmy != null ? Path.PathType.Battle : Path.PathType.Move);
+		bool result = this.FindAndAssignPath(ui, hex, myArmy != null ? Path.PathType.MEELE : Path.PathType.MOVE);
 		return result ? AbilityReturn.Success : AbilityReturn.CanDeselect;
 	}
 

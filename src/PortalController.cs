@@ -24,7 +24,7 @@ public class PortalController : PlaceController
 		// A friendly army on the exit that cannot absorb this one blocks teleporting.
 		if (armyOnTarget && armyOnTarget.GetOwner () == army.GetOwner () && !armyOnTarget.CanAbsorb (army))
 		{
-			army.GetOwner ().AddNews (Localization.Get ("$NEWS_PORTAL_UNABLE_JOIN"));
+			army.GetOwner ().AddNews (Localization.Get ("$NEWS_PORTAL_UNABLE_JOIN"), army.GetOwner ());
 			return false;
 		}
 		return true;

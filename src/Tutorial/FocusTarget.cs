@@ -1,7 +1,67 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Tutorial
 {
+    /// <summary>
+    /// One step of a tutorial modal: a prefab under the modal that shows the step's text, brings
+    /// the focused hex to the screen centre, and takes the click that advances the modal.
+    /// </summary>
+    public class FocusTarget : MonoBehaviour, IPointerClickHandler
+    {
+        protected TutorialModal _modal;
+        protected FocusProperties _props;
+        bool _closed;
+
+        public static T CreateFocus<T>(TutorialModal modal, FocusProperties props, string prefabName) where T : FocusTarget
+        {
+            T result = UnityHelper.CreatePrefab("gui/tutorial/" + prefabName, modal.transform).GetComponent<T>();
+            result._modal = modal;
+            result._props = props;
+            return result;
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            OnClick();
+        }
+
+        public virtual void OnClick()
+        {
+            if (_props._callback != null)
+            {
+                _props._callback();
+            }
+        }
+
+        // A closed step ignores further clicks, so one click never skips two steps.
+        public bool IsValid()
+        {
+            return !_closed;
+        }
+
+        public bool HighlightTarget()
+        {
+            return _props._hex != null;
+        }
+
+        public void Open()
+        {
+            _modal._mainText.text = Localization.Get(_props._attributes["text"]);
+            // The focus effect highlights the screen centre, so the camera brings the hex there.
+            if (_props._hex != null)
+            {
+                CameraController.GetCamera().Move(_props._hex.transform.position);
+            }
+        }
+
+        public void Close()
+        {
+            _closed = true;
+            Destroy(gameObject);
+        }
+    }
+
     /// <summary>
     /// Focus step with no extra setup; any click on it advances the owning tutorial modal to its
     /// next step.

@@ -11,20 +11,24 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        protected List<Delegate> _calls = new List<Delegate>();
+        protected List<KeyValuePair<Delegate, object[]>> _calls = new List<KeyValuePair<Delegate, object[]>>();
 
         public void RemoveAllListeners() { _calls.Clear(); }
         public int GetListenerCount() { return _calls.Count; }
-        protected void Add(Delegate d) { if (d != null) _calls.Add(d); }
-        protected void Remove(Delegate d) { _calls.Remove(d); }
-        protected void Fire(params object[] args) { foreach (Delegate d in _calls.ToArray()) d.DynamicInvoke(args); }
+        protected void Add(Delegate d) { if (d != null) _calls.Add(new KeyValuePair<Delegate, object[]>(d, null)); }
+        protected void Remove(Delegate d) { _calls.RemoveAll(c => c.Key.Equals(d)); }
+        protected void Fire(params object[] args) { foreach (var c in _calls.ToArray()) c.Key.DynamicInvoke(c.Value ?? args); }
+
+        /// A listener called with a fixed argument, as a persistent listener set in the editor.
+        public void AddPersistentListener<T>(UnityAction<T> call, T argument) { _calls.Add(new KeyValuePair<Delegate, object[]>(call, new object[] { argument })); }
 
         internal UnityEventBase CloneWith(Func<object, object> remap)
         {
             UnityEventBase copy = (UnityEventBase)MemberwiseClone();
-            copy._calls = new List<Delegate>();
-            foreach (Delegate d in _calls)
-                if (d.Target is Object) copy._calls.Add(Delegate.CreateDelegate(d.GetType(), remap(d.Target), d.Method));
+            copy._calls = new List<KeyValuePair<Delegate, object[]>>();
+            foreach (var c in _calls)
+                if (c.Key.Target is Object)
+                    copy._calls.Add(new KeyValuePair<Delegate, object[]>(Delegate.CreateDelegate(c.Key.GetType(), remap(c.Key.Target), c.Key.Method), c.Value));
             return copy;
         }
     }

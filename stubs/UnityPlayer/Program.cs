@@ -17,7 +17,7 @@ static class Program
     static int Main(string[] args)
     {
         if (args.Length == 0 || args.Length % 2 == 0) { Console.Error.WriteLine(Usage); return 2; }
-        string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityPlayer");
+        string persistent = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityPlayer");
         int seed = 0;
         for (int i = 1; i < args.Length; i += 2)
             if (args[i] == "--persistent") persistent = args[i + 1];

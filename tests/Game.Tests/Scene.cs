@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +9,7 @@ static class Scene
     public static void Boot()
     {
         Application.dataPath = System.AppContext.BaseDirectory.TrimEnd('/');
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = dir;
         Engine.Boot(typeof(MainMenuScene).Assembly);
     }

@@ -1,0 +1,52 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Xml;
+
+/// <summary>
+/// Path on the map through control points; subclasses build its geometry from them.
+/// </summary>
+public class MapPath : MonoBehaviour
+{
+    protected List<PathControlPoint> _points;
+
+    protected virtual void Awake() {
+        _points = new List<PathControlPoint>();
+    }
+
+    protected virtual void UpdateGeometry() {
+    }
+
+    public virtual void DestroyGeometry() {
+    }
+
+    public PathControlPoint Find(HexagonController hexagon) {
+        return _points.Find(point => point._hexagon == hexagon);
+    }
+
+    /// <summary>
+    /// <path> with a <point x y/> per control point.
+    /// </summary>
+    public void Serialize(XmlWriter writer) {
+        writer.WriteStartElement("path");
+        foreach (var point in _points) {
+            writer.WriteStartElement("point");
+            writer.WriteAttributeString("x", point._hexagon.GetX().ToString());
+            writer.WriteAttributeString("y", point._hexagon.GetY().ToString());
+            writer.WriteEndElement();
+        }
+        writer.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Points are made from the prefab, or are bare objects when there is none (as in the game).
+    /// </summary>
+    public void Deserialize(XmlNode node, MapController map, GameObject pointPrefab) {
+        foreach (XmlNode child in node.ChildNodes) {
+            PathControlPoint point = pointPrefab ? Instantiate(pointPrefab, transform).GetComponent<PathControlPoint>() : UnityHelper.CreateObject<PathControlPoint>(transform, "point");
+            point.SetHexegon(map.GetHex(XmlHelper.GetCoordinates(child)));
+            point.transform.position = point._hexagon.GetPosition();
+            _points.Add(point);
+        }
+        UpdateGeometry();
+    }
+}
