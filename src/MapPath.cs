@@ -24,6 +24,26 @@ public class MapPath : MonoBehaviour
     }
 
     /// <summary>
+    /// Puts the point on the hexagon and after the given point (at the end for none).
+    /// </summary>
+    public void InsertPoint(PathControlPoint point, HexagonController hexagon, PathControlPoint after) {
+        _points.Insert(after ? _points.IndexOf(after) + 1 : _points.Count, point);
+        MovePoint(point, hexagon);
+    }
+
+    public void MovePoint(PathControlPoint point, HexagonController hexagon) {
+        point.SetHexegon(hexagon);
+        point.transform.position = hexagon.GetPosition();
+        UpdateGeometry();
+    }
+
+    public void RemovePoint(PathControlPoint point) {
+        _points.Remove(point);
+        Destroy(point.gameObject);
+        UpdateGeometry();
+    }
+
+    /// <summary>
     /// <path> with a <point x y/> per control point.
     /// </summary>
     public void Serialize(XmlWriter writer) {

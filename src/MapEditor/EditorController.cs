@@ -57,8 +57,15 @@ public class EditorController : MonoBehaviour
         return _worldMap;
     }
 
-    void ChangeMapType(MapType type)
+    /// <summary>
+    /// One map is edited at a time, so the map-type dropdown starts a new map of the chosen type.
+    /// </summary>
+    public void ChangeMapType(MapType type)
     {
+        if (type == MapType.BATTLE)
+            CreateBattleMap();
+        else
+            ShowNewMapDialog();
     }
 
   public void CreateWorldMap(WorldMapSize.Enum size)
@@ -424,7 +431,7 @@ public class EditorController : MonoBehaviour
         _players.Clear();
   }
 
-  void SaveWorldMap(XmlWriter writer, string name)
+  public void SaveWorldMap(XmlWriter writer, string name)
   {
         writer.WriteStartElement("worldMap");
         // The saved name attribute comes from the map info dialog, while the name argument is
@@ -437,14 +444,14 @@ public class EditorController : MonoBehaviour
         writer.WriteEndElement();
     }
 
-    void SaveBattleMap(XmlWriter writer)
+    public void SaveBattleMap(XmlWriter writer)
     {
         writer.WriteStartElement("battleMap");
         _battleMap.Serialize(writer);
         writer.WriteEndElement();
     }
 
-  void LoadWorldMap(XmlNode node)
+  public void LoadWorldMap(XmlNode node)
   {
         _worldMap.Deserialize(node.SelectSingleNode("map"));
         // Players are read after the map because their objects are bound to hexes of the already
@@ -457,7 +464,7 @@ public class EditorController : MonoBehaviour
         _gui.OnLoadMap();
   }
 
-  void LoadBattleMap(XmlNode node)
+  public void LoadBattleMap(XmlNode node)
   {
         _battleMap.Deserialize(node.SelectSingleNode("map"));
         _mapType = MapType.BATTLE;

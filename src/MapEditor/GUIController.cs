@@ -1,0 +1,158 @@
+using System.IO;
+using System.Xml;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace MapEditor
+{
+    /// <summary>
+    /// The editor's screen: the menu, the map-type dropdown and the map-info dialog. Pointer and
+    /// key input goes to the active tool; with none, a click selects an object and a drag moves
+    /// the camera.
+    /// </summary>
+    public class GUIController : MonoBehaviour, UIController
+    {
+        public EditorController _editor;
+        public MapInfoController _mapInfo;
+        public SelectionVisualizerController _selection;
+        public GameObject _menu;
+        public Dropdown _mapTypeDropdown;
+
+        private UIEditor _tool;
+        private bool _toolDrags;
+        private bool _updatingDropdown;
+
+        private void Awake()
+        {
+            _mapTypeDropdown.onValueChanged.AddListener((int type) => { if (!_updatingDropdown) _editor.ChangeMapType((MapType)type); });
+        }
+
+        public void OnShowMenu()
+        {
+            _menu.SetActive(true);
+        }
+
+        public void OnHideMenu()
+        {
+            _menu.SetActive(false);
+        }
+
+        public void OnShowMapInfo()
+        {
+            _mapInfo.Show(true);
+            OnPlayersChanged();
+        }
+
+        public void OnLoadMap()
+        {
+            OnHideMenu();
+            OnShowMapInfo();
+        }
+
+        public void UpdateDropdown(MapType type)
+        {
+            _updatingDropdown = true;
+            _mapTypeDropdown.value = (int)type;
+            _updatingDropdown = false;
+        }
+
+        public void OnPlayersChanged()
+        {
+            _selection.OnPlayersChanged();
+            _mapInfo.UpdatePlayers();
+        }
+
+        /// <summary>
+        /// Tool buttons pass their tool (a UIEditor), or none to select objects.
+        /// </summary>
+        public void SetTool(MonoBehaviour tool)
+        {
+            if (_tool != null)
+                _tool.OnCancel(true);
+            _tool = tool as UIEditor;
+        }
+
+        /// <summary>
+        /// A world map goes where the main menu lists scenarios, a battle map beside it; the name
+        /// is the one typed in the map-info dialog.
+        /// </summary>
+        private string GetMapFile()
+        {
+            string folder = Application.dataPath + "/Resources/maps/" + (_editor.GetMapType() == MapType.WORLD ? "world" : "battle");
+            Directory.CreateDirectory(folder);
+            return folder + "/" + _mapInfo.GetMapName() + ".xml";
+        }
+
+        public void OnSave()
+        {
+            using (XmlWriter writer = XmlWriter.Create(GetMapFile(), new XmlWriterSettings { Indent = true }))
+            {
+                if (_editor.GetMapType() == MapType.WORLD)
+                    _editor.SaveWorldMap(writer, _mapInfo.GetMapName());
+                else
+                    _editor.SaveBattleMap(writer);
+            }
+        }
+
+        public void OnLoad()
+        {
+            XmlNode root = XmlHelper.LoadXmlFromFile(GetMapFile());
+            _editor.Clear();
+            if (root.Name == "worldMap")
+                _editor.LoadWorldMap(root);
+            else
+                _editor.LoadBattleMap(root);
+        }
+
+        public void OnClick(PointerEventData eventData)
+        {
+            OnClickLong(eventData.position);
+        }
+
+        public void OnClickLong(Vector3 position)
+        {
+            if (_tool != null)
+                _tool.OnClick(position);
+            else
+                _selection.SetTarget(_editor.SelectTarget(position));
+        }
+
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            _toolDrags = _tool != null && _tool.OnBeginDrag(eventData.position);
+            if (!_toolDrags)
+                CameraController.GetCamera().OnBeginDrag(eventData.position);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (_toolDrags)
+                _tool.OnDrag(eventData.position);
+            else
+                CameraController.GetCamera().OnDrag(eventData);
+        }
+
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            if (_toolDrags)
+                _tool.OnEndDrag(eventData.position);
+        }
+
+        public void OnKeyPressed(KeyCode key)
+        {
+            if (_tool != null)
+                _tool.OnKeyPressed(key);
+        }
+
+        public void OnRotation(float value)
+        {
+            CameraController.GetCamera().Rotate(value);
+        }
+
+        public void OnZoom(float value)
+        {
+            CameraController.GetCamera().Zoom(value);
+        }
+    }
+}
