@@ -87,7 +87,7 @@ public class ArmyAdapter : DragAndDrop.Adapter
 			// and destroyed.
 			srcItem.OnEndDrag(null);
 			srcItem.transform.SetParent(null);
-			Destroy(srcItem);
+			Destroy(srcItem.gameObject);
 			_army.SetUnit(dstUnit, dstSlot.GetIndex());
 			joinedUnit = dstUnit;
 		}

@@ -333,8 +333,9 @@ public class ArmyController : MovingUnitController
         for (int i = 0; i < map.NumNeighbours; i++)
         {
             HexagonController neigh = hex.FindNeighbour(i, true);
-            WorldHexagonController whex = neigh.GetComponent<WorldHexagonController>();
-            whex.GuardedBy = this;
+            WorldHexagonController whex = neigh ? neigh.GetComponent<WorldHexagonController>() : null;
+            if (whex)
+                whex.GuardedBy = this;
         }
     }
 
@@ -427,6 +428,8 @@ public class ArmyController : MovingUnitController
         if (_units[to] == null)
         {
             UnitStats unit = UnitStats.Create(ufrom._desc.UnitFaction, ufrom._desc.Name);
+            // The split part is as tired as its stack.
+            unit.Exhaust(unit.GetMoves() - ufrom._desc.GetMoves());
             _units[to] = new ArmyController.ArmyUnit(unit, true);
             count--;
         }
@@ -653,7 +656,8 @@ public class ArmyController : MovingUnitController
             }
         }
         GameController game = GameController.GetInstance();
-        if(GetOwner() != null)
+        // The map editor has no game to offer battles or fire triggers.
+        if(GetOwner() != null && game != null)
         {
             WorldUIController ui = game._ui.GetComponent<WorldUIController>();
             // Battle is offered against an army on the field, or otherwise against the army
@@ -841,6 +845,9 @@ public class ArmyController : MovingUnitController
     {
         writer.WriteStartElement("army");
         base.Serialize(writer);
+        // A boarded ship is the army's model, not a map resource, so the army saves it.
+        if (_ship)
+            writer.WriteAttributeString("ship", _ship.GetMoves().ToString());
         foreach (var unit in _units)
         {
             if (unit == null)
@@ -876,6 +883,11 @@ public class ArmyController : MovingUnitController
                     print("Error: unit not found. Faction:" + faction + " type:" + type);
             }
             _units.Add(unit);
+        }
+        if (XmlHelper.HasAttr(node, "ship"))
+        {
+            _ship = ShipController.Create(null);
+            _ship.Exhaust(_ship.GetMaxMoves() - XmlHelper.GetAttrInt(node, "ship"));
         }
         UpdateModel();
         transform.localRotation = Quaternion.identity;

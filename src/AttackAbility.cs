@@ -193,7 +193,8 @@ abstract public class AttackAbility : UnitAbility
     virtual public int CalcNumAttacks(BattleUnitController attacker, int additionalExhaust = 0)
     {
         int num = attacker.GetActionPoints(additionalExhaust);
-        return num;
+        // Double strike strikes twice for each action point.
+        return attacker.HasPassive<DoubleStrike>() ? 2 * num : num;
     }
 
     virtual public IAction CreateAttackAction(BattleUnitController attacker, BattleUnitController target, int damage)
@@ -225,10 +226,6 @@ abstract public class AttackAbility : UnitAbility
             if (path._type == Path.PathType.MEELE && moveCost > attacker.Moves)
             {
                 attacksNum = 0;
-            }
-            if (attacker.HasPassive<DoubleStrike>())
-            {
-                attacksNum *= 2;
             }
             // The preview uses the unblocked damage; GetAttackDamage applies the random block only
             // at attack time.

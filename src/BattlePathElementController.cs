@@ -21,7 +21,7 @@ public class BattlePathElementController : MonoBehaviour
     {
         timer = new Timer();
         // The animation lasts 0.15 seconds.
-        timer.StartTimer(null, 0.15f, -1.0f);
+        timer.StartTimer(OnTimerFinish, 0.15f, -1.0f);
 
         start1 = Quaternion.Euler(startRotation1);
         end1 = Quaternion.Euler(endRotation1);

@@ -460,7 +460,7 @@ public class BattleUIController : GameUIController
 		Modals.Open(YesNoWindow.Create(Localization.Get("$GUI_MODAL_AUTO_RESOLVE_QUESTION"), () =>
 		{
 			EndBattle();
-			WorldUIController.AutoResolveBattle(_participants[0]._army, _participants[1]._army);
+			WorldUIController.AutoResolveBattle(_participants[1]._army, _participants[0]._army);
 		}, null));
 	}
 

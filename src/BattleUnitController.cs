@@ -584,11 +584,12 @@ public class BattleUnitController : MovingUnitController
         unit.SetModel(stats.UnitFaction, stats.Name);
         unit.SetField(hex.gameObject);
         unit.SetOwner(player);
-        unit.Refresh();
 
         var abis = new List<PassiveAbility>(unit._stats.Passives);
         foreach (var abi in abis)
             abi.OnCreate(unit);
+        // After OnCreate, whose move and action point bonuses the maxima already hold.
+        unit.Refresh();
 
         var color = player.IsHuman() ? Config.Colors.Green : Config.Colors.Red;
         unit._cursor = BattleUnitCursor.Create(unit, color);

@@ -36,10 +36,9 @@ public class BattleVictoryWindow : BattleDefeatWindow
         // The experience row is hidden when the army has no living hero.
         modal._experience.transform.parent.gameObject.SetActive(hasHero);
 
-        List<Artifact> artifacts = reward.GetArtifacts();
-        if (artifacts.Count > 0)
+        foreach (Artifact artifact in reward.GetArtifacts())
         {
-            Modal.ArtifactItem.Create(modal._rewardSlots, artifacts[0], 0);
+            Modal.ArtifactItem.Create(modal._rewardSlots, artifact, 0);
         }
 
         return modal;

@@ -29,6 +29,7 @@ public class BattleWindow : ModalWindow
 
         modal._mainText.text = Localization.Get("$GUI_MODAL_BATTLE_PREVIEW", threat.GetOwner());
         modal._adapter.SetArmy(threat);
+        modal._chance.text = Mathf.RoundToInt(victoryChance) + "%";
         return modal;
     }
     //
@@ -68,6 +69,8 @@ public class BattleWindow : ModalWindow
     public ArmyAdapter _adapter;
 
     public Button _retreatButton;
+
+    public Text _chance;
 
     private ArmyController _attacker;
 

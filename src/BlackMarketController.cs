@@ -13,7 +13,7 @@ public class BlackMarketController : VisitablePlaceController
 
 	override protected AudioSound GetSound ()
 	{
-		return AudioSound.PlaceWatchTower;
+		return AudioSound.PlaceBlackMarket;
 	}
 
 	override public bool OnVisit (OwnedObjectController visitor)

@@ -12,13 +12,14 @@ using UnityEngine;
 //
 public class ComputerPlayer : IndependentsController
 {
-    private float _worldTurnStartTime;
+    // Time spent thinking this turn; battles and windows stop this clock
+    private float _worldTurnTime;
     private List<ArmyController> _doneArmies = new List<ArmyController>();
 
     public override void NewWorldTurn()
     {
         base.NewWorldTurn();
-        _worldTurnStartTime = Time.time;
+        _worldTurnTime = 0;
         _doneArmies.Clear();
     }
 
@@ -70,19 +71,20 @@ public class ComputerPlayer : IndependentsController
     //----------------------------------------------------------------
     // Recruit
     //
-    // Description: Grow the towns first, then buy the best units
-    //     while the gold lasts.
+    // Description: Buy the best units first, then grow the towns
+    //     with the gold left (production is limited, so gold piles up).
     //
-    void Recruit()
+    bool Recruit()
     {
         foreach (Transform t in _towns)
         {
             TownController town = t.GetComponent<TownController>();
-            if (!town.BuyUpgrade())
-                town.BuyMigrate();
             foreach (Town.Unit unit in town.GetProducedUnits().OrderByDescending(u => u._level))
                 while (town.BuyUnit(unit)) { }
+            if (!town.BuyUpgrade())
+                town.BuyMigrate();
         }
+        return true;
     }
 
     //----------------------------------------------------------------
@@ -92,11 +94,12 @@ public class ComputerPlayer : IndependentsController
     //
     public override bool WorldThink(WorldUIController ui, WorldMapController map)
     {
-        // Let the turn change be seen first and give up after a minute
-        if (_worldTurnStartTime + 1.0f > Time.time)
+        // Let the turn change be seen first and give up moving after a minute
+        _worldTurnTime += Time.deltaTime;
+        if (_worldTurnTime < 1.0f)
             return false;
-        if (_worldTurnStartTime + 60.0f < Time.time)
-            return true;
+        if (_worldTurnTime > 60.0f)
+            return Recruit();
         if (ui.IsActionInProgress())
             return false;
 
@@ -120,7 +123,6 @@ public class ComputerPlayer : IndependentsController
         }
 
         // New units stay at home as garrisons until the next turn
-        Recruit();
-        return true;
+        return Recruit();
     }
 }

@@ -11,7 +11,8 @@ public class ErrorLogUploader {
     /// Only the first error in a session is reported. Later calls do nothing.
     /// </summary>
     private static bool _uploaded = false;
-    private static string _host = "ftp://ftp.errorlogs.example";
+    // The setting ERROR_LOG_FTP_HOST (e.g. ftp://127.0.0.1:2121, the stand-in stubs/FtpServer) replaces the fixed host.
+    private static string _host => Environment.GetEnvironmentVariable("ERROR_LOG_FTP_HOST") ?? "ftp://ftp.errorlogs.example";
     private static string _userName = "loguploader";
     private static string _password = "<FTP_PASSWORD>";
     private static string _ftpLocation = "/web/HoF/errorLogs/";
@@ -21,7 +22,7 @@ public class ErrorLogUploader {
     private static string _localLocation = Application.persistentDataPath + "/ErrorLogs/";
 
     public static void Upload(string errorLog, string stackTrace, LogType type) {
-        if (_uploaded) {
+        if (_uploaded || type == LogType.Log || type == LogType.Warning) {
             return;
         }
 

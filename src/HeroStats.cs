@@ -83,11 +83,11 @@ public class HeroStats : UnitStats {
     }
 
     /// <summary>
-    /// Only the artifact's passives are removed here; the artifact passive itself, added in
-    /// AddArtifact, is not.
+    /// Undoes AddArtifact: the artifact passive itself and its passives.
     /// </summary>
     public void RemoveArtifact(Artifact artifact) {
         _artifacts.Remove(artifact);
+        PassiveRemove(artifact);
         var passives = artifact.GetPassives();
         foreach (var passive in passives) {
             PassiveRemove(passive);

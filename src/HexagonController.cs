@@ -234,9 +234,10 @@ public class HexagonController : MonoBehaviour
         }
     }
 
+    // Battle hexes keep the world map's environment pieces too.
     protected virtual string GetBaseFolder()
     {
-        return string.Empty;
+        return "worldMap";
     }
 
     public virtual void Deserialize(XmlNode node)

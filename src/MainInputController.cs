@@ -93,6 +93,8 @@ public class MainInputController : GuiResolutionController, IBeginDragHandler, I
 
     public void OnEndDrag(PointerEventData eventData)
     {
+        if (_isDragging && _uiController != null)
+            _uiController.OnEndDrag(eventData);
         _isDragging = false;
     }
 

@@ -34,7 +34,8 @@ public static class MainMenuScene
         Crossroads(main, new List<PageController> { single, hotSeat });
         Crossroads(single, new List<PageController> {
             Proxy("newSingle", pages, menu, "$GUI_NEW_GAME", GameType.Singleplayer, select),
-            Proxy("loadSingle", pages, menu, "$GUI_LOAD_GAME", GameType.Singleplayer, load) });
+            Proxy("loadSingle", pages, menu, "$GUI_LOAD_GAME", GameType.Singleplayer, load),
+            Page<TutorialPage>("tutorialPage", pages, menu, single, "$GUI_TUTORIAL") });
         Crossroads(hotSeat, new List<PageController> {
             Proxy("newHotSeat", pages, menu, "$GUI_NEW_GAME", GameType.LocalMultiplayer, select),
             Proxy("loadHotSeat", pages, menu, "$GUI_LOAD_GAME", GameType.LocalMultiplayer, load) });
@@ -54,9 +55,14 @@ public static class MainMenuScene
 
         setup._rightText = Label("scenario", setup.transform);
         setup._playersTable = Add<PlayersTable>("players", setup.transform);
+        // Rows stacked 60 apart, 600 wide like the player rows, so a drop finds its slot.
         for (int i = 0; i < PlayersTable.MaxPlayersCount; i++)
-            Node("slot" + i, setup._playersTable.transform, typeof(Image), typeof(DragAndDrop.Slot));
-        setup._turnsType = Button("turnsType", setup.transform, setup.ToggleTurnsType).gameObject.AddComponent<Text>();
+        {
+            var slot = Node("slot" + i, setup._playersTable.transform, typeof(Image), typeof(DragAndDrop.Slot)).transform;
+            slot.localPosition = new Vector3(0, 90 - 60 * i, 0);
+            ((RectTransform)slot).sizeDelta = new Vector2(600, 50);
+        }
+        setup._turnsType = Label("Text", Button("turnsType", setup.transform, setup.ToggleTurnsType).transform);
         setup._difficultyStars = Node("difficulty", setup.transform).transform;
         for (int i = 0; i < 5; i++)
         {
@@ -98,7 +104,7 @@ public static class MainMenuScene
         page._menu = menu;
         page._parentPage = parent;
         page._name = key;
-        Button("back", page.transform, page.OnClickBack, "$GUI_BACK");
+        Button("back", page.transform, page.OnClickBack, parent ? "$GUI_BACK" : "$GUI_QUIT_GAME");
         return page;
     }
 

@@ -146,9 +146,10 @@ public class MeeleAttackAbility : AttackAbility
         int damage = GetAttackDamage(new AttackContext(attacker._stats, target._stats, origPath, false));
         var action = CreateAttackAction(attacker, target, damage);
 
-        // Each individual strike costs the attacker only one action point and a share of movement;
-        // full exhaustion happens when the chain ends.
-        attacker.ExhaustByDefense();
+        // Each individual strike costs the attacker only one action point and a share of movement
+        // (with double strike every second one); full exhaustion happens when the chain ends.
+        if (numTimes % 2 == 1 || !attacker.HasPassive<DoubleStrike>())
+            attacker.ExhaustByDefense();
 
         ui.SetAction(action, (state) =>
         {
@@ -162,7 +163,7 @@ public class MeeleAttackAbility : AttackAbility
             }
             else
             {
-                Attack(ui, attacker, target, numTimes - 1);
+                Attack(ui, attacker, target, numTimes - 1, origPath);
             }
         });
     }

@@ -87,13 +87,15 @@ public class Modals : MonoBehaviour, IResolutionHandler {
 
     public static void ClearModals() {
         var modals = GetInstance();
-        // Stops at index 1, so the first child is never destroyed. Children are detached first, so
-        // childCount drops right away.
-        for (var i = modals.transform.childCount - 1; i >= 1; --i) {
+        // Every child but the input blocker goes. Children are detached first, so childCount drops
+        // right away.
+        for (var i = modals.transform.childCount - 1; i >= 0; --i) {
             var child = modals.transform.GetChild(i);
+            if (child.gameObject == modals._inputBlocker) continue;
             child.SetParent(null);
             Destroy(child.gameObject);
         }
+        UpdateChanges();
     }   
 
     public virtual void OnChangeResolution(Vector2 resolution) {

@@ -71,8 +71,8 @@ public class AuraPassive : PassiveAbility {
                 if (!target || target.IsDead())
                     return false;
                 // Range(0, 100) yields 0 to 99, so a Percentage of 100 or more always passes and 0
-                // passes 1 time in 100.
-                if (UnityEngine.Random.Range(0, 100) > _percentage)
+                // never does.
+                if (UnityEngine.Random.Range(0, 100) >= _percentage)
                     return false;
                 if (target.GetUnitStats().GetUnitType() == UnitStats.Type.FORTIFICATION)
                     return false;
@@ -107,6 +107,8 @@ public class AuraPassive : PassiveAbility {
 /// </summary>
 public class ElectricAuraPassive : AuraPassive {
     public override void OnNewRound(BattleUnitController unit) {
+        if (unit.IsDead())
+            return;
         foreach (var effect in _effects) {
             if (effect.First == "effect") {
                 FX.Effect.Create(unit, effect.Second, effect.First);
@@ -123,7 +125,7 @@ public class ElectricAuraPassive : AuraPassive {
                 var target = go ? go as BattleUnitController : null;
                 if (!target || target.IsDead() || target.GetOwner() == unit.GetOwner())
                     return false;
-                if (UnityEngine.Random.Range(0, 100) > _percentage)
+                if (UnityEngine.Random.Range(0, 100) >= _percentage)
                     return false;
                 if (target.GetUnitStats().GetUnitType() == UnitStats.Type.FORTIFICATION)
                     return false;
@@ -146,6 +148,8 @@ public class ElectricAuraPassive : AuraPassive {
 /// </summary>
 public class NecromanticAuraPassive : AuraPassive {
     public override void OnNewRound(BattleUnitController unit) {
+        if (unit.IsDead())
+            return;
         foreach (var effect in _effects) {
             if (effect.First == "effect") {
                 FX.Effect.Create(unit, effect.Second, effect.First);

@@ -119,7 +119,7 @@ public class OnDamagePassive : DeepCopyPassive {
             return false;
         if (_coolDown > 0 && _coolDownLeft > 0)
             return false;
-        return Random.Range(0, 100) <= _percentage;
+        return Random.Range(0, 100) < _percentage;
     }
     
     protected virtual void OnSuccess(BattleUnitController self, BattleUnitController enemy, int damage) {

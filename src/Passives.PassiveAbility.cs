@@ -313,8 +313,9 @@ public class PassiveAbility : Ability, IPassiveSource
 		// The name goes straight into the XPath query, so a quote in it breaks the query.
 		var node = XmlHelper.LoadXml ("spells/PassivesList", "Ability[@name='" + name + "']");
 		if (node == null) {
-			// A missing node is only logged; Ability.Create then gets null.
+			// A missing node is logged and gives no passive, as for an empty name.
 			Debug.LogError ("Passive ability '" + name + "' not found.");
+			return null;
 		}
 		
 		var passive = Ability.Create (node) as PassiveAbility;

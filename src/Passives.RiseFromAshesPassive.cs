@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 
 /// Rise from ashes passive.
-public class RiseFromAshesPassive : PassiveAbility
+public class RiseFromAshesPassive : DeepCopyPassive
 {
 	private GameObject _field;
 	private int _riseDuration = 2;

@@ -184,7 +184,7 @@ public class PlayerController : MonoBehaviour, IAnnotationParser
     public void AddMine(MineController mine)
     {
         mine.transform.SetParent(_mines);
-        AddIncomeNews(ResourceType.GOLD, mine.DayIncome(ResourceType.GOLD), true);
+        AddIncomeNews(mine._name, mine.DayIncome(mine._name), true);
     }
 
     public void AddPlace(OwnedPlaceController place)

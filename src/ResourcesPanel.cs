@@ -13,8 +13,7 @@ public class ResourcesPanel : PanelController
 
     public GameObject CreateIncomeMessage(ResourceType type, int value, bool isDaily)
     {
-        // Gold and mana messages are both made under _goldMessages.
-        GameObject message = UnityHelper.CreatePrefab("gui/resources/messagePrefab", _goldMessages, null);
+        GameObject message = UnityHelper.CreatePrefab("gui/resources/messagePrefab", type == ResourceType.MANA ? _manaMessages : _goldMessages, null);
         if (!isDaily)
             message.transform.Find("textAday").gameObject.SetActive(false);
 

@@ -45,6 +45,8 @@ public class ShipController : GameObjectController
         ArmyController army = visitor.GetComponent<ArmyController>();
         if (army) {
             army.SetShip(this);
+            // The ship sails with the army, so it leaves the hex where it waited.
+            SetField(null);
         }
         // Returning false after attaching the ship to the army.
         return false;

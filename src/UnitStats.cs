@@ -512,8 +512,8 @@ public class UnitStats : IPassiveSource, IAnnotationParser
 
     public void RefreshMoves()
     {
-        // This resets to the base moves and ignores bonuses from passives.
-        _moves = _maxMoves;
+        // Bonuses from passives (artifacts, levels) count, as in GetMaxMoves.
+        _moves = GetMaxMoves();
     }
 
     public void RefreshMana ()

@@ -137,8 +137,8 @@ public class UnitStatsWindow : CallbackWindow
         _lives.text = unit.GetMaxLives().ToString();
         _attack.text = ability.GetAttack(new AttackContext(unit, null, null, false)).ToString();
         _defense.text = unit.Defense().ToString();
-        // The magic resist field shows UpkeepPerUnit().
-        _magicResist.text = unit.UpkeepPerUnit().ToString();
+        // In percent, as the level-up window shows it.
+        _magicResist.text = ((int)(100 * unit.DamageResist(DamageType.Magic))).ToString();
 
         HeroStats hero = unit as HeroStats;
 

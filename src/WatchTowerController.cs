@@ -6,7 +6,7 @@ public class WatchTowerController : OwnedPlaceController
 
   protected override AudioSound GetSound()
   {
-    return AudioSound.PlaceBlackMarket;
+    return AudioSound.PlaceWatchTower;
   }
 
   /// <summary>

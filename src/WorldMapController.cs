@@ -118,13 +118,15 @@ public class WorldMapController : MapController {
 			return;
 		}
 		var renderer = hexObj.GetComponent<WorldHexagonController>();
-		// The callback returns false for each hex, which ForHexesAround seems to read as "keep
-		// going", so the whole brush area is painted.
+		// The callback returns false for each hex, which ForHexesAround reads as "keep going", so
+		// the whole brush area is painted; then the shores of the area and the ring around it are
+		// rebuilt from the final types.
 		ForHexesAround(renderer, brushSize, (hex) => {
 			hex.SetType(type);
+			return false;
+		});
+		ForHexesAround(renderer, brushSize + 1, (hex) => {
 			hex.UpdateGeometry();
-			// Geometry is rebuilt for each painted hex at once, so neighbouring shores follow the
-			// new type.
 			return false;
 		});
 	}
@@ -206,7 +208,7 @@ public class WorldMapController : MapController {
 		return _terrainMaterials[typeString];
 	}
 	//----------------------------------------------------------------------------
-	private void UpdateGeometry() {
+	public void UpdateGeometry() {
 		for(int x=0; x<_width; x++) {
 			for(int y=0; y<_height; y++) {
 				_grid[x,y].GetComponent<WorldHexagonController>().UpdateGeometry();
@@ -255,7 +257,7 @@ public class WorldMapController : MapController {
 		waterMat.SetTextureScale("_MainTex", GetMapRange());
 	}
 	// ---------------------------------------------------------------------------
-	private void UpdateWorldFrame() {
+	public void UpdateWorldFrame() {
 		_frame.Adapt(GetMapRange());
 	}
 	// ---------------------------------------------------------------------------

@@ -20,6 +20,8 @@ namespace MainMenu
 			base.Open(content);
 			GameTypeContent gameTypeContent = content as GameTypeContent;
 			this._gameType = gameTypeContent._type;
+			// Deleting a row (SaveGameTableItem) uses the game type's folder too.
+			GameConfiguration._gameType = this._gameType;
 			// Each game type has its own save folder, so saves of one type never show up for
 			// another.
 			string path = Application.persistentDataPath + "/" + this._gameType;

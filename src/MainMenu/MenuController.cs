@@ -20,6 +20,8 @@ namespace MainMenu
 		public void Start()
 		{
 			AudioManager.PlayTheme(AudioManager.Theme.Menu);
+			Application.logMessageReceived -= ErrorLogUploader.Upload;
+			Application.logMessageReceived += ErrorLogUploader.Upload;
 			ErrorLogUploader.UploadSavedLogs();
 		}
 		public void OnLevelWasLoaded()

@@ -51,7 +51,8 @@ namespace MainMenu
 				bool flag = difficulty >= transform.GetSiblingIndex();
 				transform.GetComponent<Image>().color = Config.Colors.Ivory * new Color(1f, 1f, 1f, (!flag) ? 0.2f : 1f);
 			}
-			this._difficultyHint.SetText(Localization.Get("$GUI_DIFFICULTY_" + GameConfiguration._difficulty.ToString().ToUpper(), null));
+			if (showHint)
+				this._difficultyHint.SetText(Localization.Get("$GUI_DIFFICULTY_" + GameConfiguration._difficulty.ToString().ToUpper(), null));
 			this._difficultyHint.transform.localPosition = this._difficultyStars.GetChild(difficulty).localPosition;
 		}
 		public void OnChangeDifficulty(int level)
@@ -76,13 +77,9 @@ namespace MainMenu
 		}
 		private void Update()
 		{
-			// Multiplayer needs at least two humans before it can start; in single player Next is
-			// never changed here.
-			if (this._gameType != GameType.Singleplayer)
-			{
-				int humanPlayersCount = this._playersTable.GetHumanPlayersCount();
-				this._nextButton.interactable = (humanPlayersCount >= 2);
-			}
+			// Multiplayer needs at least two humans before it can start; single player always can.
+			int humanPlayersCount = this._playersTable.GetHumanPlayersCount();
+			this._nextButton.interactable = (this._gameType == GameType.Singleplayer || humanPlayersCount >= 2);
 		}
 	}
 }

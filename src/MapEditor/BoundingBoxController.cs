@@ -3,7 +3,7 @@ using UnityEngine;
 namespace MapEditor
 {
     /// <summary>
-    /// A unit box stretched around the colliders of the selected object.
+    /// A unit box stretched around the selected object's position and colliders.
     /// </summary>
     public class BoundingBoxController : MonoBehaviour
     {
@@ -19,7 +19,7 @@ namespace MapEditor
         {
             if (!_target)
                 return;
-            Vector3 min = Vector3.one * float.MaxValue, max = -min;
+            Vector3 min = _target.transform.position, max = min;
             foreach (var collider in _target.GetComponentsInChildren<Collider>())
             {
                 min = Vector3.Min(min, collider.bounds.min);

@@ -81,7 +81,10 @@ public class EditorController : MonoBehaviour
 
         _worldMap.Generate(_gridWidth, _gridHeight);
 
+        // The shores set the map range that scales the water texture and fits the frame.
+        _worldMap.UpdateGeometry();
         _worldMap.UpdateWaterTexture();
+        _worldMap.UpdateWorldFrame();
 
         // The independents player is recreated after Clear, because placed objects are owned by it
         // (see AddObject) and removed players hand their resources to it.
@@ -234,9 +237,9 @@ public class EditorController : MonoBehaviour
       }
 
       // Clicking outside the grid destroys the new instance and returns null, so callers must
-      // check for null.
+      // check for null. A battle map holds only environment.
       GameObject hexagon = mapController.GetHexagonObject(position);
-      if (hexagon == null)
+      if (hexagon == null || (_mapType == MapType.BATTLE && !newObject.GetComponent<EnvironmentController>()))
       {
          Destroy(newObject);
          return null;
@@ -426,6 +429,8 @@ public class EditorController : MonoBehaviour
 
   public void Clear()
   {
+        // Nothing of the old map stays selected.
+        _gui._selection.SetTarget(null);
         _worldMap.Clear();
         _battleMap.Clear();
         _players.Clear();

@@ -21,6 +21,7 @@ namespace MapEditor
 
         private UIEditor _tool;
         private bool _toolDrags;
+        private GameObject _moving, _origin;
         private bool _updatingDropdown;
 
         private void Awake()
@@ -64,13 +65,20 @@ namespace MapEditor
         }
 
         /// <summary>
-        /// Tool buttons pass their tool (a UIEditor), or none to select objects.
+        /// Tool buttons pass their tool (a UIEditor), or none to select objects; only the chosen
+        /// tool's panel is shown.
         /// </summary>
         public void SetTool(MonoBehaviour tool)
         {
             if (_tool != null)
+            {
                 _tool.OnCancel(true);
+                ((MonoBehaviour)_tool).gameObject.SetActive(false);
+            }
             _tool = tool as UIEditor;
+            if (tool)
+                tool.gameObject.SetActive(true);
+            _selection.SetTarget(null);
         }
 
         /// <summary>
@@ -86,6 +94,8 @@ namespace MapEditor
 
         public void OnSave()
         {
+            if (_mapInfo.GetMapName().Length == 0)
+                return;
             using (XmlWriter writer = XmlWriter.Create(GetMapFile(), new XmlWriterSettings { Indent = true }))
             {
                 if (_editor.GetMapType() == MapType.WORLD)
@@ -97,6 +107,8 @@ namespace MapEditor
 
         public void OnLoad()
         {
+            if (!File.Exists(GetMapFile()))
+                return;
             XmlNode root = XmlHelper.LoadXmlFromFile(GetMapFile());
             _editor.Clear();
             if (root.Name == "worldMap")
@@ -115,13 +127,42 @@ namespace MapEditor
             if (_tool != null)
                 _tool.OnClick(position);
             else
-                _selection.SetTarget(_editor.SelectTarget(position));
+                _selection.SetTarget(PickTarget(position));
         }
 
+        /// <summary>
+        /// The object whose collider is under the pointer or, with none, what stands on the hex
+        /// there: its army, else what is based on it, else its first environment piece.
+        /// </summary>
+        private GameObject PickTarget(Vector3 position)
+        {
+            GameObject target = _editor.SelectTarget(position);
+            HexagonController hex = target ? null : _editor.GetHexagonObject(position);
+            if (!hex)
+                return target;
+            GameObjectController goc = hex.OccupiedBy ? hex.OccupiedBy : hex.BasedBy;
+            if (goc)
+                return goc.gameObject;
+            return hex.GetEnvironment().childCount > 0 ? hex.GetEnvironment().GetChild(0).gameObject : null;
+        }
+
+        /// <summary>
+        /// With no tool, a drag that starts on an object moves it to the hex where it ends;
+        /// anywhere else it moves the camera.
+        /// </summary>
         public void OnBeginDrag(PointerEventData eventData)
         {
             _toolDrags = _tool != null && _tool.OnBeginDrag(eventData.position);
-            if (!_toolDrags)
+            _moving = _tool == null ? PickTarget(eventData.position) : null;
+            if (_moving)
+            {
+                GameObjectController goc = _moving.GetComponent<GameObjectController>();
+                HexagonController hex = _moving.GetComponentInParent<HexagonController>();
+                _origin = goc && goc.GetField() ? goc.GetField() : hex ? hex.gameObject : null;
+                if (!_origin)
+                    _moving = null;
+            }
+            if (!_toolDrags && !_moving)
                 CameraController.GetCamera().OnBeginDrag(eventData.position);
         }
 
@@ -129,6 +170,8 @@ namespace MapEditor
         {
             if (_toolDrags)
                 _tool.OnDrag(eventData.position);
+            else if (_moving)
+                _moving.transform.position = _editor.GetWorldPosition(eventData.position);
             else
                 CameraController.GetCamera().OnDrag(eventData);
         }
@@ -137,6 +180,12 @@ namespace MapEditor
         {
             if (_toolDrags)
                 _tool.OnEndDrag(eventData.position);
+            else if (_moving)
+            {
+                _editor.MoveObject(_moving, _origin, _editor.GetWorldPosition(eventData.position));
+                _selection.SetTarget(_moving);
+                _moving = null;
+            }
         }
 
         public void OnKeyPressed(KeyCode key)

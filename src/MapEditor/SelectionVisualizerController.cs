@@ -172,11 +172,9 @@ namespace MapEditor
                 _ownershipDropdown.options.Add(new Dropdown.OptionData() { text = child.name });
             }
 
-            // refresh visuals
-            _ownershipDropdown.value = 1;
-            // Setting 1 and then 0 forces a change event even when the value was already 0, so the
-            // shown option and owner refresh.
-            _ownershipDropdown.value = 0;
+            // refresh visuals: the selected object's owner is shown again, not changed
+            _ownershipDropdown.RefreshShownValue();
+            SetTarget(_target ? _target.gameObject : null);
         }
     }
 }

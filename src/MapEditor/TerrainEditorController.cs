@@ -68,9 +68,10 @@ namespace MapEditor
             else if (terrainType != TerrainType.NONE)
             {
                 _editor.PaintTerrain(terrainType, _brushSize, position);
-                // The water texture is refreshed after every terrain paint, including each drag
-                // step, since OnDrag calls OnClick.
-                _editor.GetWorldMap().UpdateWaterTexture();
+                // The world map's water texture is refreshed after every terrain paint, including
+                // each drag step, since OnDrag calls OnClick.
+                if (_editor.GetMapType() == MapType.WORLD)
+                    _editor.GetWorldMap().UpdateWaterTexture();
             }
         }
 

@@ -33,6 +33,8 @@ namespace MapEditor
         public void UpdateUnit(UnitStats unit)
         {
             _unit = unit;
+            // Showing the army's unit must not write a fresh unit back into the army.
+            _disableCallbacks = true;
 
             string type = _unit != null ? _unit.Name : string.Empty;
 
@@ -55,6 +57,7 @@ namespace MapEditor
                 }
                 OnTypeDropDownChange();
             }
+            _disableCallbacks = false;
         }
 
         private int GetDropdownFactionIndex(string raceName)

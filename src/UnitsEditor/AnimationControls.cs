@@ -220,6 +220,16 @@ namespace UnitsEditor {
 				float length = GetAnimationLength();
 				// Example: Walk at multiplier 2.0 covers a 1.0 s clip in 0.5 s of real time.
 				_animationPosition += Time.deltaTime * GetAnimationSpeed();
+				// Process animation event
+				foreach (Transform child in _events) {
+					var pin = child.GetComponent<AnimationEventPin>();
+					var animEvent = pin.GetEvent();
+					// An event fires when it lies in the inclusive window between last frame's
+					// position and this frame's (past the end on the frame that wraps).
+					if (_lastAnimationPosition <= animEvent.GetPosition() && _animationPosition >= animEvent.GetPosition()) {
+						animEvent.Invoke();
+					}
+				}
 				// Both positions drop to zero on wrap, so the next window starts at the clip start
 				// rather than spanning the whole clip.
 				if (_animationPosition > length) {
@@ -230,16 +240,6 @@ namespace UnitsEditor {
 						// returning skips sampling this frame.
 						Play();
 						return;
-					}
-				}
-				// Process animation event
-				foreach (Transform child in _events) {
-					var pin = child.GetComponent<AnimationEventPin>();
-					var animEvent = pin.GetEvent();
-					// An event fires when it lies in the inclusive window between last frame's
-					// position and this frame's.
-					if (_lastAnimationPosition <= animEvent.GetPosition() && _animationPosition >= animEvent.GetPosition()) {
-						animEvent.Invoke();
 					}
 				}
 				float sample = _animationPosition / length;
@@ -263,7 +263,7 @@ namespace UnitsEditor {
 			}
 			// Clicking the already selected pin deselects it.
 			_selectedEvent = index != _selectedEvent ? index : -1;
-			if (animEvent != null) {
+			if (animEvent != null && _selectedEvent == index) {
 				Modals.Open(AnimationEventModal.Create(this, animEvent));
 			}
 		}

@@ -63,6 +63,7 @@ namespace UnitsEditor
         public void OnReloadClip()
         {
             EditorController.ReloadClip(_dropdown.options[_dropdown.value].text);
+            OnChangeClip();
         }
 
         protected override void Update()

@@ -57,8 +57,8 @@ namespace UnitsEditor
         private void SetPosition(float relativePosition)
         {
             _rectTransform.anchoredPosition = new Vector3(_parentWidth * relativePosition, 0, 0);
-            // The label shows time scaled by animation speed, not the raw stored position.
-            _positionLabel.text = AnimationControls.FormatTime(_event.GetPosition() * _controls.GetAnimationSpeed());
+            // The label shows the real playback time at the animation speed, as the upper bound does.
+            _positionLabel.text = AnimationControls.FormatTime(_event.GetPosition() / _controls.GetAnimationSpeed());
         }
 
         public void Select(bool selected)
@@ -96,7 +96,7 @@ namespace UnitsEditor
             // redrawn at its snapped position.
             float relativePositionX = _rectTransform.anchoredPosition.x / _parentWidth;
             _event.SetPosition(relativePositionX * _controls.GetAnimationLength());
-            SetPosition(relativePositionX);
+            SetPosition(_event.GetPosition() / _controls.GetAnimationLength());
         }
 
         void Update()

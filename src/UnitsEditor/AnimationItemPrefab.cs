@@ -23,7 +23,7 @@ namespace UnitsEditor
         /// </summary>
         public static AnimationItemPrefab Create(AnimationDropdown dropdown, AnimationClip clip)
         {
-            GameObject itemPrefab = UnityHelper.CreatePrefab("_unitsEditor/animationItemPrefab", dropdown._items);
+            GameObject itemPrefab = UnityHelper.CreatePrefab("_unitsEditor/animationItemPrefab", dropdown._items, clip.name);
             itemPrefab.transform.localPosition = Vector3.zero;
             itemPrefab.transform.localScale = Vector3.one;
 

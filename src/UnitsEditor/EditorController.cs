@@ -43,6 +43,7 @@ namespace UnitsEditor
                 return;
             }
             string filePath = Application.persistentDataPath + "/sounds/" + name;
+            _clips[name] = Resources.Load<AudioClip>("sounds/" + name);
         }
 
         private void Awake()
@@ -56,6 +57,9 @@ namespace UnitsEditor
 
         private void LoadClips()
         {
+            // The sounds the game plays for animation events: UnitAdapter.OnPlaySound takes AudioSound names.
+            foreach (AudioSound sound in Enum.GetValues(typeof(AudioSound)))
+                if (sound != AudioSound.None) _clips[sound.ToString()] = Resources.Load<AudioClip>("sounds/" + sound);
         }
 
         private void LoadConfigs()
@@ -110,8 +114,8 @@ namespace UnitsEditor
                 Destroy(_unit);
             }
 
-            string unitPath = "units/" + faction.ToString() + "/" + name + "Model";
-            _unit = UnityHelper.CreatePrefab(unitPath, transform).gameObject;
+            string unitPath = "units/" + faction.ToString().ToLower() + "/" + name + "Model";
+            _unit = UnityHelper.CreatePrefab(unitPath, _unitSlot).gameObject;
 
             _currentConfig = _configs[faction];
             // The name is inserted into the XPath unescaped, so a quote in it breaks the query.

@@ -18,7 +18,7 @@ namespace UnitsEditor
         /// </summary>
         public static UnitSlotController Create(UnitsPanelController panel, string name)
         {
-            GameObject unitSlot = UnityHelper.CreatePrefab("_unitsEditor/unitSlotPrefab", panel._unitsFolder);
+            GameObject unitSlot = UnityHelper.CreatePrefab("_unitsEditor/unitSlotPrefab", panel._unitsFolder, name);
             unitSlot.transform.localPosition = Vector3.zero;
             unitSlot.transform.localScale = Vector3.one;
 

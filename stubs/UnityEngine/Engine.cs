@@ -27,7 +27,7 @@ namespace UnityEngine
         static readonly HashSet<Assembly> _booted = new HashSet<Assembly>();
         internal static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
         internal static string SceneName = "";
-        public static bool QuitRequested { get; internal set; }
+        public static bool QuitRequested { get; set; }
 
         class Invocation { public MonoBehaviour Owner; public string Method; public float At, Rate; }
 

@@ -54,7 +54,7 @@ public class InputTests
         input.OnPointerUp(data);
         input.OnPointerDown(new PointerEventData { pointerId = 1 });
         Engine.Step(10);
-        Assert.Equal(new[] { "begin", "drag" }, ui.Calls);
+        Assert.Equal(new[] { "begin", "drag", "end" }, ui.Calls);
     }
 
     [Fact]

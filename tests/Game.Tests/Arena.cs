@@ -1,0 +1,128 @@
+using System.Xml;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+/// Test helper: starts the arena on the demo map as the menu does (WorldMapAdapter, then the
+/// scene), and plays the world through the map input: taps on hexes, the windows' buttons.
+static class Arena
+{
+    public static GameController Game { get { return GameController.GetInstance(); } }
+    public static WorldUIController UI { get { return Game._worldUI; } }
+    public static WorldMapController Map { get { return (WorldMapController)UI._playground; } }
+    public static PlayerController Human { get { return Game._players.Player(0); } }
+    /// The errors and exceptions logged since the last Start.
+    public static readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+
+    static Arena()
+    {
+        Application.logMessageReceived += (text, stack, type) => {
+            if (type == LogType.Error || type == LogType.Exception)
+                Errors.Add(text + "\n" + stack);
+        };
+    }
+
+    /// Loads the demo scenario (or the given root, e.g. a save) and closes the new-turn window.
+    public static GameController Start(XmlNode root = null, GameType type = GameType.Singleplayer)
+    {
+        Scene.Boot();
+        Errors.Clear();
+        UnityEngine.Random.InitState(1);
+        if (root == null)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text);
+            root = doc.DocumentElement;
+            WorldMapAdapter.Adapt(root);
+        }
+        GameConfiguration._gameType = type;
+        GameConfiguration._mapNode = root;
+        SceneManager.LoadScene("arena");
+        Engine.Step(1);
+        Continue();
+        // The camera glides to the player's army meanwhile.
+        Engine.Step(20);
+        return Game;
+    }
+
+    public static WorldHexagonController Hex(int x, int y)
+    {
+        return (WorldHexagonController)Map.GetHex(x, y);
+    }
+
+    public static ArmyController Army(int x, int y)
+    {
+        return Hex(x, y).OccupiedBy as ArmyController;
+    }
+
+    /// A press on the hex through the map's input receiver; a long one is held 0.5 s.
+    public static void Tap(int x, int y, bool hold = false)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(Hex(x, y).transform.position);
+        Input.mousePosition = screen;
+        var data = new PointerEventData { pointerId = -1, position = new Vector2(screen.x, screen.y) };
+        Game._inputController.OnPointerDown(data);
+        Engine.Step(hold ? 10 : 0);
+        Game._inputController.OnPointerUp(data);
+        Engine.Step(1);
+    }
+
+    /// Selects the army on from and walks it to (x, y): plan, then go, until it stops.
+    public static ArmyController Walk(int fromX, int fromY, int x, int y)
+    {
+        ArmyController army = Army(fromX, fromY);
+        if (UI.SelectedUnit() != army)
+        {
+            // Another army selected would offer a merge: the army panel's cancel drops it first.
+            Object.FindObjectOfType<ArmyPanelController>().Deselect();
+            Tap(fromX, fromY);
+        }
+        Tap(x, y);
+        Tap(x, y);
+        for (int i = 0; i < 200 && UI.IsActionInProgress(); i++)
+            Engine.Step(1);
+        return army;
+    }
+
+    /// Ends the turn and steps through the other players' turns (a battle they start is fought
+    /// automatically) into the player's next turn; returns the titles of the windows read there.
+    public static System.Collections.Generic.List<string> EndTurn()
+    {
+        UI.OnEndTurn();
+        Top<YesNoWindow>()?.OnYes();
+        for (int i = 0; i < 2000 && !Top<NewTurnWindow>(); i++)
+        {
+            Top<BattleWindow>()?.OnAutomatic();
+            Engine.Step(1);
+        }
+        var titles = new System.Collections.Generic.List<string>();
+        for (CallbackWindow window; (window = Top<CallbackWindow>()) != null; Engine.Step(1))
+        {
+            titles.Add(window._mainText.text);
+            window.Close();
+        }
+        return titles;
+    }
+
+    /// The top open window, if it is a T.
+    public static T Top<T>() where T : ModalWindow
+    {
+        Transform modals = Object.FindObjectOfType<Modals>().transform;
+        for (int i = modals.childCount - 1; i >= 0; i--)
+        {
+            ModalWindow window = modals.GetChild(i).GetComponent<ModalWindow>();
+            if (window)
+                return window as T;
+        }
+        return null;
+    }
+
+    /// Presses the continue button of the top window, if it has one.
+    public static void Continue()
+    {
+        TextWindow window = Top<TextWindow>();
+        if (window)
+            window.OnContinue();
+        Engine.Step(1);
+    }
+}

@@ -1,0 +1,357 @@
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    [Fact]
+    public void ClickSelectsArmyAndTwoClicksMoveIt()
+    {
+        Arena.Start();
+        Arena.Tap(3, 3);
+        ArmyController army = Arena.Army(3, 3);
+        Assert.Equal(army, Arena.UI.SelectedUnit());
+        Arena.Walk(3, 3, 5, 3);
+        Assert.Equal(Arena.Hex(5, 3), army.Hex);
+        Assert.Null(Arena.Hex(3, 3).OccupiedBy);
+        Assert.Equal(army.GetMaxMoves() - 2, army.Moves);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void AttackOnIndependentGuardIsResolvedAutomatically()
+    {
+        Arena.Start();
+        ArmyController guard = Arena.Army(6, 6);
+        Arena.Walk(3, 3, 6, 6);
+        BattleWindow window = Arena.Top<BattleWindow>();
+        Assert.NotNull(window);
+        int gold = Arena.Human.GetGold();
+        window.OnAutomatic();
+        Engine.Step(1);
+        Assert.False(guard);
+        Assert.True(Arena.Human.GetGold() > gold);
+        Assert.NotNull(Arena.Top<BattleVictoryWindow>());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void CapturingTownMineAndPlacesChangesOwner()
+    {
+        Arena.Start();
+        Arena.Walk(8, 3, 7, 1);
+        Assert.Equal(Arena.Human, Arena.Hex(7, 1).BasedBy.GetComponent<MineController>().GetOwner());
+        Assert.Equal(50, Arena.Human.IncomeMines(ResourceType.GOLD));
+        int towns = Arena.Human.IncomeCities(ResourceType.GOLD);
+        Arena.Walk(7, 1, 8, 1);
+        Assert.Equal((int)(towns * 1.15f), Arena.Human.IncomeCities(ResourceType.GOLD));
+        Assert.Equal(Arena.Human, Arena.Hex(8, 1).BasedBy.GetComponent<WindMillController>().GetOwner());
+        Arena.Walk(3, 3, 3, 5);
+        TownController town = Arena.Hex(3, 5).BasedBy.GetComponent<TownController>();
+        Assert.Equal(Arena.Human, town.GetOwner());
+        Assert.Equal(Arena.Human._towns, town.transform.parent);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void ResourcesArePickedUp()
+    {
+        Arena.Start();
+        PlayerController human = Arena.Human;
+        Arena.Walk(3, 3, 1, 3);
+        string spell = Arena.Top<ResourceWindow>()._text.text;
+        Arena.Top<ResourceWindow>().OnContinue();
+        Assert.Contains(human.GetSpells(), s => s.GetLocalizedName() == spell);
+        int gold = human.GetGold();
+        Arena.Walk(1, 3, 2, 4);
+        Assert.Equal(gold + 200, human.GetGold());
+        ArmyController army = Arena.Walk(2, 4, 2, 5);
+        Arena.Continue();
+        Assert.Single(((HeroStats)army.GetHero()).GetArtifacts());
+        Assert.Equal(gold + 300, human.GetGold());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void WellRestoresMovesAndChapelHealsOncePerRound()
+    {
+        Arena.Start();
+        ArmyController army = Arena.Walk(3, 3, 5, 2);
+        Assert.Equal(army.GetMaxMoves(), army.Moves);
+        UnitStats wolf = army.GetUnit(1);
+        wolf.Damage(3);
+        Arena.Walk(5, 2, 2, 2);
+        Assert.Equal(wolf.GetMaxLives(), wolf.GetLives());
+        wolf.Damage(3);
+        Arena.Tap(2, 2);
+        Assert.True(wolf.GetLives() < wolf.GetMaxLives());
+        Assert.NotEmpty(Object.FindObjectOfType<WorldTitleManager>().GetComponentsInChildren<Titles.Message>());
+        Arena.EndTurn();
+        wolf.Damage(3);
+        Arena.Tap(2, 2);
+        Assert.Equal(wolf.GetMaxLives(), wolf.GetLives());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void RuinsAreExploredThroughBattle()
+    {
+        Arena.Start();
+        int gold = Arena.Human.GetGold();
+        ArmyController army = Arena.Walk(3, 3, 4, 1);
+        Arena.Top<ExplorationWindow>().OnContinue();
+        Engine.Step(1);
+        Arena.Top<BattleWindow>().OnAutomatic();
+        Engine.Step(1);
+        Assert.True(Arena.Human.GetGold() >= gold + 500);
+        Assert.Single(((HeroStats)army.GetHero()).GetArtifacts());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void PortalCarriesArmyToItsTarget()
+    {
+        Arena.Start();
+        ArmyController army = Arena.Walk(8, 3, 9, 1);
+        Assert.Equal(Arena.Hex(10, 7), army.Hex);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void ShipIsBoardedSailedAndLeft()
+    {
+        Arena.Start();
+        ArmyController army = Arena.Walk(8, 3, 10, 2);
+        Assert.Equal(12, army.Moves);
+        Arena.Walk(10, 2, 11, 1);
+        Assert.Equal(Arena.Hex(11, 1), army.Hex);
+        Assert.False(Arena.Hex(10, 2).BasedBy);
+        string save = Application.persistentDataPath + "/ship.dat";
+        Arena.Game.SaveGame(save);
+        var doc = new System.Xml.XmlDocument();
+        doc.Load(save);
+        Arena.Start(doc.DocumentElement);
+        army = Arena.Army(11, 1);
+        Assert.Equal(12 - 2, army.Moves);
+        Arena.Walk(11, 1, 10, 3);
+        Assert.Equal(Arena.Hex(10, 3), army.Hex);
+        Assert.NotNull(Arena.Hex(11, 2).BasedBy as ShipController);
+        Assert.Empty(Arena.Errors);
+    }
+
+    // Waits for the stand-in's Instantiate to remap the references held in a list of serializable
+    // structs (BlackMarketWindow._slots): the clone's slots still point into the prefab.
+    [Fact(Skip = "Instantiate keeps BlackMarketWindow._slots pointing into the prefab")]
+    public void BlackMarketSellsArtifactToHero()
+    {
+        Arena.Start();
+        int gold = Arena.Human.GetGold();
+        ArmyController army = Arena.Walk(3, 3, 3, 1);
+        Arena.Top<BlackMarketWindow>().GetComponentInChildren<Modal.ArtifactItem>().OnClick();
+        Arena.Top<Modal.BuyableHintModal>().OnBuy();
+        Assert.Single(((HeroStats)army.GetHero()).GetArtifacts());
+        Assert.True(Arena.Human.GetGold() < gold);
+        Assert.Empty(Arena.Errors);
+    }
+    static ArmyPanel.UnitItem Item(int slot)
+    {
+        return Object.FindObjectOfType<ArmyPanelController>().transform.Find("slots").GetChild(slot).GetComponentInChildren<ArmyPanel.UnitItem>();
+    }
+
+    [Fact]
+    public void TappedUnitMovesAloneAndTheRestStays()
+    {
+        Arena.Start();
+        Arena.Tap(3, 3);
+        var data = new UnityEngine.EventSystems.PointerEventData();
+        Item(1).OnPointerDown(data);
+        Item(1).OnPointerUp(data);
+        ArmyController army = Arena.Walk(3, 3, 5, 3);
+        Assert.Equal(1, army.GetUnitsCount());
+        Assert.True(Arena.Army(3, 3).HasHero());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void ArmiesMergeThroughTheActionMenu()
+    {
+        Arena.Start();
+        ArmyController archers = Arena.Walk(8, 3, 4, 3);
+        Arena.Tap(3, 3);
+        Arena.Top<ActionSelectionModal>().GetComponentInChildren<ActionSelectionItem>().OnClick();
+        Engine.Step(1);
+        Assert.Equal(3, Arena.Army(3, 3).GetUnitsCount());
+        Assert.False(archers);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void DraggedStackIsSplitByTheSplitBar()
+    {
+        Arena.Start();
+        Arena.Tap(3, 3);
+        ArmyController army = Arena.Army(3, 3);
+        var item = Item(1);
+        item.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData());
+        Vector3 to = item.transform.parent.parent.GetChild(4).position;
+        item.OnEndDrag(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(to.x, to.y) });
+        var split = Object.FindObjectOfType<SplitBarController>();
+        split._bar._slider.value = 2;
+        split._blocker.onClick.Invoke();
+        Assert.Equal(3, army.GetUnit(1).GetCount());
+        Assert.Equal(2, army.GetUnit(4).GetCount());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void InfoWindowsShowEnemyArmyPlaceUnitAndIncome()
+    {
+        Arena.Start();
+        Arena.Tap(10, 6);
+        Assert.NotNull(Arena.Top<ArmyPropertyWindow>());
+        Arena.Top<ArmyPropertyWindow>().OnClose();
+        Arena.Tap(5, 2, true);
+        Assert.NotNull(Arena.Top<PlaceWindow>());
+        Arena.Continue();
+        var resources = Object.FindObjectOfType<WorldResourcesPanel>();
+        resources.OnShowGoldIncome();
+        Assert.Equal("+" + Arena.Human.Income(ResourceType.GOLD), resources._goldIncomeObject.transform.Find("sum").GetComponent<UnityEngine.UI.Text>().text);
+        Transform items = Object.FindObjectOfType<KingdomPanelController>().transform.Find("armyItems/layout");
+        Assert.Equal(2, items.childCount);
+        items.GetChild(1).GetComponent<KingdomPanel.ArmyItemController>().OnPointerClick(null);
+        Assert.Equal(Arena.Army(8, 3), Arena.UI.SelectedUnit());
+        Item(0).OnPointerDown(null);
+        Engine.Step(10);
+        Assert.True(Object.FindObjectOfType<ArmyStatsController>());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void EndTurnLetsComputerMoveAndPaysIncome()
+    {
+        Arena.Start();
+        // Out of the computer's reach, so no battle pays gold.
+        Arena.Walk(8, 3, 4, 3);
+        int gold = Arena.Human.GetGold();
+        ArmyController computer = Arena.Army(10, 6);
+        Arena.EndTurn();
+        Assert.Equal(2, Arena.UI.GetRound());
+        Assert.Equal(Arena.Human, Arena.UI.CurrentPlayer());
+        Assert.NotEqual(Arena.Hex(10, 6), computer.Hex);
+        Assert.Equal(gold + Arena.Human.Income(ResourceType.GOLD), Arena.Human.GetGold());
+        Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/Singleplayer/autosave.dat"));
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void SavedGameLoadsBack()
+    {
+        Arena.Start();
+        Arena.Walk(3, 3, 5, 3);
+        var menu = Arena.UI.transform.Find("gameMenu").GetComponent<GameMenuController>();
+        menu.Show();
+        menu._table.SelectItem(1);
+        menu.OnSave();
+        string path = Application.persistentDataPath + "/Singleplayer/slot1.dat";
+        var doc = new System.Xml.XmlDocument();
+        doc.LoadXml(System.IO.File.ReadAllText(path));
+        Arena.Start(doc.DocumentElement);
+        ArmyController army = Arena.Army(5, 3);
+        Assert.True(army.HasHero());
+        Assert.Equal(army.GetMaxMoves() - 2, army.Moves);
+        Assert.Equal(1000, Arena.Human.GetGold());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void TakingTheLastEnemyTownWinsTheGame()
+    {
+        Arena.Start();
+        Arena.Army(10, 6).Destroy();
+        Arena.Walk(8, 3, 9, 1);
+        Arena.Walk(10, 7, 11, 7);
+        Arena.Top<VictoryWindow>().Close();
+        Assert.Equal("mainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void LosingTheLastArmyLosesTheGame()
+    {
+        Arena.Start();
+        Arena.Army(3, 3).Destroy();
+        Arena.Hex(1, 6).BasedBy.GetComponent<TownController>().SetOwner(Arena.Game._players.Player(1));
+        Arena.Walk(8, 3, 10, 6);
+        Arena.Top<BattleWindow>().OnAutomatic();
+        Arena.Continue();
+        Assert.Equal("mainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void DeadHeroRisesInTownAfterThreeDays()
+    {
+        Arena.Start();
+        ArmyController army = Arena.Army(3, 3);
+        army.GetHero().Damage(1000);
+        army.RemoveDeadUnits();
+        for (int day = 0; day < 3; day++)
+            Arena.EndTurn();
+        Assert.True(Arena.Army(1, 6).HasHero());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void PlayerWithoutTownIsWarnedOfExile()
+    {
+        Arena.Start();
+        Arena.Hex(1, 6).BasedBy.GetComponent<TownController>().SetOwner(Arena.Game._players.Player(1));
+        Assert.Contains("Exile", Arena.EndTurn());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void DragPansCameraAndNewsTitleMovesIt()
+    {
+        Arena.Start();
+        CameraController camera = CameraController.GetCamera();
+        Vector3 start = camera.GetPosition();
+        var input = Arena.Game._inputController;
+        input.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(100, 100) });
+        input.OnDrag(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(200, 100) });
+        Assert.True(camera.GetPosition().x < start.x);
+        Arena.Human.AddNews("news", null, Arena.Army(8, 3).transform);
+        Transform titles = Object.FindObjectOfType<WorldTitleManager>().transform;
+        var title = titles.GetChild(titles.childCount - 1).GetComponent<Titles.Message>();
+        title.OnPointerClick(null);
+        Engine.Step(20);
+        Assert.Equal(Arena.Army(8, 3).transform.position.x, camera.GetPosition().x, 3);
+        Assert.Empty(Arena.Errors);
+    }
+}
+
+public class WorldRuleTests
+{
+    [Fact]
+    public void FogAndWaterStopPlanningAndWalkingRevealsFog()
+    {
+        Arena.Start();
+        Arena.Tap(8, 3);
+        Arena.Tap(11, 7);
+        Arena.Tap(10, 1);
+        Assert.Null(Arena.UI.GetAbilityTarget());
+        Assert.False(Arena.Hex(11, 7).IsVisible(Arena.Human));
+        Arena.Walk(8, 3, 10, 3);
+        Assert.True(Arena.Hex(11, 7).IsVisible(Arena.Human));
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void EnteringGuardedHexStartsBattle()
+    {
+        Arena.Start();
+        Arena.Walk(3, 3, 5, 5);
+        Assert.Equal(Arena.Hex(5, 5), Arena.Army(5, 5).Hex);
+        Assert.NotNull(Arena.Top<BattleWindow>());
+        Assert.Empty(Arena.Errors);
+    }
+}
