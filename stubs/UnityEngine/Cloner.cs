@@ -91,6 +91,16 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(Remap(item, map));
                 return copy;
             }
+            Type type = value == null ? null : value.GetType();
+            if (type != null && !type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Assembly != typeof(object).Assembly
+                && type.Assembly != typeof(Object).Assembly && !(value is Delegate))
+            {
+                object copy = Activator.CreateInstance(type, true);
+                for (Type t = type; t != null; t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(Fields))
+                        if (!f.IsNotSerialized) f.SetValue(copy, Remap(f.GetValue(value), map));
+                return copy;
+            }
             return value;
         }
 

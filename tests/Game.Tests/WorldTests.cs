@@ -138,9 +138,7 @@ public class WorldTests
         Assert.Empty(Arena.Errors);
     }
 
-    // Waits for the stand-in's Instantiate to remap the references held in a list of serializable
-    // structs (BlackMarketWindow._slots): the clone's slots still point into the prefab.
-    [Fact(Skip = "Instantiate keeps BlackMarketWindow._slots pointing into the prefab")]
+    [Fact]
     public void BlackMarketSellsArtifactToHero()
     {
         Arena.Start();
