@@ -16,6 +16,8 @@ namespace MainMenu
 			XmlDocument xmlDocument = new XmlDocument();
 			xmlDocument.LoadXml((UnityEngine.Resources.Load("maps/tutorial") as TextAsset).text);
 			GameConfiguration._gameType = GameType.Tutorial;
+			// The steps follow classic turns: the opponent moves only after the player's turn.
+			GameConfiguration._simultaneousTurns = false;
 			MenuController.LoadScene(xmlDocument.DocumentElement);
 		}
 	}

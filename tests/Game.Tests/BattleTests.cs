@@ -114,6 +114,16 @@ public class BattleTests
     }
 
     [Fact]
+    public void BattlesOfComputerPlayersResolveWithoutAWindow()
+    {
+        Arena.Start();
+        Arena.UI.WantToBattle(ArmyOf(Computer), ArmyOf(Arena.Game.GetIndependents()), null);
+        Assert.Null(Arena.Top<BattleWindow>());
+        Assert.Equal(0, Arena.Game.GetIndependents()._armies.childCount);
+        Assert.Same(Arena.UI, Arena.Game._ui);
+    }
+
+    [Fact]
     public void UnitsAreSelectedDeselectedAndInspected()
     {
         Arena.Start();

@@ -225,4 +225,21 @@ public class SpellTests
         Assert.InRange(Human.GetMana(), 1, 7);
         Assert.Empty(Arena.Errors);
     }
+
+    [Fact]
+    public void HeroFallenOnTheMapRisesInATownThreeDaysLater()
+    {
+        Arena.Start(Demo("SkeletonArcher\" count=\"2", "SkeletonArcher\" count=\"60"));
+        UnitStats hero = Arena.Army(3, 3).GetHero();
+        Arena.Walk(3, 3, 6, 6);
+        Arena.Top<BattleWindow>().OnAutomatic();
+        Arena.Top<BattleDefeatWindow>().Close();
+        Arena.EndTurn();
+        Arena.EndTurn();
+        Assert.Null(Arena.Army(1, 6));
+        Arena.EndTurn();
+        Assert.Same(hero, Arena.Army(1, 6).GetHero());
+        Assert.Equal(hero.GetMaxLives(), hero.GetLives());
+        Assert.Empty(Arena.Errors);
+    }
 }

@@ -28,6 +28,8 @@ public class TownArmyTests
         Arena.Start(root);
     }
 
+    static string Elves(params string[] types) => string.Concat(types.Select(t => "<unit faction='elves' type='" + t + "'/>"));
+
     static void AddArmy(XmlElement player, int x, int y, string units)
     {
         var army = (XmlElement)player.PrependChild(player.OwnerDocument.CreateElement("army"));
@@ -38,9 +40,9 @@ public class TownArmyTests
     }
 
     /// Taps the town; with an army in it, picks "select town" from the offered actions.
-    static TownController OpenTown(int x = 1, int y = 6)
+    static TownController OpenTown()
     {
-        Arena.Tap(x, y);
+        Arena.Tap(1, 6);
         Arena.Top<ActionSelectionModal>()?.GetComponentsInChildren<ActionSelectionItem>().Last().OnClick();
         Engine.Step(1);
         return Town.GetTown();
@@ -101,13 +103,13 @@ public class TownArmyTests
     {
         Start(r => {
             At(r, "players/player").SetAttribute("gold", "100");
-            AddArmy(At(r, "players/player"), 1, 6, string.Concat(new[] { "ElvenArcher", "ElvenRaider", "Druid", "Phoenix", "Ent", "Deidra" }.Select(u => "<unit faction='elves' type='" + u + "'/>")));
+            AddArmy(At(r, "players/player"), 1, 6, Elves("ElvenArcher", "ElvenRaider", "Druid", "Phoenix", "Ent", "Deidra"));
         });
         TownController town = OpenTown();
-        Recruit("Wolf").OnBuyButton();
+        Recruit("Wolf").OnBuyButton(); // no room for a new type
         Assert.False(town.GetArmy().HasUnit("Wolf"));
-        Recruit("ElvenArcher").OnBuyButton();
-        Recruit("ElvenArcher").OnBuyButton();
+        Recruit("ElvenArcher").OnBuyButton(); // joins its stack
+        Recruit("ElvenArcher").OnBuyButton(); // 30 gold left
         Assert.Equal(2, town.GetArmy().GetUnit(0).GetCount());
         Assert.Equal(30, Arena.Human.GetGold());
         Assert.Empty(Arena.Errors);
@@ -217,7 +219,7 @@ public class TownArmyTests
     [Fact]
     public void ArmyWithoutActiveUnitStaysAndFullArmyJoinsNone()
     {
-        Start(r => AddArmy(At(r, "players/player"), 5, 3, string.Concat(new[] { "ElvenArcher", "ElvenRaider", "Druid", "Phoenix", "Ent" }.Select(u => "<unit faction='elves' type='" + u + "'/>"))));
+        Start(r => AddArmy(At(r, "players/player"), 5, 3, Elves("ElvenArcher", "ElvenRaider", "Druid", "Phoenix", "Ent")));
         Arena.Tap(3, 3);
         ArmyController army = Arena.Army(3, 3);
         Drag(0, 3); // a single unit: no split bar

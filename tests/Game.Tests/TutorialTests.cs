@@ -25,8 +25,7 @@ public class TutorialTests
     // Does what the step asks: a click on its target (the centre, or the pointer at a button).
     static void Next()
     {
-        Transform area = Focus.transform.childCount > 0 ? Focus.transform.GetChild(0) : Focus.transform;
-        Click(area);
+        Click(Focus.transform.childCount > 0 ? Focus.transform.GetChild(0) : Focus.transform);
     }
 
     static void Start()
@@ -57,12 +56,14 @@ public class TutorialTests
         SceneManager.LoadScene("mainMenu");
         Engine.Step(1);
         Transform pages = Object.FindObjectOfType<MainMenu.MenuController>()._pages;
+        GameConfiguration._simultaneousTurns = true;
         Click(pages.Find("mainPage/buttons/singlePage"));
         Click(pages.Find("singlePage/buttons/tutorialPage"));
         for (int i = 0; i < 200 && !Arena.Game; i++)
             Engine.Step(1);
         Engine.Step(1);
         Assert.Equal(GameType.Tutorial, GameConfiguration._gameType);
+        Assert.False(GameConfiguration._simultaneousTurns);
         Assert.IsType<TutorialPlayer>(Computer);
         Assert.NotNull(Arena.Game.GetComponent<TutorialController>());
         Arena.Continue();
@@ -119,12 +120,21 @@ public class TutorialTests
     }
 
     [Fact]
-    public void TakingTheEnemyTownEndsTheTutorialInTheMenu()
+    public void AfterTheBattleTakingTheEnemyTownEndsTheTutorialInTheMenu()
     {
-        ToBattle().OnAutomatic();
-        Engine.Step(1);
+        ToBattle().OnManual();
+        Engine.Step(20);
+        Next(); Next();
+        Arena.Game._battleUI.AutoFinish();
+        Arena.Top<YesNoWindow>().OnYes();
+        Engine.Step(30);
+        var texts = new System.Collections.Generic.List<string>();
         for (CallbackWindow window; (window = Arena.Top<CallbackWindow>()) != null; Engine.Step(1))
+        {
+            texts.Add(window._mainText.text);
             window.Close();
+        }
+        Assert.Contains("Victory! Now march on the enemy town.", texts);
         Arena.Walk(6, 2, 9, 2);
         Assert.Equal("You stand in the enemy's domain. Take his town to win.", Text);
         Next();
