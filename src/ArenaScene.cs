@@ -89,7 +89,9 @@ public static class ArenaScene
             row._table = menu._table;
             row._tabRemove = Button("remove", row.transform, row.OnRemove, "$GUI_DELETE").gameObject;
         }
-        Button("save", menu.transform, menu.OnSave, "$GUI_SAVE");
+        var save = Node("save", menu.transform, typeof(Image), typeof(ExtendedButton), typeof(RequirementNotTutorial));
+        save.GetComponent<ExtendedButton>().onClick.AddListener(menu.OnSave);
+        Localized("Text", save.transform, "$GUI_SAVE");
         Button("leave", menu.transform, menu.OnLeave, "$GUI_LEAVE");
         Button("close", menu.transform, menu.Hide, "$GUI_BACK");
         menu.gameObject.SetActive(false);

@@ -81,7 +81,7 @@ public class BattleTests
     public void ArmiesMeetingOpenThePreviewThatStartsTheBattleByHand()
     {
         Arena.Start();
-        ArmyController army = Arena.Walk(3, 3, 6, 6);
+        Arena.Walk(3, 3, 6, 6);
         BattleWindow window = Arena.Top<BattleWindow>();
         Assert.Equal("88%", window._chance.text);
         Assert.True(window._retreatButton.gameObject.activeSelf);
@@ -101,7 +101,7 @@ public class BattleTests
         ArmyController army = Arena.Walk(3, 3, 6, 6);
         Arena.Top<BattleWindow>().OnRetreat();
         Engine.Step(1);
-        Assert.Equal(new Vector2(4, 5), new Vector2(army.Hex.GetX(), army.Hex.GetY()));
+        Assert.Same(Arena.Hex(4, 5), army.Hex);
         Assert.Same(Arena.UI, Arena.Game._ui);
 
         int gold = Arena.Human.GetGold();
@@ -137,7 +137,8 @@ public class BattleTests
         Click(6, 4);
         Assert.NotNull(Arena.Top<UnitHintModal>());
         Click(6, 4, true);
-        Assert.Equal("Mummy", Arena.Top<UnitStatsWindow>()._mainText.text);
+        UnitStatsWindow stats = Arena.Top<UnitStatsWindow>();
+        Assert.Equal(new[] { "Mummy", "0" }, new[] { stats._mainText.text, stats._magicResist.text });
     }
 
     [Fact]
@@ -301,7 +302,12 @@ public class BattleTests
     public void TheLastEnemysDeathWinsTheBattleAndItsReward()
     {
         Arena.Start();
-        ArmyController enemy = Set(ArmyOf(Computer), U("undead", "Mummy"));
+        ArmyController enemy = ArmyOf(Computer);
+        HeroStats lucius = (HeroStats)enemy.GetUnit(0);
+        lucius.AddArtifact(ConfigStatsProvider.GetArtifact("Iron Shield"));
+        lucius.AddArtifact(ConfigStatsProvider.GetArtifact("Steel Sword"));
+        lucius.Damage(29);
+        Set(enemy, lucius);
         int gold = Arena.Human.GetGold();
         Arena.UI.WantToBattle(enemy, ArmyOf(Arena.Human), null);
         Assert.False(Arena.Top<BattleWindow>()._retreatButton.gameObject.activeSelf);
@@ -311,9 +317,13 @@ public class BattleTests
         Order(6, 16, 6, 15);
         Engine.Step(30);
         Assert.Same(Arena.UI, Arena.Game._ui);
-        Assert.Equal("6", Arena.Top<BattleVictoryWindow>()._gold.text);
-        Assert.Equal(gold + 6, Arena.Human.GetGold());
-        Assert.Equal(10, ((HeroStats)ArmyOf(Arena.Human).GetUnit(0)).GetExperience());
+        BattleVictoryWindow window = Arena.Top<BattleVictoryWindow>();
+        Assert.Equal(new[] { "50", "20" }, new[] { window._gold.text, window._experience.text });
+        Assert.Equal(2, window._rewardSlots.childCount);
+        Assert.Equal(gold + 50, Arena.Human.GetGold());
+        var krotos = (HeroStats)ArmyOf(Arena.Human).GetUnit(0);
+        Assert.Equal(new[] { 20, 2 }, new[] { krotos.GetExperience(), krotos.GetArtifacts().Count });
+        Assert.Equal(4, Computer._hero.Defense());
         Assert.Equal(0, Computer._armies.childCount);
         Assert.Equal(0, Arena.Human._battleUnits.childCount);
     }
@@ -332,18 +342,16 @@ public class BattleTests
     }
 
     // The human army attacks the computer's army standing in its palisaded town.
-    static ArmyController Siege(bool byHand)
+    static void Siege(bool byHand)
     {
         Arena.Start();
-        ArmyController defender = ArmyOf(Computer);
-        defender.SetField(Computer._towns.GetChild(0).GetComponent<TownController>().Hex.gameObject);
-        Arena.UI.WantToBattle(ArmyOf(Arena.Human), defender, null);
-        if (!byHand)
-            Arena.Top<BattleWindow>().OnAutomatic();
-        else
+        ArmyOf(Computer).SetField(Computer._towns.GetChild(0).GetComponent<TownController>().Hex.gameObject);
+        Arena.UI.WantToBattle(ArmyOf(Arena.Human), ArmyOf(Computer), null);
+        if (byHand)
             Arena.Top<BattleWindow>().OnManual();
+        else
+            Arena.Top<BattleWindow>().OnAutomatic();
         Engine.Step(1);
-        return defender;
     }
 
     [Fact]
@@ -374,7 +382,6 @@ public class BattleTests
         Place(wolves, 7, 11);
         Order(7, 11, 7, 12);
         Assert.Equal(30, gate.GetLives());
-        Place(wolves, 3, 12);
         Assert.Equal(3, ((BattleHexagonController)Hex(3, 12)).GetRangeBonus());
     }
 }

@@ -68,6 +68,13 @@ public class TutorialTests
         Assert.NotNull(Arena.Game.GetComponent<TutorialController>());
         Arena.Continue();
         Assert.Equal("Welcome, lord! This is your hero and his army. Tap to go on.", Text);
+
+        // The in-game menu's save is restricted in the tutorial: a hint, and no save file.
+        var menu = Arena.UI.transform.Find("gameMenu");
+        menu.gameObject.SetActive(true);
+        Click(menu.Find("save"));
+        Assert.NotNull(Arena.Top<Modal.SimpleHint>());
+        Assert.Empty(System.IO.Directory.GetFiles(Application.persistentDataPath, "slot*", System.IO.SearchOption.AllDirectories));
     }
 
     [Fact]
