@@ -114,6 +114,7 @@ public static partial class Prefabs
             Button("close", w.transform, w.OnClose, "$GUI_CONTINUE");
         });
         Modal<ActionSelectionModal>("actionSelectionModal", w => {
+            w._breakable = true;
             Wire(w, "_items", Node("items", w.transform).transform);
             Button("cancel", w.transform, w.Close);
         });
