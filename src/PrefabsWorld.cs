@@ -138,7 +138,7 @@ public static partial class Prefabs
             w._price = Label("price", w.transform);
             Button("buy", w.transform, w.OnBuy, "$GUI_BUY");
         });
-        // town (K): the next stage's units (at most 2 a level, shown when filled) and improvements
+        // town: the next stage's units (at most 2 a level, shown when filled) and improvements
         Modal<TownUpgradeModal>("townUpgradeModal", w => {
             w._unitSlots = Node("units", w.transform).transform;
             for (int i = 0; i < 2; i++)

@@ -21,7 +21,7 @@ namespace MapEditor
 
         private UIEditor _tool;
         private bool _toolDrags;
-        private GameObject _moving, _origin;
+        private GameObject _moving, _origin, _selected;
         private bool _updatingDropdown;
 
         private void Awake()
@@ -78,7 +78,13 @@ namespace MapEditor
             _tool = tool as UIEditor;
             if (tool)
                 tool.gameObject.SetActive(true);
-            _selection.SetTarget(null);
+            Select(null);
+        }
+
+        private void Select(GameObject target)
+        {
+            _selected = target;
+            _selection.SetTarget(target);
         }
 
         /// <summary>
@@ -127,7 +133,7 @@ namespace MapEditor
             if (_tool != null)
                 _tool.OnClick(position);
             else
-                _selection.SetTarget(PickTarget(position));
+                Select(PickTarget(position));
         }
 
         /// <summary>
@@ -183,7 +189,7 @@ namespace MapEditor
             else if (_moving)
             {
                 _editor.MoveObject(_moving, _origin, _editor.GetWorldPosition(eventData.position));
-                _selection.SetTarget(_moving);
+                Select(_moving);
                 _moving = null;
             }
         }
@@ -192,6 +198,15 @@ namespace MapEditor
         {
             if (_tool != null)
                 _tool.OnKeyPressed(key);
+            else if (key == KeyCode.Delete && _selected)
+            {
+                // Delete removes the selected object from its hex and from the map.
+                GameObjectController goc = _selected.GetComponent<GameObjectController>();
+                if (goc)
+                    goc.SetField(null);
+                Destroy(_selected);
+                Select(null);
+            }
         }
 
         public void OnRotation(float value)

@@ -41,11 +41,11 @@ namespace MapEditor
         }
 
         /// <summary>
-        /// The index (id and colour) counts the players but the independents.
+        /// The index (id and colour) counts the players with the independents, whose id is 0.
         /// </summary>
         public void OnAddPlayer()
         {
-            _editor.AddPlayer(new RandomFaction(), _editor._players.Count - 1);
+            _editor.AddPlayer(new RandomFaction(), _editor._players.Count);
         }
 
         public void OnRemovePlayer(PlayerController player)

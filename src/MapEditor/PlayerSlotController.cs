@@ -60,6 +60,7 @@ namespace MapEditor
             // The listener is added after the initial value is set, so the setup does not write
             // the faction back to the player.
             slot._factionDropdown.onValueChanged.AddListener((int _) => { slot.OnFactionChanged(); });
+            slot._inputField.onEndEdit.AddListener((string name) => { player.name = name; });
 
             return slot;
         }

@@ -225,6 +225,23 @@ public class MapEditorTests
     }
 
     [Fact]
+    public void DeleteKeyRemovesTheSelectedObject()
+    {
+        Load();
+        Place("army", Hex(5, 5));
+        Click("toolbar/select");
+        var army = Hex(5, 5).OccupiedBy;
+        Input.PressKey(KeyCode.Delete);
+        Engine.Step(2);
+        Assert.True(army);
+        Tap(Hex(5, 5));
+        Input.PressKey(KeyCode.Delete);
+        Engine.Step(2);
+        Assert.False(army);
+        Assert.Null(Hex(5, 5).OccupiedBy);
+    }
+
+    [Fact]
     public void SlidersRotateByHexStepsAndScaleEnvironment()
     {
         var editor = Load();
@@ -249,13 +266,15 @@ public class MapEditorTests
         Assert.Equal("Player1", player.name);
         Canvas.Find("mapInfo/players").GetChild(2).Find("faction").GetComponent<Dropdown>().value = 2;
         Assert.Equal("orcs", player.GetFaction().GetName());
+        Canvas.Find("mapInfo/players").GetChild(2).GetComponentInChildren<InputField>().onEndEdit.Invoke("Ann");
+        Assert.Equal("Ann", player.name);
         Click("toolbar/select");
         Tap(Hex(5, 5));
         Ui<Dropdown>("selection/owner").value = 1;
         Click("mapInfo/players/add");
         var town = Hex(5, 5).BasedBy.transform;
         Assert.Same(player._towns, town.parent);
-        Click("mapInfo/players/Player1/remove");
+        Click("mapInfo/players/Ann/remove");
         Assert.Equal(new[] { "Independents", "Player2" }, editor._players.Select(p => p.name));
         Assert.Same(editor._players._independents._towns, town.parent);
     }
