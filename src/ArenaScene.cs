@@ -226,7 +226,7 @@ public static class ArenaScene
     static T Panel<T>(string name, Transform parent) where T : PanelController
     {
         var panel = Add<T>(name, parent);
-        panel.gameObject.AddComponent<Animator>();
+        Anim(panel.gameObject, Clip("Hidden", 0f, "Hidden"), Clip("Show", 0.2f, "Shown"), Clip("Shown", 0f, "Shown"), Clip("Hide", 0.2f, "Hidden"));
         return panel;
     }
 

@@ -195,6 +195,10 @@ static class Program
         if (dropdown) line += " [dropdown \"" + (dropdown.value >= 0 && dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "") + "\"]";
         Toggle toggle = go.GetComponent<Toggle>();
         if (toggle) line += toggle.isOn ? " [toggle on]" : " [toggle off]";
+        Animator animator = go.GetComponent<Animator>();
+        if (animator && animator.runtimeAnimatorController != null && go.transform is RectTransform)
+            foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+                if (animator.GetCurrentAnimatorStateInfo(0).IsName(clip.name)) line += " [" + clip.name + "]";
         Console.WriteLine(line);
         for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, depth + 1);
     }
