@@ -3,6 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneUi;
+using static Prefabs;
 
 /// <summary>
 /// Builds the arena scene: the Canvas first among the roots (map input, world UI, battle UI, news
@@ -31,7 +32,7 @@ public static class ArenaScene
         var blocker = Add<ModalsInputBlocker>("inputBlocker", modals.transform);
         blocker.gameObject.AddComponent<Image>();
         Stretch(blocker.gameObject);
-        Prefabs.Wire(blocker, "_input", input);
+        Wire(blocker, "_input", input);
         modals.GetComponent<Modals>()._inputBlocker = blocker.gameObject;
 
         var rig = new GameObject("camera").AddComponent<CameraController>();
@@ -55,9 +56,9 @@ public static class ArenaScene
         {
             var go = new GameObject(part, typeof(MeshFilter), typeof(MeshRenderer));
             go.transform.SetParent(frame.transform, false);
-            Prefabs.Wire(frame, part, go);
+            Wire(frame, part, go);
         }
-        Prefabs.Wire(map, "_frame", frame);
+        Wire(map, "_frame", frame);
         // The terrain materials come from the art folder, which holds none here: each terrain gets
         // the blank material of its path.
         var materials = (Dictionary<string, Material>)typeof(WorldMapController).GetField("_terrainMaterials", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
@@ -256,17 +257,5 @@ public static class ArenaScene
         foreach (string row in rows)
             Label("value", Node(row, income.transform).transform);
         return income;
-    }
-
-    static Animator Anim(GameObject go, params AnimationClip[] clips)
-    {
-        var animator = go.AddComponent<Animator>();
-        animator.runtimeAnimatorController = new RuntimeAnimatorController(clips);
-        return animator;
-    }
-
-    static AnimationClip Clip(string name, float length, string next = null)
-    {
-        return new AnimationClip(name, length) { next = next };
     }
 }

@@ -245,14 +245,14 @@ public static partial class Prefabs
         go.tag = "Target";
     }
 
-    static Animator Anim(GameObject go, params AnimationClip[] clips)
+    public static Animator Anim(GameObject go, params AnimationClip[] clips)
     {
         var animator = go.AddComponent<Animator>();
         animator.runtimeAnimatorController = new RuntimeAnimatorController(clips);
         return animator;
     }
 
-    static AnimationClip Clip(string name, float length, string next = null, params AnimationEvent[] events)
+    public static AnimationClip Clip(string name, float length, string next = null, params AnimationEvent[] events)
     {
         return new AnimationClip(name, length, events) { next = next };
     }
