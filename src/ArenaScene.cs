@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneUi;
@@ -59,11 +58,6 @@ public static class ArenaScene
             Wire(frame, part, go);
         }
         Wire(map, "_frame", frame);
-        // The terrain materials come from the art folder, which holds none here: each terrain gets
-        // the blank material of its path.
-        var materials = (Dictionary<string, Material>)typeof(WorldMapController).GetField("_terrainMaterials", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
-        for (var terrain = TerrainType.WATER; terrain < TerrainType.TERRAINS_COUNT; terrain++)
-            materials[terrain.ToString().ToLower()] = Resources.Load<Material>("worldMap/terrains/" + terrain.ToString().ToLower());
 
         var players = new GameObject("players").AddComponent<PlayersController>();
         var game = new GameObject("game").AddComponent<GameController>();

@@ -36,15 +36,9 @@ public static class MapEditorScene
         world._grassShore = new Mesh();
         world._terrainPathPointPrefab = Resources.Load<GameObject>("mapEditor/pathPointPrefab");
         var frame = Child("frame", world.transform).AddComponent<WorldFrame>();
-        Wire(frame, typeof(WorldFrame), "_curb", Child("curb", frame.transform, typeof(MeshFilter), typeof(MeshRenderer)));
-        Wire(frame, typeof(WorldFrame), "_edge", Child("edge", frame.transform, typeof(MeshFilter), typeof(MeshRenderer)));
-        Wire(world, typeof(WorldMapController), "_frame", frame);
-        // The art folder holds no terrain materials here: each terrain and style gets the blank one
-        // of its path.
-        var materials = (Dictionary<string, Material>)typeof(WorldMapController).GetField("_terrainMaterials", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(world);
-        for (var t = TerrainType.WATER; t < TerrainType.TERRAINS_COUNT; t++)
-            foreach (string style in new[] { "", "_pebbles", "_spatter" })
-                materials[t.ToString().ToLower() + style] = Resources.Load<Material>("worldMap/terrains/" + t.ToString().ToLower() + style);
+        Prefabs.Wire(frame, "_curb", Child("curb", frame.transform, typeof(MeshFilter), typeof(MeshRenderer)));
+        Prefabs.Wire(frame, "_edge", Child("edge", frame.transform, typeof(MeshFilter), typeof(MeshRenderer)));
+        Prefabs.Wire(world, "_frame", frame);
         var battle = Child("battleMap", editor.transform).AddComponent<EditorBattleMap>();
         battle._battleMapHexagon = Resources.Load<GameObject>("battleMap/battleHexagonPrefab");
         battle._armySlotPrefab = Resources.Load<GameObject>("mapEditor/armySlotPrefab");
@@ -160,14 +154,6 @@ public static class MapEditorScene
         selection._townSelector._factionDropdown = Options("faction", selection._townSelector.transform, "Random", "ByPlayer", "Elves", "Orcs", "Undead", "Dwarfs");
         selection._townSelector._statusDropdown = Options("status", selection._townSelector.transform, "Settlement", "Village", "Town", "Capitol");
         selection.gameObject.SetActive(false);
-    }
-
-    /// <summary>
-    /// Sets a private [SerializeField] field declared by the type, as Unity's inspector does.
-    /// </summary>
-    static void Wire(object target, System.Type type, string field, object value)
-    {
-        type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static GameObject Child(string name, Transform parent, params System.Type[] components)

@@ -49,15 +49,15 @@ namespace UnityEngine
         {
             path = path.Replace('\\', '/').Trim('/');
             List<Object> result = new List<Object>();
-            if (type == typeof(Object) || type == typeof(TextAsset))
+            string dir = FindEntry(path, true);
+            List<string> files = new List<string>(dir != null ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories) : new string[0]);
+            files.Sort(StringComparer.Ordinal);
+            foreach (string f in files)
             {
-                string dir = FindEntry(path, true);
-                if (dir != null)
-                {
-                    List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
-                    files.Sort(StringComparer.Ordinal);
-                    foreach (string f in files) if (f.EndsWith(".xml") || f.EndsWith(".txt")) result.Add(Text(f));
-                }
+                bool text = f.EndsWith(".xml") || f.EndsWith(".txt");
+                if (text && (type == typeof(Object) || type == typeof(TextAsset))) result.Add(Text(f));
+                // Other files of the data folder are art: each a blank asset of the asked type, named after the file.
+                else if (!text && Array.IndexOf(Art, type) >= 0) result.Add(Load(path + "/" + Path.GetFileNameWithoutExtension(f), type));
             }
             if (type == typeof(Object) || type == typeof(GameObject))
                 foreach (string key in new List<string>(_builders.Keys))
