@@ -21,8 +21,8 @@ public class TerrainPath : MapPath
 
         if (_pathMaterials == null) {
             _pathMaterials = new Dictionary<TerrainType, Material>();
-            _pathMaterials[TerrainType.GRASS] = new Material(Resources.Load<Material>("worldMap/terrainPaths/grassPathMaterial"));
-            _pathMaterials[TerrainType.MARSCH] = new Material(Resources.Load<Material>("worldMap/terrainPaths/marschPathMaterial"));
+            _pathMaterials[TerrainType.GRASS] = new Material(Resources.Load("worldMap/terrainPaths/grassPathMaterial") as Material);
+            _pathMaterials[TerrainType.MARSCH] = new Material(Resources.Load("worldMap/terrainPaths/marschPathMaterial") as Material);
         }
     }
 

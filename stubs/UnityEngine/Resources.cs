@@ -34,6 +34,8 @@ namespace UnityEngine
                 string file = FindFile(path);
                 if (file != null) return Text(file);
             }
+            // An untyped load of an art file of the data folder takes the type its extension names.
+            if (type == typeof(Object) && FindEntry(path + ".mat", false) != null) type = typeof(Material);
             if (Array.IndexOf(Art, type) >= 0)
             {
                 Object blank = (Object)Activator.CreateInstance(type, true);
