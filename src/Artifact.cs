@@ -1,7 +1,7 @@
 using System.Xml;
 
 /// <summary>
-/// Relikvie: skupina pasivních schopností s cenou, kterou nese hrdina.
+/// An artifact: a group of passive abilities with a price, carried by a hero.
 /// </summary>
 public class Artifact : MultiPassiveAbility {
     private int _price;

@@ -28,6 +28,12 @@ public class BattleHexagonController : HexagonController
         return base.IsBlocked(unit);
     }
 
+    // Battle hexes keep the world map's environment pieces too.
+    protected override string GetBaseFolder()
+    {
+        return "worldMap";
+    }
+
     public void AddCorpse(BattleUnitController unit)
     {
         _corpses.Add(unit);

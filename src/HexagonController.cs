@@ -234,10 +234,9 @@ public class HexagonController : MonoBehaviour
         }
     }
 
-    // Battle hexes keep the world map's environment pieces too.
     protected virtual string GetBaseFolder()
     {
-        return "worldMap";
+        return string.Empty;
     }
 
     public virtual void Deserialize(XmlNode node)

@@ -114,7 +114,7 @@ public class MagicAbility : Ability, IPassiveSource
 	{
 		var unit = GetUnit (target);
 		if (_effect != string.Empty) {
-			FX.Effect.Create (unit, _effect);
+			FX.Effect.Create (unit, _effect, "effect");
 		}
 		if (done != null) {
 			done ();

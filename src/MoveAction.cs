@@ -37,7 +37,7 @@ public class MoveAction : UnitAction
 	{
 		_unit.OnStartMoving();
 		if (!string.IsNullOrEmpty(_effectName))
-			_effect = FX.Effect.Create(_unit, _effectName);
+			_effect = FX.Effect.Create(_unit, _effectName, "effect");
 	}
 
 	public override void UpdateAction()

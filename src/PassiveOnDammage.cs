@@ -4,8 +4,7 @@ using UnityEngine;
 // Passives which perform actions on attack/counterattack
 public class OnDamagePassive : DeepCopyPassive {
     /// <summary>
-    /// Percentage is rolled against Range(0, 100), so 100 always triggers and 0 still triggers 1
-    /// time in 100.
+    /// Percentage is rolled against Range(0, 100), so 100 always triggers and 0 never triggers.
     /// </summary>
     protected int _percentage = 100;
     protected int _dealDamage = 0;

@@ -681,8 +681,8 @@ public class PlayerController : MonoBehaviour, IAnnotationParser
         builder.Build( map );
         if ( town.GetStatus() >= TownController.Status.Town )
         {
-            // Hexes (4,7) and (9,7) are the fixed banner spots for castle-or-better towns on the
-            // battle map.
+            // Hexes (4,7) and (9,7) are the fixed banner spots for towns of status Town or better
+            // on the battle map.
             BannerController.Create( GetFaction(), GetColor(), map.GetHex( 4, 7 ) );
             BannerController.Create( GetFaction(), GetColor(), map.GetHex( 9, 7 ) );
         }

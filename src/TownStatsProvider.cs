@@ -7,7 +7,7 @@ public class TownStatsProvider {
     private static Town.Construction _migration;
 
     /// <summary>
-    /// Načte ze souboru stupně města a stěhování.
+    /// Loads the town stages and the migration from the file.
     /// </summary>
     private static void LoadStatuses() {
         _statuses = new List<Town.Construction>();
@@ -22,7 +22,7 @@ public class TownStatsProvider {
     }
 
     /// <summary>
-    /// Vrátí stupeň města (jeho stavbu) dle indexu.
+    /// Returns the town stage (its construction) by index.
     /// </summary>
     public static Town.Construction GetStatus(int status) {
         if (_statuses == null) {
@@ -39,7 +39,7 @@ public class TownStatsProvider {
     }
 
     /// <summary>
-    /// Vrátí stavbu (stupeň nebo stěhování) dle jména, pro načtení uložené hry.
+    /// Returns the construction (a stage or the migration) by name, for loading a saved game.
     /// </summary>
     public static Town.Construction GetConstruction(string name) {
         if (_statuses == null) {

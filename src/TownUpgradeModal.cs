@@ -55,7 +55,7 @@ public class TownUpgradeModal : ModalWindow {
     }
 
     public void OnUpgrade() {
-        // In the demo build, towns at Stage2 or higher cannot upgrade. A hint with no timeout is
+        // In the demo build, towns at Town or higher cannot upgrade. A hint with no timeout is
         // shown instead, and nothing is charged.
         if (BuildConfiguration._gameVersion == GameVersion.Demo && _town.GetStatus() >= TownController.Status.Town) {
             var position = Modal.HintableItem.GetPositionOnCanvas(_buttonUpgrade.transform, new Vector2(0.5f, 0.5f));

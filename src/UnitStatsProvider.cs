@@ -6,7 +6,7 @@ public class UnitStatsProvider {
     private static Dictionary<string, List<UnitStats>> _units = new Dictionary<string, List<UnitStats>>();
 
     /// <summary>
-    /// Vytvoří šablony jednotek a hrdinů frakce z dokumentu a nahradí ty dřívější.
+    /// Builds the faction's unit and hero templates from the document, replacing the earlier ones.
     /// </summary>
     public static void LoadUnitsFromDoc(Faction faction, XmlDocument doc) {
         List<UnitStats> units = new List<UnitStats>();
@@ -17,7 +17,7 @@ public class UnitStatsProvider {
     }
 
     /// <summary>
-    /// Šablony frakce; poprvé se načtou z units/&lt;frakce&gt;/configs (frakce bez souboru nemá žádné).
+    /// The faction's templates; loaded from units/&lt;faction&gt;/configs the first time (a faction without the file has none).
     /// </summary>
     private static List<UnitStats> GetUnits(Faction faction) {
         if (!_units.ContainsKey(faction.GetName())) {
@@ -31,7 +31,7 @@ public class UnitStatsProvider {
     }
 
     /// <summary>
-    /// Vrátí jména jednotek frakce dané úrovně (0 = všech), v pořadí souboru.
+    /// Returns the names of the faction's units of the given level (0 = all), in file order.
     /// </summary>
     public static List<string> GetUnitNamesList(Faction faction, int level) {
         List<string> list = new List<string>();
@@ -44,7 +44,7 @@ public class UnitStatsProvider {
     }
 
     /// <summary>
-    /// Vrátí jména hrdinů frakce.
+    /// Returns the names of the faction's heroes.
     /// </summary>
     public static List<string> GetHeroNamesList(Faction faction) {
         List<string> list = new List<string>();
@@ -57,7 +57,7 @@ public class UnitStatsProvider {
     }
 
     /// <summary>
-    /// Vrátí kopii šablony jednotky nebo hrdiny, null pro neznámé jméno.
+    /// Returns a copy of the unit or hero template, null for an unknown name.
     /// </summary>
     public static UnitStats GetUnit(Faction faction, string name) {
         UnitStats unitModel = GetUnits(faction).Find(item => item.Name == name);

@@ -109,8 +109,8 @@ public static class UnityHelper
         return string.IsNullOrEmpty(text) ? text : char.ToLower(text[0]) + text.Substring(1);
     }
 
-    static readonly int[] RomanValues = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
-    static readonly string[] RomanDigits = { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
+    static readonly int[] _romanValues = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
+    static readonly string[] _romanDigits = { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
 
     /// <summary>
     /// 1 gives "I", 14 gives "XIV"; 0 gives "".
@@ -118,9 +118,9 @@ public static class UnityHelper
     public static string ToRoman(int number)
     {
         string result = "";
-        for (int i = 0; i < RomanValues.Length; i++)
-            for (; number >= RomanValues[i]; number -= RomanValues[i])
-                result += RomanDigits[i];
+        for (int i = 0; i < _romanValues.Length; i++)
+            for (; number >= _romanValues[i]; number -= _romanValues[i])
+                result += _romanDigits[i];
         return result;
     }
 }

@@ -9,7 +9,7 @@ namespace FX {
 		/// Returns null for prefabs without an Effect component. Those get a SimpleEffect instead
 		/// and are never owned by the caller.
 		/// </summary>
-		public static Effect Create(MovingUnitController unit, string name, string type = "effect") {
+		public static Effect Create(MovingUnitController unit, string name, string type) {
 			GameObject effectPrefab = UnityHelper.CreatePrefab("fx/" + name + "/" + type + "Prefab", unit.transform);
             effectPrefab.transform.localPosition = Vector3.zero;
 			Effect effect = effectPrefab.GetComponent<Effect>();
@@ -21,6 +21,10 @@ namespace FX {
                 effectPrefab.AddComponent<SimpleEffect>();
             }
             return effect;
+		}
+
+		public static Effect Create(MovingUnitController unit, string name) {
+			return Create(unit, name, "effect");
 		}
 
         public virtual void OnCreate() {}

@@ -56,14 +56,17 @@ static class Arena
     }
 
     /// A press on the hex through the map's input receiver; a long one is held 0.5 s.
-    public static void Tap(int x, int y, bool hold = false)
+    public static void Tap(int x, int y, bool hold = false) => Press(Game._inputController, Hex(x, y).transform.position, hold);
+
+    /// A press on a point of the ground through a map input receiver (world, battle or editor map).
+    public static void Press(MainInputController input, Vector3 world, bool hold = false)
     {
-        Vector3 screen = Camera.main.WorldToScreenPoint(Hex(x, y).transform.position);
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
         Input.mousePosition = screen;
         var data = new PointerEventData { pointerId = -1, position = new Vector2(screen.x, screen.y) };
-        Game._inputController.OnPointerDown(data);
+        input.OnPointerDown(data);
         Engine.Step(hold ? 10 : 0);
-        Game._inputController.OnPointerUp(data);
+        input.OnPointerUp(data);
         Engine.Step(1);
     }
 

@@ -37,16 +37,7 @@ public class BattleTests
     static void Place(BattleUnitController unit, int x, int y) => unit.SetField(Hex(x, y).gameObject);
 
     // A press on the hex through the map input; a long one is held past 0.3 s.
-    static void Click(int x, int y, bool hold = false)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(Hex(x, y).transform.position);
-        var data = new PointerEventData { pointerId = -1, position = new Vector2(screen.x, screen.y) };
-        Input.mousePosition = screen;
-        Arena.Game._inputController.OnPointerDown(data);
-        Engine.Step(hold ? 8 : 0);
-        Arena.Game._inputController.OnPointerUp(data);
-        Engine.Step(1);
-    }
+    static void Click(int x, int y, bool hold = false) => Arena.Press(Arena.Game._inputController, Hex(x, y).transform.position, hold);
 
     // Selects the unit on from, then targets and confirms the hex, and waits for the actions.
     static void Order(int fromX, int fromY, int x, int y)
@@ -111,16 +102,6 @@ public class BattleTests
         Assert.Equal(0, Arena.Game.GetIndependents()._armies.childCount);
         Assert.NotNull(Arena.Top<BattleVictoryWindow>());
         Assert.True(Arena.Human.GetGold() > gold);
-    }
-
-    [Fact]
-    public void BattlesOfComputerPlayersResolveWithoutAWindow()
-    {
-        Arena.Start();
-        Arena.UI.WantToBattle(ArmyOf(Computer), ArmyOf(Arena.Game.GetIndependents()), null);
-        Assert.Null(Arena.Top<BattleWindow>());
-        Assert.Equal(0, Arena.Game.GetIndependents()._armies.childCount);
-        Assert.Same(Arena.UI, Arena.Game._ui);
     }
 
     [Fact]

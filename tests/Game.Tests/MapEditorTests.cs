@@ -45,13 +45,7 @@ public class MapEditorTests
     // A press and release of the map view at a point of the ground.
     static void Tap(Component hex) => Tap(hex.transform.position);
 
-    static void Tap(Vector3 world)
-    {
-        var input = Canvas.GetComponentInChildren<MainInputController>();
-        input.OnPointerDown(At(world));
-        input.OnPointerUp(At(world));
-        Engine.Step(1);
-    }
+    static void Tap(Vector3 world) => Arena.Press(Canvas.GetComponentInChildren<MainInputController>(), world);
 
     static void Drag(Vector3 from, Vector3 to)
     {

@@ -42,14 +42,7 @@ public class SpellTests
     static BattleUnitController Unit(PlayerController player, int index) => player._battleUnits.GetChild(index).GetComponent<BattleUnitController>();
     static BattleUnitController Enemy => Unit(Arena.Game._players.Player(2), 0);
 
-    static void Tap(HexagonController hex)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(hex.transform.position);
-        var data = new PointerEventData { pointerId = -1, position = new Vector2(screen.x, screen.y) };
-        Arena.Game._inputController.OnPointerDown(data);
-        Arena.Game._inputController.OnPointerUp(data);
-        Engine.Step(1);
-    }
+    static void Tap(HexagonController hex) => Arena.Press(Arena.Game._inputController, hex.transform.position);
 
     /// Presses the spell panel's book button; returns the book's item of the spell.
     static SpellBook.SpellItem Item(string spell)

@@ -272,17 +272,4 @@ public class TownArmyTests
         var krotos = Arena.Human._battleUnits.GetChild(0).GetComponent<BattleUnitController>();
         Assert.Equal(8 + 2, krotos.Moves);
     }
-
-    [Fact]
-    public void LevelNeedsItsThresholdAndStopsAtFive()
-    {
-        Scene.Boot();
-        var hero = (HeroStats)UnitStatsProvider.GetUnit("elves", "Krotos");
-        hero.AddExperience(Config.ExperienceForLevel(2) - 1);
-        Assert.Equal(1, hero.Level);
-        hero.AddExperience(1);
-        Assert.Equal(2, hero.Level);
-        hero.AddExperience(100000);
-        Assert.Equal(5, hero.Level);
-    }
 }

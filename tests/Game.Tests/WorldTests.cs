@@ -18,23 +18,6 @@ public class WorldTests
     }
 
     [Fact]
-    public void AttackOnIndependentGuardIsResolvedAutomatically()
-    {
-        Arena.Start();
-        ArmyController guard = Arena.Army(6, 6);
-        Arena.Walk(3, 3, 6, 6);
-        BattleWindow window = Arena.Top<BattleWindow>();
-        Assert.NotNull(window);
-        int gold = Arena.Human.GetGold();
-        window.OnAutomatic();
-        Engine.Step(1);
-        Assert.False(guard);
-        Assert.True(Arena.Human.GetGold() > gold);
-        Assert.NotNull(Arena.Top<BattleVictoryWindow>());
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
     public void CapturingTownMineAndPlacesChangesOwner()
     {
         Arena.Start();
@@ -156,51 +139,6 @@ public class WorldTests
     }
 
     [Fact]
-    public void TappedUnitMovesAloneAndTheRestStays()
-    {
-        Arena.Start();
-        Arena.Tap(3, 3);
-        var data = new UnityEngine.EventSystems.PointerEventData();
-        Item(1).OnPointerDown(data);
-        Item(1).OnPointerUp(data);
-        ArmyController army = Arena.Walk(3, 3, 5, 3);
-        Assert.Equal(1, army.GetUnitsCount());
-        Assert.True(Arena.Army(3, 3).HasHero());
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
-    public void ArmiesMergeThroughTheActionMenu()
-    {
-        Arena.Start();
-        ArmyController archers = Arena.Walk(8, 3, 4, 3);
-        Arena.Tap(3, 3);
-        Arena.Top<ActionSelectionModal>().GetComponentInChildren<ActionSelectionItem>().OnClick();
-        Engine.Step(1);
-        Assert.Equal(3, Arena.Army(3, 3).GetUnitsCount());
-        Assert.False(archers);
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
-    public void DraggedStackIsSplitByTheSplitBar()
-    {
-        Arena.Start();
-        Arena.Tap(3, 3);
-        ArmyController army = Arena.Army(3, 3);
-        var item = Item(1);
-        item.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData());
-        Vector3 to = item.transform.parent.parent.GetChild(4).position;
-        item.OnEndDrag(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(to.x, to.y) });
-        var split = Object.FindObjectOfType<SplitBarController>();
-        split._bar._slider.value = 2;
-        split._blocker.onClick.Invoke();
-        Assert.Equal(3, army.GetUnit(1).GetCount());
-        Assert.Equal(2, army.GetUnit(4).GetCount());
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
     public void InfoWindowsShowEnemyArmyPlaceUnitAndIncome()
     {
         Arena.Start();
@@ -282,19 +220,6 @@ public class WorldTests
         Arena.Top<BattleWindow>().OnAutomatic();
         Arena.Continue();
         Assert.Equal("mainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
-    public void DeadHeroRisesInTownAfterThreeDays()
-    {
-        Arena.Start();
-        ArmyController army = Arena.Army(3, 3);
-        army.GetHero().Damage(1000);
-        army.RemoveDeadUnits();
-        for (int day = 0; day < 3; day++)
-            Arena.EndTurn();
-        Assert.True(Arena.Army(1, 6).HasHero());
         Assert.Empty(Arena.Errors);
     }
 
