@@ -860,6 +860,12 @@ public class ArmyController : MovingUnitController
         writer.WriteEndElement();
     }
 
+    // Deserialize moves the facing to the model, so the army's and the model's turns add up.
+    protected override float GetRotation()
+    {
+        return (base.GetRotation() + (_model ? _model.transform.localRotation.eulerAngles.y : 0f)) % 360f;
+    }
+
     public override void Deserialize(XmlNode node, MapController map)
     {
         base.Deserialize(node, map);
@@ -890,9 +896,9 @@ public class ArmyController : MovingUnitController
             _ship.Exhaust(_ship.GetMaxMoves() - XmlHelper.GetAttrInt(node, "ship"));
         }
         UpdateModel();
-        transform.localRotation = Quaternion.identity;
         if (_model)
         {
+            transform.localRotation = Quaternion.identity;
             _model.transform.localRotation = Quaternion.AngleAxis(XmlHelper.GetAttrFloat(node, "rotation"), Vector3.up);
         }
     }

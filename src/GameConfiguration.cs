@@ -35,6 +35,12 @@ public static class GameConfiguration
     public static void SetPlayerProfile(string playerName)
     {
         PlayerPrefs.SetString("playerName", playerName);
+        PlayerPrefs.SetInt("language", (int)Localization.GetLanguage());
         PlayerPrefs.Save();
+    }
+
+    public static Language GetLanguage()
+    {
+        return (Language)PlayerPrefs.GetInt("language", (int)Language.EN);
     }
 }

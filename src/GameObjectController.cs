@@ -179,7 +179,13 @@ public class GameObjectController : MonoBehaviour
 		writer.WriteAttributeString ("name", name);
 		writer.WriteAttributeString ("x", Hex.GetX ().ToString ());
 		writer.WriteAttributeString ("y", Hex.GetY ().ToString ());
-		writer.WriteAttributeString ("rotation", transform.rotation.eulerAngles.y.ToString ());
+		writer.WriteAttributeString ("rotation", GetRotation ().ToString ());
+	}
+
+	// The facing that Deserialize reads back.
+	protected virtual float GetRotation ()
+	{
+		return transform.rotation.eulerAngles.y;
 	}
 
 	// The rotation is set first, so proxies are put on the rotated fields.

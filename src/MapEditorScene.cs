@@ -110,7 +110,7 @@ public static class MapEditorScene
         objects._editor = editor;
         string[] palette = { "worldMap/towns/editorTown", "worldMap/armies/army", "mapEditor/randomArmy1", "mapEditor/randomArmy2",
             "mapEditor/randomArmy3", "worldMap/mines/goldMine", "worldMap/mines/manaMine", "worldMap/places/windmill",
-            "worldMap/places/watchTower", "worldMap/places/well", "worldMap/places/chapel", "worldMap/places/ruins", "worldMap/places/portal",
+            "worldMap/places/watchTower", "worldMap/places/well", "worldMap/places/chapel", "worldMap/places/ruins",
             "worldMap/places/blackMarket", "worldMap/places/shipyard", "worldMap/places/bridge", "worldMap/resources/gold",
             "worldMap/resources/treasure", "worldMap/resources/scroll", "worldMap/environment/pineTree1", "worldMap/environment/palmTree1",
             "worldMap/environment/marschTree1" };

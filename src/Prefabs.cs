@@ -38,7 +38,7 @@ public static partial class Prefabs
             }
             w._selectionName = Node("name", w.transform).transform;
             Localized("title", w._selectionName, "$GUI_ENTER_NAME");
-            Add<Image>("localization", w._selectionName);
+            Button("localization", w._selectionName, w.ShowLanguageSelection);
             InputParts(w, w._selectionName);
         });
         Modal<LoadingSceneWindow>("loadingSceneWindowPrefab", null);

@@ -8,6 +8,7 @@ namespace MainMenu
 		public Text _profileName;
 		private void Start()
 		{
+			Localization.ChangeLanguage(GameConfiguration.GetLanguage());
 			// With no profile name yet, the profile window opens at once on first start.
 			if (GameConfiguration.GetPlayerName() == string.Empty)
 			{

@@ -65,7 +65,11 @@ public class EditorController : MonoBehaviour
         if (type == MapType.BATTLE)
             CreateBattleMap();
         else
+        {
+            Clear();
+            _mapType = type;
             ShowNewMapDialog();
+        }
     }
 
   public void CreateWorldMap(WorldMapSize.Enum size)
@@ -388,9 +392,8 @@ public class EditorController : MonoBehaviour
 
   public PlayerController AddPlayer(Faction faction, int index)
   {
-        // The default name uses the current child count, which includes the independents object,
-        // so the first added player is named "Player1".
-        string name = "Player" + _players.transform.childCount.ToString();
+        // The default name uses the index, so the first added player is named "Player1".
+        string name = "Player" + index.ToString();
         GameObject newPlayerObj = UnityHelper.CreatePrefab("playerPrefab", _players.transform);
         PlayerController newPlayer = newPlayerObj.GetComponent<PlayerController>();
         XmlDocument doc = new XmlDocument();

@@ -41,11 +41,14 @@ namespace MapEditor
         }
 
         /// <summary>
-        /// The index (id and colour) counts the players with the independents, whose id is 0.
+        /// The index (id and colour) is the lowest id no player has; the independents' is 0.
         /// </summary>
         public void OnAddPlayer()
         {
-            _editor.AddPlayer(new RandomFaction(), _editor._players.Count);
+            int id = 0;
+            while (_editor._players.GetPlayer(1 << id) != null)
+                id++;
+            _editor.AddPlayer(new RandomFaction(), id);
         }
 
         public void OnRemovePlayer(PlayerController player)

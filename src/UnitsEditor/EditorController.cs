@@ -43,7 +43,7 @@ namespace UnitsEditor
                 return;
             }
             string filePath = Application.persistentDataPath + "/sounds/" + name;
-            _clips[name] = Resources.Load<AudioClip>("sounds/" + name);
+            _clips[name] = new WWW("file://" + filePath).GetAudioClip(false);
         }
 
         private void Awake()

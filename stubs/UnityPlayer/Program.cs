@@ -195,6 +195,8 @@ static class Program
         if (dropdown) line += " [dropdown \"" + (dropdown.value >= 0 && dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "") + "\"]";
         Toggle toggle = go.GetComponent<Toggle>();
         if (toggle) line += toggle.isOn ? " [toggle on]" : " [toggle off]";
+        AudioSource source = go.GetComponent<AudioSource>();
+        if (source && source.clip) line += " [sound " + source.clip.name + (source.clip.file != null ? " from " + source.clip.file : "") + "]";
         Animator animator = go.GetComponent<Animator>();
         if (animator && animator.runtimeAnimatorController != null && go.transform is RectTransform)
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)

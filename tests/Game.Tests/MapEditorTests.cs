@@ -277,6 +277,8 @@ public class MapEditorTests
         Click("mapInfo/players/Ann/remove");
         Assert.Equal(new[] { "Independents", "Player2" }, editor._players.Select(p => p.name));
         Assert.Same(editor._players._independents._towns, town.parent);
+        Click("mapInfo/players/add");
+        Assert.Equal(new[] { ("Player2", 4), ("Player1", 2) }, editor._players.Skip(1).Select(p => (p.name, p.GetIndex())));
     }
 
     [Fact]
@@ -305,8 +307,44 @@ public class MapEditorTests
             Assert.Equal((28, TerrainType.GRASS), (editor.GetWorldMap().GetWidth(), Hex(5, 5).GetTerrainType()));
             Assert.IsType<EditorTown>(Hex(5, 5).BasedBy);
             Assert.Equal(new[] { "Independents", "Player1" }, editor._players.Select(p => p.name));
+            Ui<Dropdown>("toolbar/mapType").value = 1;
+            Ui<Dropdown>("toolbar/mapType").value = 0;
+            Assert.Equal(0, editor.GetBattleMap().GetWidth());
+            Click("mapInfo/load");
+            Assert.IsType<EditorTown>(Hex(5, 5).BasedBy);
         }
         finally { File.Delete(folder + name + ".xml"); }
+    }
+
+    [Fact]
+    public void EveryPaletteObjectAndArmyFacingSurviveSaveAndLoad()
+    {
+        var editor = Load();
+        var palette = Canvas.Find("objects").Cast<Transform>().Select(t => t.name).ToList();
+        for (int i = 0; i < palette.Count; i++)
+        {
+            Paint("terrain/textures/grass", Hex(4 + i % 5 * 4, 4 + i / 5 * 4), 2);
+            Place(palette[i], Hex(4 + i % 5 * 4, 4 + i / 5 * 4));
+        }
+        Click("toolbar/select");
+        Tap(Hex(8, 4));
+        Ui<Slider>("selection/rotation").value = 60;
+        Tap(Hex(12, 4));
+        Ui<Slider>("selection/rotation").value = -120;
+        string file = Application.dataPath + "/Resources/maps/world/editorPaletteTest.xml";
+        Ui<InputField>("mapInfo/name").text = "editorPaletteTest";
+        try
+        {
+            Click("mapInfo/save");
+            Click("mapInfo/load");
+            Click("mapInfo/save");
+            Click("mapInfo/load");
+            var objects = editor.GetComponentsInChildren<GameObjectController>().Concat(editor._players.GetComponentsInChildren<GameObjectController>()).Where(o => !(o is GameObjectProxy));
+            Assert.Equal(palette.Select(n => (n.StartsWith("randomArmy") ? "army" : n) + "Prefab").OrderBy(n => n), objects.Select(o => o.name).OrderBy(n => n));
+            Assert.Contains("x=\"8\" y=\"4\" rotation=\"60\"", File.ReadAllText(file));
+            Assert.Contains("x=\"12\" y=\"4\" rotation=\"240\"", File.ReadAllText(file));
+        }
+        finally { File.Delete(file); }
     }
 
     [Fact]

@@ -80,6 +80,27 @@ public class MenuTests
     }
 
     [Fact]
+    public void LanguageIsKeptWithTheProfileAndTheNameStepsFlagLeadsBackToIt()
+    {
+        Menu(null);
+        var window = Find<ProfileWindow>();
+        Click(window._selectionLanguage.Find("CZ"));
+        Click(window._continueButton);
+        window._inputField.text = "Ann";
+        Engine.Step(1);
+        Click(window._continueButton);
+        Localization.ChangeLanguage(Language.EN);
+        SceneManager.LoadScene("mainMenu");
+        Engine.Step(1);
+        Assert.Equal("Hra jednoho hráče", At("pages/mainPage/buttons/singlePage/Text").GetComponent<Text>().text);
+        Click("pages/mainPage/editProfile");
+        Click(Find<ProfileWindow>()._selectionName.Find("localization"));
+        Assert.True(Find<ProfileWindow>()._selectionLanguage.gameObject.activeSelf);
+        Click(Find<ProfileWindow>()._selectionLanguage.Find("EN"));
+        Assert.Equal("Single player", At("pages/mainPage/buttons/singlePage/Text").GetComponent<Text>().text);
+    }
+
+    [Fact]
     public void PagesLeadOnAndBackAndQuitOnlyAfterYes()
     {
         var menu = Menu();

@@ -96,9 +96,12 @@ public class UnitsEditorTests
         var sound = (SoundEvent)pin.GetEvent();
         Modal._dropdown.value = 3;
         Assert.Equal(Modal._dropdown.options[3].text, sound._clip.name);
+        string file = Directory.CreateDirectory(Application.persistentDataPath + "/sounds").FullName + "/" + sound._clip.name;
+        File.WriteAllText(file, "");
         Modal.OnReloadClip();
         Assert.Same(EditorController.GetClip(sound._clip.name), pin.GetComponent<AudioSource>().clip);
         Assert.Same(sound._clip, pin.GetComponent<AudioSource>().clip);
+        Assert.Equal(file, sound._clip.file);
         Modal.Close();
         Engine.Step(1);
 
