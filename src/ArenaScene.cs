@@ -115,7 +115,7 @@ public static class ArenaScene
         stats._armyPanel = armyPanel;
         stats._blocker = Blocker("statsBlocker", armyPanel.transform);
 
-        var kingdom = Panel<KingdomPanelController>("kingdomPanel", ui.transform);
+        var kingdom = Add<KingdomPanelController>("kingdomPanel", ui.transform);
         Node("layout", Add<KingdomPanel.ItemsGroup>("armyItems", kingdom.transform).transform);
 
         var town = Panel<TownPanelController>("townPanel", ui.transform);
@@ -159,8 +159,8 @@ public static class ArenaScene
         resources._goldIncomeObject = Income("goldIncome", resources.transform, "towns", "mines", "armies");
         resources._manaIncomeObject = Income("manaIncome", resources.transform, "towns", "mines");
         Label("sum", resources._goldIncomeObject.transform);
-        Button("goldIncome", resources.transform, resources.OnShowGoldIncome);
-        Button("manaIncome", resources.transform, resources.OnShowManaIncome);
+        Button("goldIncomeButton", resources.transform, resources.OnShowGoldIncome);
+        Button("manaIncomeButton", resources.transform, resources.OnShowManaIncome);
 
         Add<DatePanelController>("datePanel", ui.transform)._text = Label("text", ui.transform.Find("datePanel"));
         Panel<TurnPanelController>("turnPanel", ui.transform)._text = Label("text", ui.transform.Find("turnPanel"));

@@ -18,7 +18,7 @@ public class ArmyStatsController : MonoBehaviour, IArmyAdapterListener
         _statsWindow = UnitStatsWindow.Create(null, () =>
         {
             _armyPanel.HideExtendedInfo();
-        }, true);
+        }, false);
 		_statsWindow.transform.SetParent(transform);
         _statsWindow.transform.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
         gameObject.SetActive(false);

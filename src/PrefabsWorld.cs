@@ -61,8 +61,9 @@ public static partial class Prefabs
         Place<WindMillController>("windmillPrefab", "$PLACE_WINDMILL");
         Place<WatchTowerController>("watchTowerPrefab", "$PLACE_WATCHTOWER");
 
-        Resources.RegisterPrefab("worldMap/resources/goldPrefab", () => Obj<ResourceController>("gold").gameObject);
-        Resources.RegisterPrefab("worldMap/resources/treasurePrefab", () => Obj<TreasureController>("treasure").gameObject);
+        // The amounts a gold pile and a treasure carry in the shipped maps.
+        Resources.RegisterPrefab("worldMap/resources/goldPrefab", () => { var gold = Obj<ResourceController>("gold"); gold._gold = 200; return gold.gameObject; });
+        Resources.RegisterPrefab("worldMap/resources/treasurePrefab", () => { var treasure = Obj<TreasureController>("treasure"); treasure._gold = 100; return treasure.gameObject; });
         Resources.RegisterPrefab("worldMap/resources/scrollPrefab", () => Obj<ScrollsController>("scroll").gameObject);
         Resources.RegisterPrefab("worldMap/resources/shipPrefab", () => Obj("ship", null, typeof(ShipController), typeof(Animator)));
         foreach (var kind in new[] { TreeController.Type.PINE, TreeController.Type.PALM, TreeController.Type.MARSCH })
@@ -132,6 +133,19 @@ public static partial class Prefabs
                 w._slots.Add(new BlackMarketWindow.UIArtefactSlot { _price = Label("price", slot), _ribbon = Node("ribbon", slot), _slot = Node("item", slot).transform });
             }
             Button("close", w.transform, w.Close, "$GUI_BACK");
+        });
+        Modal<ShipyardWindow>("shipyardWindowPrefab", w => {
+            w._mainText = Localized("title", w.transform, "$PLACE_SHIPYARD");
+            Localized("info", w.transform, "$PLACE_SHIPYARD_INFO");
+            w._resources = Node("price", w.transform).transform;
+            Button("purchase", w.transform, w.OnPurchase, "$GUI_BUY");
+            Button("close", w.transform, w.OnClose, "$GUI_BACK");
+        });
+        Resources.RegisterPrefab("gui/resourcePrefab", () => {
+            var item = Add<PanelItemResource>("resource", null);
+            item._image = item.gameObject.AddComponent<Image>();
+            item._text = Label("value", item.transform);
+            return item.gameObject;
         });
         Modal<BuyableHintModal>("artifactBuyPrefab", w => {
             Hint(w);

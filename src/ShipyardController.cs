@@ -16,7 +16,7 @@ public class ShipyardController : VisitablePlaceController
     }
 
     public override bool OnVisit(OwnedObjectController visitor) {
-        Modals.Open(EventWindow.Create(Localization.Get("$PLACE_SHIPYARD"), Localization.Get("$PLACE_SHIPYARD_INFO")));
+        Modals.Open(ShipyardWindow.Create(this, visitor.GetOwner()));
         return true;
     }
 
@@ -24,6 +24,8 @@ public class ShipyardController : VisitablePlaceController
         // Needs Deserialize to have run first, since _landingHexagon is set only there.
         ShipController ship = ShipController.Create(_landingHexagon.transform);
         ship.transform.rotation = Quaternion.FromToRotation(ship.transform.position, transform.position);
+        // Stands on the landing hex as a map ship does, so an army can board it.
+        ship.SetField(_landingHexagon.gameObject, true);
     }
 
     public override void Deserialize(XmlNode node, MapController map) {

@@ -389,6 +389,16 @@ public class TownController : OwnedObjectController, IAnnotationParser {
 	private void UpdateUnitsList() {
 		_units.Clear();
 		LoadProductedUnits();
+		// The built stages' IncreaseProduction reaches the new units too, as on load.
+		for (int status = 1; status <= (int)_status; status++) {
+			foreach (var o in TownStatsProvider.GetStatus(status)._upgradeEffects) {
+				if (o._name == "IncreaseProduction") {
+					foreach (var unit in _units) {
+						unit.IncreaseProduction(o._value);
+					}
+				}
+			}
+		}
 	}
 
 	public void Migrate() {

@@ -98,6 +98,10 @@ public class UnitStatsWindow : CallbackWindow
         Transform slots = _artifacts.Find("slots");
         var artifacts = hero.GetArtifacts();
 
+        // Clears slots left over from an earlier SetUnit call, as SetAbilities does.
+        foreach (Transform slot in slots)
+            UnityHelper.DestroyChildren(slot);
+
         // At most ArtifactSlots items are shown; the loop stops at the first missing artifact, so
         // slots past the list count stay empty.
         for (int index = 0; index < ArtifactSlots; index ++) {

@@ -148,7 +148,7 @@ public class TownArmyTests
     [Fact]
     public void MigrationTakesOwnersFactionAndCancelRefundsDaysLeft()
     {
-        Start(r => At(r, "players/player/town").SetAttribute("faction", "undead"));
+        Start(r => { At(r, "players/player/town").SetAttribute("faction", "undead"); At(r, "players/player/town").SetAttribute("status", "2"); });
         TownController town = OpenTown();
         Town.OnMigrate();
         Arena.Top<TownMigrateModal>().OnMigrate();
@@ -164,7 +164,7 @@ public class TownArmyTests
         Arena.Top<TownMigrateModal>().OnMigrate();
         Days(3);
         Assert.Equal("elves", town.GetFaction().GetName());
-        Assert.Contains(town.GetProducedUnits(), u => u._name == "Wolf");
+        Assert.Equal(3, town.GetProducedUnits().First(u => u._name == "Wolf")._productionMax); // the Town's bonus stays
         Assert.Empty(Arena.Errors);
     }
 

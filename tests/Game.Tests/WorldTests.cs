@@ -55,7 +55,11 @@ public class WorldTests
     [Fact]
     public void ResourcesArePickedUp()
     {
-        Arena.Start();
+        // Without an amount in the map, as placed in the map editor, a pile carries its prefab's.
+        var doc = new System.Xml.XmlDocument();
+        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text.Replace(" gold=\"200\"", "").Replace(" gold=\"100\"", ""));
+        WorldMapAdapter.Adapt(doc.DocumentElement);
+        Arena.Start(doc.DocumentElement);
         PlayerController human = Arena.Human;
         Arena.Walk(3, 3, 1, 3);
         string spell = Arena.Top<ResourceWindow>()._text.text;
@@ -139,6 +143,27 @@ public class WorldTests
     }
 
     [Fact]
+    public void ShipyardSellsShipThatArmyBoardsAndRefusesShortGold()
+    {
+        var doc = new System.Xml.XmlDocument();
+        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text.Replace("<places>", "<places><place name='shipyardPrefab' x='10' y='3' rotation='240'/>"));
+        WorldMapAdapter.Adapt(doc.DocumentElement);
+        Arena.Start(doc.DocumentElement);
+        ArmyController army = Arena.Walk(8, 3, 10, 3);
+        ShipyardWindow window = Arena.Top<ShipyardWindow>();
+        Arena.Human.AddGold(50 - Arena.Human.GetGold());
+        window.OnPurchase();
+        Assert.NotNull(window.GetComponentInChildren<FX.InsufficientResourcesEffect>());
+        Assert.Null(Arena.Hex(11, 2).BasedBy);
+        Arena.Human.AddGold(100);
+        window.OnPurchase();
+        Assert.Equal(50, Arena.Human.GetGold());
+        Arena.Walk(10, 3, 11, 2);
+        Assert.Equal(Arena.Hex(11, 2), army.Hex);
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
     public void BlackMarketSellsArtifactToHero()
     {
         Arena.Start();
@@ -211,15 +236,39 @@ public class WorldTests
         Assert.NotNull(Arena.Top<PlaceWindow>());
         Arena.Continue();
         var resources = Object.FindObjectOfType<WorldResourcesPanel>();
-        resources.OnShowGoldIncome();
+        resources.transform.Find("goldIncomeButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal("+" + Arena.Human.Income(ResourceType.GOLD), resources._goldIncomeObject.transform.Find("sum").GetComponent<UnityEngine.UI.Text>().text);
         Transform items = Object.FindObjectOfType<KingdomPanelController>().transform.Find("armyItems/layout");
+        Animator kingdom = items.parent.parent.GetComponent<Animator>();
+        Assert.False(kingdom && kingdom.GetCurrentAnimatorStateInfo(0).IsName("Hidden")); // it is on screen
         Assert.Equal(2, items.childCount);
         items.GetChild(1).GetComponent<KingdomPanel.ArmyItemController>().OnPointerClick(null);
         Assert.Equal(Arena.Army(8, 3), Arena.UI.SelectedUnit());
         Item(0).OnPointerDown(null);
         Engine.Step(10);
         Assert.True(Object.FindObjectOfType<ArmyStatsController>());
+        Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void UnitStatsOpenAgainAndListTheHerosArtifactOnce()
+    {
+        Arena.Start();
+        ((HeroStats)Arena.Army(3, 3).GetHero()).AddArtifact(ConfigStatsProvider.GetArtifact("Steel Sword"));
+        Arena.Tap(3, 3);
+        var panel = Object.FindObjectOfType<ArmyPanelController>();
+        panel.OnShowExtendedInfo();
+        UnitStatsWindow window = Object.FindObjectOfType<UnitStatsWindow>();
+        window.Close();
+        Assert.True(panel._formation.interactable);
+        panel.OnShowExtendedInfo();
+        foreach (int slot in new[] { 1, 0 })
+        {
+            Item(slot).OnPointerDown(null);
+            Item(slot).OnPointerUp(null);
+        }
+        Assert.Equal("Krotos", window._mainText.text);
+        Assert.Single(window._artifacts.GetComponentsInChildren<Modal.ArtifactItem>());
         Assert.Empty(Arena.Errors);
     }
 
@@ -231,6 +280,9 @@ public class WorldTests
         Arena.Walk(8, 3, 4, 3);
         int gold = Arena.Human.GetGold();
         ArmyController computer = Arena.Army(10, 6);
+        Arena.UI.OnEndTurn();
+        Assert.Equal("End turn", Arena.Top<YesNoWindow>()._answer.text); // the yes button ends it
+        Arena.Top<YesNoWindow>().Close();
         Arena.EndTurn();
         Assert.Equal(2, Arena.UI.GetRound());
         Assert.Equal(Arena.Human, Arena.UI.CurrentPlayer());
