@@ -2,6 +2,8 @@
 // Object are kept by Instantiate as Unity keeps persistent listeners; other runtime listeners are not copied.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -13,11 +15,15 @@ namespace UnityEngine.Events
     {
         protected List<KeyValuePair<Delegate, object[]>> _calls = new List<KeyValuePair<Delegate, object[]>>();
 
-        public void RemoveAllListeners() { _calls.Clear(); }
-        public int GetListenerCount() { return _calls.Count; }
         protected void Add(Delegate d) { if (d != null) _calls.Add(new KeyValuePair<Delegate, object[]>(d, null)); }
         protected void Remove(Delegate d) { _calls.RemoveAll(c => c.Key.Equals(d)); }
-        protected void Fire(params object[] args) { foreach (var c in _calls.ToArray()) c.Key.DynamicInvoke(c.Value ?? args); }
+        // A listener's own exception leaves Invoke, as in Unity, not the reflection wrapper around it.
+        protected void Fire(params object[] args)
+        {
+            foreach (var c in _calls.ToArray())
+                try { c.Key.DynamicInvoke(c.Value ?? args); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+        }
 
         /// A listener called with a fixed argument, as a persistent listener set in the editor.
         public void AddPersistentListener<T>(UnityAction<T> call, T argument) { _calls.Add(new KeyValuePair<Delegate, object[]>(call, new object[] { argument })); }
@@ -53,7 +59,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { Fire(arg0, arg1); }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -33,6 +34,7 @@ public class ErrorLogTests
     {
         string root = System.IO.Path.GetTempPath() + "game-tests/" + Guid.NewGuid().ToString("N");
         received = root + "/web/HoF/errorLogs/";
+        Directory.CreateDirectory(received);
         return FtpServerStandIn.Start(0, root);
     }
 
@@ -78,5 +80,18 @@ public class ErrorLogTests
             Assert.Equal("two", File.ReadAllText(received + "errorLog_2.txt"));
             Assert.False(Directory.Exists(logs));
         }
+    }
+
+    [Fact]
+    public void AFailingClickReportsTheHandlersOwnException()
+    {
+        string logs = Session(Down);
+        Directory.CreateDirectory(Application.persistentDataPath + "/Singleplayer");
+        File.WriteAllText(Application.persistentDataPath + "/Singleplayer/autosave.dat", "<game");
+        Menu();
+        foreach (string button in new[] { "pages/mainPage/buttons/singlePage", "pages/singlePage/buttons/loadSingle" })
+            ExecuteEvents.Execute(SceneManager.GetActiveScene().GetRootGameObjects()[0].transform.Find(button).gameObject, new PointerEventData(), ExecuteEvents.pointerClickHandler);
+        Menu();
+        Assert.Contains("\n\nerrorLog\nXmlException: ", File.ReadAllText(Assert.Single(Directory.GetFiles(logs, "errorLog_*.txt"))));
     }
 }
