@@ -1,7 +1,9 @@
 // Stand-in for Unity's player: boots the game, loads a scene and drives it with commands read from standard input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -59,27 +61,34 @@ static class Program
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Engine.Step(2); break;
             case "type": Type(rest); break;
             case "choose": Choose(rest); break;
-            case "tap": Tap(rest); break;
+            case "tap": Tap(rest, 1); break;
+            case "longtap": Tap(rest, 12); break;
+            case "mapdrag": MapDrag(rest); break;
+            case "slide": Slide(rest); break;
             case "step": Engine.Step(rest.Length == 0 ? 1 : int.Parse(rest)); break;
             case "screen": foreach (GameObject root in Roots()) Print(root, 0); break;
-            default: Console.WriteLine("error: unknown command '" + cmd + "' (click, longclick, drag, key, type, choose, tap, step, screen, quit)"); break;
+            default: Console.WriteLine("error: unknown command '" + cmd + "' (click, longclick, drag, key, type, choose, tap, longtap, mapdrag, slide, step, screen, quit)"); break;
         }
     }
 
     static GameObject[] Roots() { return SceneManager.GetActiveScene().GetRootGameObjects(); }
 
-    // A path names objects from a scene root, '/'-separated; an active match wins over an inactive one.
+    // A path names objects from a scene root, '/'-separated. Among same-named siblings the active ones come first,
+    // in sibling order; a step "name[n]" takes the n-th of them (from 1), a plain name the first.
     static GameObject Lookup(string path)
     {
-        int slash = path.IndexOf('/');
-        GameObject found = null;
-        foreach (GameObject root in Roots())
+        Transform t = null;
+        foreach (string step in path.Split('/'))
         {
-            if (root.name != (slash < 0 ? path : path.Substring(0, slash))) continue;
-            Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
-            if (t != null && (found == null || !found.activeInHierarchy)) found = t.gameObject;
+            int open = step.EndsWith("]") ? step.LastIndexOf('[') : -1, n = 1;
+            if (open > 0 && !int.TryParse(step.Substring(open + 1, step.Length - open - 2), out n)) open = -1;
+            string name = open > 0 ? step.Substring(0, open) : step;
+            IEnumerable<Transform> among = t == null ? Roots().Select(r => r.transform) : t.Cast<Transform>();
+            List<Transform> named = among.Where(c => c.name == name).OrderBy(c => !c.gameObject.activeInHierarchy).ToList();
+            if (n < 1 || n > named.Count) return null;
+            t = named[n - 1];
         }
-        return found;
+        return t != null ? t.gameObject : null;
     }
 
     static GameObject Find(string path)
@@ -116,27 +125,56 @@ static class Program
         Engine.Step(1);
     }
 
-    // The two paths are split at the first space after which both name objects (names may hold spaces).
+    // The two objects or points are split at the first space after which both are valid (names may hold spaces).
+    static bool Split(string rest, Func<string, bool> valid, out string a, out string b)
+    {
+        for (int sp = rest.IndexOf(' '); sp > 0; sp = rest.IndexOf(' ', sp + 1))
+        {
+            a = rest.Substring(0, sp).Trim();
+            b = rest.Substring(sp + 1).Trim();
+            if (valid(a) && valid(b)) return true;
+        }
+        a = b = null;
+        return false;
+    }
+
     static void Drag(string rest)
     {
-        GameObject from = null, to = null;
-        for (int sp = rest.IndexOf(' '); sp > 0 && to == null; sp = rest.IndexOf(' ', sp + 1))
-            if (Lookup(rest.Substring(0, sp)) != null && Lookup(rest.Substring(sp + 1).Trim()) != null)
-            {
-                from = Find(rest.Substring(0, sp));
-                to = Find(rest.Substring(sp + 1).Trim());
-            }
-        if (to == null) throw new Exception("usage: drag <path> <toPath>, both existing");
-        PointerEventData data = Pointer(At(from));
+        if (!Split(rest, p => Lookup(p) != null, out string a, out string b)) throw new Exception("usage: drag <path> <toPath>, both existing");
+        GameObject from = Find(a);
+        DragAlong(from, At(from), At(Find(b)));
+    }
+
+    // Pointer down, begin drag, drag in 4 frames with the pointer moving from a to b, pointer up and end drag.
+    static void DragAlong(GameObject go, Vector2 a, Vector2 b)
+    {
+        PointerEventData data = Pointer(a);
+        GameObject down = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        Engine.Step(1);
         data.dragging = true;
-        GameObject got = ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.beginDragHandler);
-        if (!got) got = from;
-        Engine.Step(1);
-        data.position = At(to);
-        Input.mousePosition = new Vector3(data.position.x, data.position.y, 0f);
-        ExecuteEvents.ExecuteHierarchy(got, data, ExecuteEvents.dragHandler);
-        Engine.Step(1);
+        GameObject got = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler);
+        if (!got) got = go;
+        for (int i = 1; i <= 4; i++)
+        {
+            Vector2 at = a + (b - a) * (i / 4f);
+            data.position = at;
+            Input.mousePosition = new Vector3(at.x, at.y, 0f);
+            ExecuteEvents.ExecuteHierarchy(got, data, ExecuteEvents.dragHandler);
+            Engine.Step(1);
+        }
+        ExecuteEvents.ExecuteHierarchy(down ? down : go, data, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.ExecuteHierarchy(got, data, ExecuteEvents.endDragHandler);
+        Engine.Step(1);
+    }
+
+    // Sets a slider's value as dragging its handle there would (onValueChanged fires).
+    static void Slide(string rest)
+    {
+        int sp = rest.LastIndexOf(' ');
+        Slider slider = sp < 0 ? null : Find(rest.Substring(0, sp)).GetComponentInParent<Slider>();
+        if (!slider) throw new Exception("usage: slide <path of a Slider> <value>");
+        if (!slider.IsInteractable()) throw new Exception("the slider is not interactable");
+        slider.value = float.Parse(rest.Substring(sp + 1), CultureInfo.InvariantCulture);
         Engine.Step(1);
     }
 
@@ -160,15 +198,38 @@ static class Program
         Engine.Step(1);
     }
 
-    static void Tap(string rest)
+    // A map point is a world point "x z" or the path of an object on the map; it is given as its screen point.
+    static bool Numbers(string point, out float x, out float z)
     {
-        string[] xz = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string[] xz = point.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        x = z = 0f;
+        return xz.Length == 2 && float.TryParse(xz[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            && float.TryParse(xz[1], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
+    }
+
+    static Vector2 MapPoint(string point)
+    {
         if (!Camera.main) throw new Exception("no camera");
-        Vector3 s = Camera.main.WorldToScreenPoint(new Vector3(float.Parse(xz[0], CultureInfo.InvariantCulture), 0f, float.Parse(xz[1], CultureInfo.InvariantCulture)));
+        Vector3 world = Numbers(point, out float x, out float z) ? new Vector3(x, 0f, z) : Find(point).transform.position;
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        return new Vector2(s.x, s.y);
+    }
+
+    static GameObject Receiver()
+    {
         GameObject target = null;
         foreach (GameObject root in Roots()) Receiver(root, ref target);
         if (target == null) throw new Exception("no full-screen input receiver is active");
-        Press(target, Pointer(new Vector2(s.x, s.y)), 1);
+        return target;
+    }
+
+    static void Tap(string rest, int frames) { Press(Receiver(), Pointer(MapPoint(rest)), frames); }
+
+    static void MapDrag(string rest)
+    {
+        if (!Split(rest, p => Numbers(p, out _, out _) || Lookup(p) != null, out string a, out string b))
+            throw new Exception("usage: mapdrag <x> <z> <toX> <toZ> (or two object paths)");
+        DragAlong(Receiver(), MapPoint(a), MapPoint(b));
     }
 
     // The topmost (last drawn) active stretched RectTransform with an enabled pointer handler.
@@ -195,6 +256,8 @@ static class Program
         if (dropdown) line += " [dropdown \"" + (dropdown.value >= 0 && dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "") + "\"]";
         Toggle toggle = go.GetComponent<Toggle>();
         if (toggle) line += toggle.isOn ? " [toggle on]" : " [toggle off]";
+        Slider slider = go.GetComponent<Slider>();
+        if (slider) line += " [slider " + slider.value.ToString(CultureInfo.InvariantCulture) + "]";
         Animator animator = go.GetComponent<Animator>();
         if (animator && animator.runtimeAnimatorController != null && go.transform is RectTransform)
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
