@@ -1,6 +1,5 @@
-// Stand-in for the error-log FTP server (ErrorLogUploader's host, reached through FtpClient): an FTP server
-// on 127.0.0.1 that takes any user and stores what it receives under the root folder, where the reports
-// land in web/HoF/errorLogs/. Run: dotnet run --project stubs/FtpServer -- --port <p> --root <dir>
+// Stand-in for an FTP server: an FTP server on 127.0.0.1 that takes any user and stores what it receives
+// under the root folder. Run: dotnet run --project stubs/FtpServer -- --port <p> --root <dir>
 using System;
 using System.IO;
 using System.Security.Claims;
@@ -21,7 +20,6 @@ public sealed class FtpServerStandIn : IDisposable, IMembershipProvider
     public static FtpServerStandIn Start(int port, string root)
     {
         FtpServerStandIn s = new FtpServerStandIn();
-        Directory.CreateDirectory(Path.Combine(root, "web/HoF/errorLogs"));
         ServiceCollection services = new ServiceCollection();
         services.Configure<DotNetFileSystemOptions>(o => o.RootPath = Path.GetFullPath(root));
         services.Configure<FtpServerOptions>(o => { o.ServerAddress = "127.0.0.1"; o.Port = port; });
