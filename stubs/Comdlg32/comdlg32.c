@@ -8,9 +8,9 @@ typedef struct {
     char *file; int maxFile; char *fileTitle; int maxFileTitle; char *initialDir, *title; int flags;
     short fileOffset, fileExtension; char *defExt; void *custData, *hook; char *templateName;
     void *reservedPtr; int reservedInt, flagsEx;
-} OpenFileName;
+} OPENFILENAME;
 
-static int choose(OpenFileName *ofn)
+static int choose(OPENFILENAME *ofn)
 {
     const char *chosen = getenv("COMDLG32_FILE"), *name, *dot;
     if (!chosen || !*chosen || !ofn->file || (int)strlen(chosen) >= ofn->maxFile) return 0;
@@ -24,5 +24,5 @@ static int choose(OpenFileName *ofn)
     return 1;
 }
 
-int GetOpenFileName(OpenFileName *ofn) { return choose(ofn); }
-int GetSaveFileName(OpenFileName *ofn) { return choose(ofn); }
+int GetOpenFileName(OPENFILENAME *ofn) { return choose(ofn); }
+int GetSaveFileName(OPENFILENAME *ofn) { return choose(ofn); }

@@ -15,7 +15,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
         [NonSerialized] bool _playing;
         [NonSerialized] float _start;

@@ -175,17 +175,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in _coroutines) if (co._owner == owner && (routine == null || co._routine == routine)) co._done = true;
-        }
-
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
         {
             _invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Rate = rate });
         }
         internal static void CancelInvoke(MonoBehaviour owner, string method) { _invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return _invokes.Exists(i => i.Owner == (object)owner && i.Method == method); }
 
         static void RunInvokes()
         {

@@ -37,7 +37,6 @@ namespace UnityEngine
         {
             get { return !_isAsset && !_destroyed && _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -114,14 +113,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            for (Transform t = _transform; t != null; t = t._parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
-        public void SendMessage(string method) { SendMessage(method, null); }
         public void SendMessage(string method, object value)
         {
             foreach (Component c in _components.ToArray())

@@ -35,9 +35,5 @@ namespace UnityEngine
         }
         public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && _down == key; }
         public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && _up == key; }
-        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
     }
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
         public int GetSiblingIndex() { return _parent != null ? _parent._children.IndexOf(this) : Engine.Roots().IndexOf(gameObject); }
         public void SetSiblingIndex(int index)
         {
@@ -50,7 +49,6 @@ namespace UnityEngine
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public Transform Find(string path)
         {
@@ -79,11 +77,7 @@ namespace UnityEngine
         {
             get { return _parent != null ? Vector3.Scale(_parent.lossyScale, localScale) : localScale; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -96,7 +90,6 @@ namespace UnityEngine
             local = Quaternion.Inverse(localRotation) * local;
             return new Vector3(Div(local.x, localScale.x), Div(local.y, localScale.y), Div(local.z, localScale.z));
         }
-        public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z, Space.Self); }
         public void Rotate(float x, float y, float z) { Rotate(x, y, z, Space.Self); }
         public void Rotate(float x, float y, float z, Space space)
         {
@@ -104,8 +97,6 @@ namespace UnityEngine
             if (space == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-        public void Translate(Vector3 v) { localPosition += v; }
-        public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position, Vector3.up); }
     }
 
     public class RectTransform : Transform
@@ -116,7 +107,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-        public void SetSizeWithCurrentAnchors(int axis, float size) { if (axis == 0) sizeDelta.x = size; else sizeDelta.y = size; }
     }
 
     public struct DrivenRectTransformTracker
