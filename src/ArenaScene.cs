@@ -213,6 +213,8 @@ public static class ArenaScene
         var battleEndTurn = Button("endTurn", battleUI.transform, battleUI.EndTurnSimple, "$GUI_END_TURN");
         battleUI._endTurnAnimator = Anim(battleEndTurn.gameObject, Clip("Shown", 1f), Clip("StartPulsing", 0.1f, "Pulsing"), Clip("Pulsing", 1f, "Pulsing"), Clip("StopPulsing", 0.1f));
         battleUI._userButtons.Add(battleEndTurn.gameObject.AddComponent<ButtonController>());
+        // Hidden until NewTurn shows it for a human's turn.
+        battleEndTurn.gameObject.SetActive(false);
         Button("autoResolve", battleUI.transform, battleUI.AutoFinish, "$GUI_BATTLE_AUTO_RESOLVE");
         battleUI._attackPreview = Add<AttackPreviewInfo>("attackPreview", battleUI.transform);
         battleUI._attackPreview.gameObject.SetActive(false);

@@ -55,7 +55,7 @@ public class ComputerPlayer : IndependentsController
             ArmyController enemy = town ? town.GetArmy() : tgt.GetComponent<ArmyController>();
             if (enemy && enemy.GetOwner() != this && ArmyController.VictoryChance(army, enemy) < minChance)
                 continue;
-            Path path = map.FindPath(army.Hex, tgt.Hex, Path.PathType.MOVE);
+            Path path = map.FindPath(army, tgt.gameObject, Path.PathType.MOVE, true);
             if (path == null || path.GetLength() < 2)
                 continue;
             int turns = path.CalcNumTurns(army);

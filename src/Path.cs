@@ -58,11 +58,12 @@ public class Path
 		_path.RemoveAt(_path.Count - 1);
 	}
 
-	/// The move cost of every hex left, that is all but the last.
+	/// The move cost of every hex left, that is all but the last; a melee path ends on the target,
+	/// so the hex before it is not left either.
 	public int GetMoveCost()
 	{
 		int cost = 0;
-		for (int i = 0; i < _path.Count - 1; i++)
+		for (int i = 0; i < _path.Count - (_type == PathType.MEELE ? 2 : 1); i++)
 			cost += Get(i).MoveCost(null);
 		return cost;
 	}

@@ -210,8 +210,13 @@ public class BattleTests
         Set(ArmyOf(Arena.Human), U("elves", "ElvenRaider"));
         Fight();
         BattleUnitController raider = Unit(Arena.Human, 0), mummies = Unit(Computer, 1);
-        Place(mummies, 5, 12);
-        Order(5, 15, 5, 12);
+        Place(mummies, 5, 10);
+        Click(5, 15);
+        Click(5, 10);
+        // The preview's strikes and damage are the ones dealt.
+        Assert.Equal(new[] { "x2", "8" }, new[] { B._attackPreview._attacks.text, B._attackPreview._damage.text });
+        Click(5, 10);
+        Wait();
         Assert.Equal(new[] { 24, 20 }, new[] { Lives(mummies), Lives(raider) });
     }
 
@@ -220,15 +225,19 @@ public class BattleTests
     {
         Arena.Start();
         Fight();
-        Place(Unit(Computer, 1), 6, 12);
+        BattleUnitController mummies = Unit(Computer, 1);
+        Place(mummies, 6, 12);
         Click(6, 16);
         Click(6, 12);
         Assert.True(B._attackPreview.gameObject.activeSelf);
-        Assert.Equal(new[] { "x1", "10" }, new[] { B._attackPreview._attacks.text, B._attackPreview._damage.text });
+        Assert.Equal(new[] { "x2", "10" }, new[] { B._attackPreview._attacks.text, B._attackPreview._damage.text });
         Assert.Equal(4, B._pathController.transform.childCount);
         Click(6, 16);
         Engine.Step(1);
         Assert.False(B._attackPreview.gameObject.activeSelf);
+        // The wolves walk up to the mummies and strike as often as shown.
+        Order(6, 16, 6, 12);
+        Assert.Equal(40 - 2 * 10, Lives(mummies));
     }
 
     [Fact]
@@ -243,6 +252,19 @@ public class BattleTests
         Assert.Equal(2, B.GetRound());
         Assert.Equal(new[] { 6, 2 }, new[] { wolves.Moves, wolves.GetActionPoints() });
         Assert.NotSame(Hex(5, 5), lucius.Hex);
+    }
+
+    [Fact]
+    public void ABattleOpenedOnTheComputersTurnOffersEndTurnOnlyOnTheHumansTurn()
+    {
+        Arena.Start();
+        Fight(ArmyOf(Computer), ArmyOf(Arena.Human));
+        GameObject endTurn = B.transform.Find("endTurn").gameObject;
+        Assert.Same(Computer, B.CurrentPlayer());
+        Assert.False(endTurn.activeSelf);
+        WaitTurn();
+        Assert.Same(Arena.Human, B.CurrentPlayer());
+        Assert.True(endTurn.activeSelf);
     }
 
     [Fact]
@@ -372,13 +394,16 @@ public class BattleTests
     {
         Siege(true);
         WaitTurn();
-        Assert.Equal(new[] { "towerPrefab", "wallPrefab" }, Computer._fortification.Cast<Transform>().Select(t => t.name).Distinct());
+        Assert.Equal(new[] { "towerPrefab", "wallPrefab" }, Computer._fortification.Cast<Transform>().Select(t => t.name).Distinct().Order());
         BattleUnitController gate = Computer._battleUnits.GetComponentInChildren<FortificationController>();
         BattleUnitController wolves = Unit(Arena.Human, 1), mummies = Unit(Computer, 2);
         Assert.Same(gate, Hex(7, 12).OccupiedBy);
         Assert.False(Hex(7, 12).CanPassThrough(wolves));
         Assert.True(Hex(7, 12).CanPassThrough(mummies));
         Assert.False(Hex(6, 12).CanPassThrough(mummies));
+        // The walls close the row from edge to edge: no way round them, only through a tower.
+        Place(wolves, 0, 11);
+        Assert.Contains(Hex(3, 12).gameObject, B._playground.FindPath(wolves, Hex(0, 13).gameObject, Path.PathType.MOVE)._path);
         Place(wolves, 7, 11);
         Order(7, 11, 7, 12);
         Assert.Equal(30, gate.GetLives());

@@ -45,7 +45,8 @@ public class ComputerTests
     [Fact]
     public void ComputerTurnMovesCapturesRecruitsAndEnds()
     {
-        Start(doc => { XmlNode a = doc.SelectSingleNode("//army[@x='8']"); a.ParentNode.RemoveChild(a); });
+        // Without the armies it would fight first (the human's archers, the independents).
+        Start(doc => { foreach (XmlNode a in doc.SelectNodes("//army[@x='8' or @x='6']")) a.ParentNode.RemoveChild(a); });
         ArmyController army = Arena.Army(10, 6);
         EndHumanTurn();
         // A second to see the turn change first
@@ -58,6 +59,17 @@ public class ComputerTests
         Assert.Equal(Cpu, Arena.Hex(8, 1).BasedBy.GetComponent<WindMillController>().GetOwner());
         Assert.True(Garrison(11, 7) > 0);
         Assert.Empty(Arena.Errors);
+    }
+
+    [Fact]
+    public void AComputerArmyGoesForAWeakerArmyTwoHexesAway()
+    {
+        Start(doc => { XmlNode a = doc.SelectSingleNode("//army[@x='8']"); a.ParentNode.RemoveChild(a); Army(doc, 1, 8, 6); });
+        EndHumanTurn();
+        for (int i = 0; i < 400 && Arena.UI.CurrentPlayer() == Cpu; i++)
+            Engine.Step(1);
+        Assert.Equal(0, Arena.Game.GetIndependents()._armies.childCount);
+        Assert.Equal(Arena.Hex(7, 6), Cpu._armies.GetChild(0).GetComponent<ArmyController>().Hex);
     }
 
     [Fact]

@@ -148,7 +148,8 @@ public class TownArmyTests
     [Fact]
     public void MigrationTakesOwnersFactionAndCancelRefundsDaysLeft()
     {
-        Start(r => At(r, "players/player/town").SetAttribute("faction", "undead"));
+        // A strong garrison keeps the computer's army, which goes for the town, away.
+        Start(r => { At(r, "players/player/town").SetAttribute("faction", "undead"); AddArmy(At(r, "players/player"), 1, 6, Elves("Ent", "Ent")); });
         TownController town = OpenTown();
         Town.OnMigrate();
         Arena.Top<TownMigrateModal>().OnMigrate();

@@ -118,6 +118,9 @@ public class TutorialTests
         Assert.IsType<FocusTargetUiElement>(Focus);
         Next();
         Assert.Null(Guide);
+        // The spellbook step opens the book on the spell the player knows.
+        var book = Arena.Game._battleUI.GetComponentInChildren<SpellBookController>();
+        Assert.Equal("Magic Arrow", Assert.Single(book.GetComponentsInChildren<SpellBook.SpellItem>())._name.text);
         Arena.Game._battleUI.SelectUnit(Arena.Human._battleUnits.GetChild(1).gameObject);
         Engine.Step(1);
         Assert.IsType<FocusTargetInfo>(Focus);
