@@ -148,7 +148,8 @@ public class TownArmyTests
     [Fact]
     public void MigrationTakesOwnersFactionAndCancelRefundsDaysLeft()
     {
-        Start(r => { At(r, "players/player/town").SetAttribute("faction", "undead"); At(r, "players/player/town").SetAttribute("status", "2"); });
+        // A strong garrison keeps the computer's army, which goes for the town, away.
+        Start(r => { At(r, "players/player/town").SetAttribute("faction", "undead"); At(r, "players/player/town").SetAttribute("status", "2"); AddArmy(At(r, "players/player"), 1, 6, Elves("Ent", "Ent")); });
         TownController town = OpenTown();
         Town.OnMigrate();
         Arena.Top<TownMigrateModal>().OnMigrate();
