@@ -27,14 +27,8 @@ static class Arena
     {
         Scene.Boot();
         Errors.Clear();
+        root = root ?? Demo();
         UnityEngine.Random.InitState(1);
-        if (root == null)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text);
-            root = doc.DocumentElement;
-            WorldMapAdapter.Adapt(root);
-        }
         GameConfiguration._gameType = type;
         GameConfiguration._mapNode = root;
         SceneManager.LoadScene("arena");
@@ -43,6 +37,22 @@ static class Arena
         // The camera glides to the player's army meanwhile.
         Engine.Step(20);
         return Game;
+    }
+
+    /// The demo map with texts replaced (pairs: from, to) and edit applied, adapted as the menu's
+    /// setup does before the scene loads.
+    public static XmlNode Demo(System.Action<XmlDocument> edit = null, params string[] fromTo)
+    {
+        Scene.Boot();
+        UnityEngine.Random.InitState(1);
+        string text = Resources.Load<TextAsset>("maps/world/_demo").text;
+        for (int i = 0; i < fromTo.Length; i += 2)
+            text = text.Replace(fromTo[i], fromTo[i + 1]);
+        var doc = new XmlDocument();
+        doc.LoadXml(text);
+        edit?.Invoke(doc);
+        WorldMapAdapter.Adapt(doc.DocumentElement);
+        return doc.DocumentElement;
     }
 
     public static WorldHexagonController Hex(int x, int y)

@@ -7,14 +7,7 @@ public class ComputerTests
     static PlayerController Cpu { get { return Arena.Game._players.Player(1); } }
 
     /// The demo with edit applied to its xml, as the menu's setup writes it before the scene loads.
-    static void Start(System.Action<XmlDocument> edit)
-    {
-        var doc = new XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text);
-        edit(doc);
-        WorldMapAdapter.Adapt(doc.DocumentElement);
-        Arena.Start(doc.DocumentElement);
-    }
+    static void Start(System.Action<XmlDocument> edit) => Arena.Start(Arena.Demo(edit));
 
     /// The human ends the turn through the end-turn button (yes to the unused armies question).
     static void EndHumanTurn()

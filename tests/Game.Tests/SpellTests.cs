@@ -12,18 +12,7 @@ public class SpellTests
     static SpellBookController Book => UI.GetComponentInChildren<SpellBookController>();
 
     /// The demo map with texts replaced (pairs: from, to), adapted as the menu does.
-    static XmlNode Demo(params string[] fromTo)
-    {
-        Scene.Boot();
-        UnityEngine.Random.InitState(1);
-        string text = Resources.Load<TextAsset>("maps/world/_demo").text;
-        for (int i = 0; i < fromTo.Length; i += 2)
-            text = text.Replace(fromTo[i], fromTo[i + 1]);
-        var doc = new XmlDocument();
-        doc.LoadXml(text);
-        WorldMapAdapter.Adapt(doc.DocumentElement);
-        return doc.DocumentElement;
-    }
+    static XmlNode Demo(params string[] fromTo) => Arena.Demo(null, fromTo);
 
     /// The army at (x, y) attacks the guard at (6, 6) by hand; waits for the human's turn.
     static void Battle(int x, int y)

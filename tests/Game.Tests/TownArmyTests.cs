@@ -18,14 +18,11 @@ public class TownArmyTests
     /// The demo map without the computer's army (so its turns are short), changed by edit.
     static void Start(System.Action<XmlElement> edit = null)
     {
-        Scene.Boot();
-        var doc = new XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text);
-        XmlElement root = doc.DocumentElement, computer = At(root, "players/player[@id=1]");
-        computer.RemoveChild(At(computer, "army"));
-        edit?.Invoke(root);
-        WorldMapAdapter.Adapt(root);
-        Arena.Start(root);
+        Arena.Start(Arena.Demo(doc => {
+            XmlElement root = doc.DocumentElement, computer = At(root, "players/player[@id=1]");
+            computer.RemoveChild(At(computer, "army"));
+            edit?.Invoke(root);
+        }));
     }
 
     static string Elves(params string[] types) => string.Concat(types.Select(t => "<unit faction='elves' type='" + t + "'/>"));

@@ -39,10 +39,7 @@ public class WorldTests
     public void ResourcesArePickedUp()
     {
         // Without an amount in the map, as placed in the map editor, a pile carries its prefab's.
-        var doc = new System.Xml.XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text.Replace(" gold=\"200\"", "").Replace(" gold=\"100\"", ""));
-        WorldMapAdapter.Adapt(doc.DocumentElement);
-        Arena.Start(doc.DocumentElement);
+        Arena.Start(Arena.Demo(null, " gold=\"200\"", "", " gold=\"100\"", ""));
         PlayerController human = Arena.Human;
         Arena.Walk(3, 3, 1, 3);
         string spell = Arena.Top<ResourceWindow>()._text.text;
@@ -128,10 +125,7 @@ public class WorldTests
     [Fact]
     public void ShipyardSellsShipThatArmyBoardsAndRefusesShortGold()
     {
-        var doc = new System.Xml.XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("maps/world/_demo").text.Replace("<places>", "<places><place name='shipyardPrefab' x='10' y='3' rotation='240'/>"));
-        WorldMapAdapter.Adapt(doc.DocumentElement);
-        Arena.Start(doc.DocumentElement);
+        Arena.Start(Arena.Demo(null, "<places>", "<places><place name='shipyardPrefab' x='10' y='3' rotation='240'/>"));
         ArmyController army = Arena.Walk(8, 3, 10, 3);
         ShipyardWindow window = Arena.Top<ShipyardWindow>();
         Arena.Human.AddGold(50 - Arena.Human.GetGold());
