@@ -52,7 +52,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time, -1f); }
+        public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time); }
         public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
         public static void print(object message) { Debug.Log(message); }
     }

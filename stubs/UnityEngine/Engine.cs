@@ -29,7 +29,7 @@ namespace UnityEngine
         internal static string SceneName = "";
         public static bool QuitRequested { get; set; }
 
-        class Invocation { public MonoBehaviour Owner; public string Method; public float At, Rate; }
+        class Invocation { public MonoBehaviour Owner; public string Method; public float At; }
 
         /// Runs every [RuntimeInitializeOnLoadMethod] of the game's assembly once (scene and prefab registrations).
         public static void Boot(Assembly game)
@@ -175,11 +175,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            _invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Rate = rate });
+            _invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method) { _invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method)); }
+        internal static void CancelInvoke(MonoBehaviour owner, string method) { _invokes.RemoveAll(i => i.Owner == (object)owner && i.Method == method); }
 
         static void RunInvokes()
         {
@@ -187,7 +187,7 @@ namespace UnityEngine
             {
                 if (!i.Owner) { _invokes.Remove(i); continue; }
                 if (Time.time + 1e-4f < i.At) continue;
-                if (i.Rate > 0f) i.At += i.Rate; else _invokes.Remove(i);
+                _invokes.Remove(i);
                 Call(i.Owner, i.Method, null);
             }
         }
