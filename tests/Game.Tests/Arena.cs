@@ -108,6 +108,12 @@ static class Arena
             Top<BattleWindow>()?.OnAutomatic();
             Engine.Step(1);
         }
+        return Read();
+    }
+
+    /// Reads and closes the windows open on top, one after another; returns their titles.
+    public static System.Collections.Generic.List<string> Read()
+    {
         var titles = new System.Collections.Generic.List<string>();
         for (CallbackWindow window; (window = Top<CallbackWindow>()) != null; Engine.Step(1))
         {

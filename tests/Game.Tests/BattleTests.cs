@@ -9,8 +9,8 @@ public class BattleTests
 {
     static BattleUIController B => Arena.Game._battleUI;
     static PlayerController Computer => Arena.Game._players.Player(1);
-    static ArmyController ArmyOf(PlayerController p, int i = 0) => p._armies.GetChild(i).GetComponent<ArmyController>();
-    static BattleUnitController Unit(PlayerController p, int i) => p._battleUnits.GetChild(i).GetComponent<BattleUnitController>();
+    internal static ArmyController ArmyOf(PlayerController p, int i = 0) => p._armies.GetChild(i).GetComponent<ArmyController>();
+    internal static BattleUnitController Unit(PlayerController p, int i) => p._battleUnits.GetChild(i).GetComponent<BattleUnitController>();
     static HexagonController Hex(int x, int y) => B._playground.GetHex(x, y);
     static int Lives(BattleUnitController unit) => unit.GetUnitStats().GetTotalLives();
 
@@ -62,7 +62,7 @@ public class BattleTests
         WaitTurn();
     }
 
-    static void WaitTurn()
+    internal static void WaitTurn()
     {
         for (int i = 0; i < 3000 && Arena.Game._ui == B && (B.CurrentPlayer() != Arena.Human || B.IsActionInProgress()); i++)
             Engine.Step(1);

@@ -62,7 +62,7 @@ public class ComputerTests
         for (int i = 0; i < 400 && Arena.UI.CurrentPlayer() == Cpu; i++)
             Engine.Step(1);
         Assert.Equal(0, Arena.Game.GetIndependents()._armies.childCount);
-        Assert.Equal(Arena.Hex(7, 6), Cpu._armies.GetChild(0).GetComponent<ArmyController>().Hex);
+        Assert.Equal(Arena.Hex(7, 6), BattleTests.ArmyOf(Cpu).Hex);
     }
 
     [Fact]

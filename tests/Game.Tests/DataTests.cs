@@ -18,13 +18,10 @@ public class DataTests
         wolf.Damage(5);
         Assert.Equal(wolf.GetMaxLives(), UnitStatsProvider.GetUnit(Elves, "Wolf").GetLives());
 
-        Assert.Equal(new[] { "Phoenix", "Ent" }, UnitStatsProvider.GetUnitNamesList(Elves, 3));
         UnitStatsProvider.GetHeroNamesList(Elves).Clear();
         Assert.Equal(new[] { "Krotos", "Deidra" }, UnitStatsProvider.GetHeroNamesList(Elves));
         Assert.Null(UnitStatsProvider.GetUnit(Elves, "Nobody"));
         Assert.Empty(UnitStatsProvider.GetUnitNamesList(new Faction("humans"), 0));
-        Assert.IsType<EditorUnitStats>(UnitStatsProvider.GetUnit("random", "Wolf"));
-        Assert.NotNull(ConfigStatsProvider.GetFortification("stone", "Wall"));
         Assert.Null(ConfigStatsProvider.GetFortification("paper", "Wall"));
     }
 

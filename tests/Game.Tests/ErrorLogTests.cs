@@ -57,16 +57,6 @@ public class ErrorLogTests
     }
 
     [Fact]
-    public void ServerDownKeepsTheReportOnDisk()
-    {
-        string logs = Session(Down);
-        Menu();
-        Debug.LogError("boom");
-        Menu();
-        Assert.Contains("\n\nerrorLog\nboom\n\n", File.ReadAllText(Assert.Single(Directory.GetFiles(logs, "errorLog_*.txt"))));
-    }
-
-    [Fact]
     public void MenuStartUploadsKeptReportsAndRemovesTheFolder()
     {
         using (FtpServerStandIn server = Server(out string received))

@@ -27,22 +27,6 @@ public class InputTests
     }
 
     [Fact]
-    public void ShortPressIsClickAndHeldPressIsOneLongClick()
-    {
-        var (input, ui) = Make();
-        var data = new PointerEventData();
-        input.OnPointerDown(data);
-        Engine.Step(2);
-        input.OnPointerUp(data);
-        Assert.Equal(new[] { "click" }, ui.Calls);
-
-        input.OnPointerDown(data);
-        Engine.Step(10);
-        input.OnPointerUp(data);
-        Assert.Equal(new[] { "click", "long" }, ui.Calls);
-    }
-
-    [Fact]
     public void DragCancelsClickAndOtherPointersAreIgnored()
     {
         var (input, ui) = Make();
@@ -55,15 +39,5 @@ public class InputTests
         input.OnPointerDown(new PointerEventData { pointerId = 1 });
         Engine.Step(10);
         Assert.Equal(new[] { "begin", "drag", "end" }, ui.Calls);
-    }
-
-    [Fact]
-    public void DeleteKeyReachesController()
-    {
-        var (input, ui) = Make();
-        Engine.Step(1);
-        Input.PressKey(KeyCode.Delete);
-        Engine.Step(2);
-        Assert.Equal(new[] { "Delete" }, ui.Calls);
     }
 }

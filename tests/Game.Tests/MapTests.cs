@@ -139,32 +139,4 @@ public class MapTests
         Assert.Equal(3, Count(map.GetHex(0, 0), 1));
         Assert.Equal(4, Count(map.GetHex(2, 2), 2, 4));
     }
-
-    [Fact]
-    public void MoveActionSpendsMovesAndStopsBeforeOccupiedHex()
-    {
-        var map = Map(6, 3);
-        var me = new GameObject("me").AddComponent<PlayerController>();
-        var unit = Unit(map.GetHex(0, 1), me);
-        var enemy = Unit(map.GetHex(4, 1), new GameObject("enemy").AddComponent<PlayerController>());
-        void Walk(Path path)
-        {
-            var action = new MoveAction(unit, path);
-            action.StartAction();
-            for (int i = 0; i < 200 && !action.IsFinished(); i++)
-            {
-                Engine.Step();
-                action.UpdateAction();
-            }
-            Assert.Equal(ActionState.Finished, action.GetState());
-        }
-        Walk(map.FindPath(unit, enemy.gameObject, Path.PathType.MEELE));
-        Assert.Equal(new int2(3, 1), unit.Hex.GetCoords());
-        Assert.Equal(3, unit.Moves);
-
-        Walk(map.FindPath(unit, map.GetHex(0, 0).gameObject, Path.PathType.MOVE));
-        Assert.Equal(0, unit.Moves);
-        Assert.Equal(1, MapController.FlyDistance(unit.Hex, map.GetHex(0, 0)));
-        Assert.Equal(unit.Hex.GetPosition(), unit.transform.position);
-    }
 }

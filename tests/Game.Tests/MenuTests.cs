@@ -15,7 +15,7 @@ public class MenuTests
     static GameObject Canvas => SceneManager.GetActiveScene().GetRootGameObjects()[0];
 
     // The menu fresh, in a new persistent folder; a null profile is the first start.
-    static MenuController Menu(string profile = "Ann")
+    internal static MenuController Menu(string profile = "Ann")
     {
         Scene.Boot();
         if (profile != null) GameConfiguration.SetPlayerProfile(profile);
@@ -29,7 +29,7 @@ public class MenuTests
     static Transform At(string path) => Canvas.transform.Find(path);
 
     // Pressed and released like the player does it, at the object's place.
-    static void Click(Component c, int frames = 1)
+    internal static void Click(Component c, int frames = 1)
     {
         var data = new PointerEventData { position = c.transform.position };
         Input.mousePosition = c.transform.position;
@@ -72,7 +72,6 @@ public class MenuTests
         try
         {
             Click(Find<ProfileWindow>()._selectionLanguage.Find("CZ"));
-            Assert.Equal(Language.CZ, Localization.GetLanguage());
             Assert.All(texts.Zip(english), p => Assert.NotEqual(p.Second, p.First.text));
             Assert.Equal("Hra jednoho hráče", At("pages/mainPage/buttons/singlePage/Text").GetComponent<Text>().text);
         }

@@ -1,5 +1,4 @@
 // Spells (issue 9): the spell book in battle, each spell kind's effect, and spells and mana on the world map.
-using System.Xml;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -11,25 +10,15 @@ public class SpellTests
     static SpellPanelController Panel => UI.GetComponentInChildren<SpellPanelController>();
     static SpellBookController Book => UI.GetComponentInChildren<SpellBookController>();
 
-    /// The demo map with texts replaced (pairs: from, to), adapted as the menu does.
-    static XmlNode Demo(params string[] fromTo) => Arena.Demo(null, fromTo);
-
     /// The army at (x, y) attacks the guard at (6, 6) by hand; waits for the human's turn.
     static void Battle(int x, int y)
     {
         Arena.Walk(x, y, 6, 6);
         Arena.Top<BattleWindow>().OnManual();
-        Wait();
+        BattleTests.WaitTurn();
     }
 
-    static void Wait()
-    {
-        for (int i = 0; i < 600 && (UI.CurrentPlayer() != Human || UI.IsActionInProgress()); i++)
-            Engine.Step(1);
-    }
-
-    static BattleUnitController Unit(PlayerController player, int index) => player._battleUnits.GetChild(index).GetComponent<BattleUnitController>();
-    static BattleUnitController Enemy => Unit(Arena.Game._players.Player(2), 0);
+    static BattleUnitController Enemy => BattleTests.Unit(Arena.Game._players.Player(2), 0);
 
     static void Tap(HexagonController hex) => Arena.Press(Arena.Game._inputController, hex.transform.position);
 
@@ -82,7 +71,7 @@ public class SpellTests
         // The arrow aims at enemies only: a tap on an own unit aims nothing.
         Item("Magic Arrow").OnSelect();
         Assert.NotNull(Panel.GetComponentInChildren<AbilityItem>());
-        Tap(Unit(Human, 1).Hex);
+        Tap(BattleTests.Unit(Human, 1).Hex);
         Assert.Null(UI.GetAbilityTarget());
         Assert.Equal(10, Human.GetMana());
         // One cast a turn, whatever the mana.
@@ -95,10 +84,10 @@ public class SpellTests
         // The next turn frees the cast again, but outside the own domain only while the hero lives.
         Book.Hide();
         UI.EndTurnSimple();
-        Wait();
+        BattleTests.WaitTurn();
         Item("Magic Arrow").OnSelect();
         Assert.NotNull(Panel.GetComponentInChildren<AbilityItem>());
-        Unit(Human, 0).Damage(1000);
+        BattleTests.Unit(Human, 0).Damage(1000);
         Item("Magic Arrow");
         Assert.False(Book.IsVisible());
         Assert.True(Said(Localization.Get("$NEWS_CAST_OUTSIDE_DOMAIN")));
@@ -119,7 +108,7 @@ public class SpellTests
     {
         Arena.Start();
         Battle(3, 3);
-        BattleUnitController wolf = Unit(Human, 1), enemy = Enemy;
+        BattleUnitController wolf = BattleTests.Unit(Human, 1), enemy = Enemy;
         UnitStats wolfStats = wolf.GetUnitStats(), enemyStats = enemy.GetUnitStats();
         int lives = enemyStats.GetTotalLives();
         var lightning = (DamageSpellAbility)Effect("Lightning", enemy);
@@ -161,7 +150,7 @@ public class SpellTests
         Human.AddMana(2);
         Arena.Walk(3, 3, 3, 5); // Oldtown taken, the guard stands in the human's domain
         Battle(3, 5);
-        BattleUnitController hero = Unit(Human, 0);
+        BattleUnitController hero = BattleTests.Unit(Human, 0);
         hero.Damage(1000);
         Cast("Resurrection", hero.Hex);
         Assert.False(hero.IsDead());
@@ -173,7 +162,7 @@ public class SpellTests
     [Fact]
     public void ManaRefillsEachRoundFromBaseTownsAndMines()
     {
-        Arena.Start(Demo("Sunpeak\" status=\"1", "Sunpeak\" status=\"2", "goldMine", "manaMine"));
+        Arena.Start(Arena.Demo(null, "Sunpeak\" status=\"1", "Sunpeak\" status=\"2", "goldMine", "manaMine"));
         Assert.Equal(15, Human.GetMana());
         Assert.Equal(2, Human.GetSpellPower());
         Arena.Walk(8, 3, 7, 1);
@@ -188,7 +177,7 @@ public class SpellTests
     [Fact]
     public void TakenTownTeachesTheSpellsOfItsStatus()
     {
-        Arena.Start(Demo("status=\"0\" faction=\"neutral\"><spells><spell>Haste</spell>", "status=\"1\" faction=\"neutral\"><spells><spell>Haste</spell><spell>Heal</spell><spell>Bless</spell>"));
+        Arena.Start(Arena.Demo(null, "status=\"0\" faction=\"neutral\"><spells><spell>Haste</spell>", "status=\"1\" faction=\"neutral\"><spells><spell>Haste</spell><spell>Heal</spell><spell>Bless</spell>"));
         Arena.Walk(3, 3, 3, 5);
         Assert.Equal(new[] { "Magic Arrow", "Haste", "Heal" }, Human.GetSpells().ConvertAll(s => s.Name));
         Engine.Step(1);
@@ -211,7 +200,7 @@ public class SpellTests
     [Fact]
     public void HeroFallenOnTheMapRisesInATownThreeDaysLater()
     {
-        Arena.Start(Demo("SkeletonArcher\" count=\"2", "SkeletonArcher\" count=\"60"));
+        Arena.Start(Arena.Demo(null, "SkeletonArcher\" count=\"2", "SkeletonArcher\" count=\"60"));
         UnitStats hero = Arena.Army(3, 3).GetHero();
         Arena.Walk(3, 3, 6, 6);
         Arena.Top<BattleWindow>().OnAutomatic();

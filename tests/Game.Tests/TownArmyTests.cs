@@ -11,7 +11,7 @@ public class TownArmyTests
     static TownPanelController Town => Object.FindObjectOfType<TownPanelController>();
     static ArmyPanelController Panel => Object.FindObjectOfType<ArmyPanelController>();
     static Transform Slot(int i) => Panel.transform.Find("slots").GetChild(i);
-    static ArmyPanel.UnitItem Item(int i) => Slot(i).GetComponentInChildren<ArmyPanel.UnitItem>();
+    internal static ArmyPanel.UnitItem Item(int i) => Slot(i).GetComponentInChildren<ArmyPanel.UnitItem>();
     static TownPanel.UnitItem Recruit(string name) => Town.GetComponentsInChildren<TownPanel.UnitItem>().First(i => i.GetUnit()._name == name);
     static XmlElement At(XmlElement root, string path) => (XmlElement)root.SelectSingleNode(path);
 
@@ -54,7 +54,7 @@ public class TownArmyTests
         }
     }
 
-    static void TapItem(int slot)
+    internal static void TapItem(int slot)
     {
         var data = new PointerEventData();
         Item(slot).OnPointerDown(data);
@@ -267,7 +267,7 @@ public class TownArmyTests
         Arena.Walk(3, 3, 6, 6);
         Arena.Top<BattleWindow>().OnManual();
         Engine.Step(1);
-        var krotos = Arena.Human._battleUnits.GetChild(0).GetComponent<BattleUnitController>();
+        var krotos = BattleTests.Unit(Arena.Human, 0);
         Assert.Equal(8 + 2, krotos.Moves);
     }
 }

@@ -2,7 +2,6 @@
 using System.Xml;
 using Tutorial;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -13,19 +12,10 @@ public class TutorialTests
     static string Text => Guide ? Guide._mainText.text : null;
     static PlayerController Computer => Arena.Game._players.Player(1);
 
-    static void Click(Component c)
-    {
-        var data = new PointerEventData { position = c.transform.position };
-        ExecuteEvents.ExecuteHierarchy(c.gameObject, data, ExecuteEvents.pointerDownHandler);
-        ExecuteEvents.ExecuteHierarchy(c.gameObject, data, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(c.gameObject, data, ExecuteEvents.pointerClickHandler);
-        Engine.Step(1);
-    }
-
     // Does what the step asks: a click on its target (the centre, or the pointer at a button).
     static void Next()
     {
-        Click(Focus.transform.childCount > 0 ? Focus.transform.GetChild(0) : Focus.transform);
+        MenuTests.Click(Focus.transform.childCount > 0 ? Focus.transform.GetChild(0) : Focus.transform);
     }
 
     static void Start()
@@ -51,14 +41,10 @@ public class TutorialTests
     [Fact]
     public void TheMenuEntryStartsTheTutorialMapAtItsFirstStep()
     {
-        Scene.Boot();
-        GameConfiguration.SetPlayerProfile("Ann");
-        SceneManager.LoadScene("mainMenu");
-        Engine.Step(1);
-        Transform pages = Object.FindObjectOfType<MainMenu.MenuController>()._pages;
+        Transform pages = MenuTests.Menu()._pages;
         GameConfiguration._simultaneousTurns = true;
-        Click(pages.Find("mainPage/buttons/singlePage"));
-        Click(pages.Find("singlePage/buttons/tutorialPage"));
+        MenuTests.Click(pages.Find("mainPage/buttons/singlePage"));
+        MenuTests.Click(pages.Find("singlePage/buttons/tutorialPage"));
         for (int i = 0; i < 200 && !Arena.Game; i++)
             Engine.Step(1);
         Engine.Step(1);
@@ -72,7 +58,7 @@ public class TutorialTests
         // The in-game menu's save is restricted in the tutorial: a hint, and no save file.
         var menu = Arena.UI.transform.Find("gameMenu");
         menu.gameObject.SetActive(true);
-        Click(menu.Find("save"));
+        MenuTests.Click(menu.Find("save"));
         Assert.NotNull(Arena.Top<Modal.SimpleHint>());
         Assert.Empty(System.IO.Directory.GetFiles(Application.persistentDataPath, "slot*", System.IO.SearchOption.AllDirectories));
     }
@@ -83,7 +69,7 @@ public class TutorialTests
         Start();
         Next();
         Assert.IsType<FocusTargetSelect>(Focus);
-        Click(Object.FindObjectOfType<ModalsInputBlocker>());
+        MenuTests.Click(Object.FindObjectOfType<ModalsInputBlocker>());
         Assert.IsType<FocusTargetSelect>(Focus);
         Assert.Null(Arena.UI.SelectedUnit());
         Next();
@@ -107,7 +93,7 @@ public class TutorialTests
         Start();
         Next(); Next(); Next();
         Arena.EndTurn();
-        Assert.Equal(Arena.Hex(9, 4), Computer._armies.GetChild(1).GetComponent<ArmyController>().Hex);
+        Assert.Equal(Arena.Hex(9, 4), BattleTests.ArmyOf(Computer, 1).Hex);
 
         BattleWindow window = ToBattle();
         Assert.Same(Computer, window._adapter.GetArmy().GetOwner());
@@ -138,13 +124,7 @@ public class TutorialTests
         Arena.Game._battleUI.AutoFinish();
         Arena.Top<YesNoWindow>().OnYes();
         Engine.Step(30);
-        var texts = new System.Collections.Generic.List<string>();
-        for (CallbackWindow window; (window = Arena.Top<CallbackWindow>()) != null; Engine.Step(1))
-        {
-            texts.Add(window._mainText.text);
-            window.Close();
-        }
-        Assert.Contains("Victory! Now march on the enemy town.", texts);
+        Assert.Contains("Victory! Now march on the enemy town.", Arena.Read());
         Arena.Walk(6, 2, 9, 2);
         Assert.Equal("You stand in the enemy's domain. Take his town to win.", Text);
         Next();

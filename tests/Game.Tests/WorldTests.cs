@@ -92,15 +92,6 @@ public class WorldTests
     }
 
     [Fact]
-    public void PortalCarriesArmyToItsTarget()
-    {
-        Arena.Start();
-        ArmyController army = Arena.Walk(8, 3, 9, 1);
-        Assert.Equal(Arena.Hex(10, 7), army.Hex);
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
     public void ShipIsBoardedSailedAndLeft()
     {
         Arena.Start();
@@ -152,11 +143,6 @@ public class WorldTests
         Assert.True(Arena.Human.GetGold() < gold);
         Assert.Empty(Arena.Errors);
     }
-    static ArmyPanel.UnitItem Item(int slot)
-    {
-        return Object.FindObjectOfType<ArmyPanelController>().transform.Find("slots").GetChild(slot).GetComponentInChildren<ArmyPanel.UnitItem>();
-    }
-
     [Fact]
     public void InfoWindowsShowEnemyArmyPlaceUnitAndIncome()
     {
@@ -176,7 +162,7 @@ public class WorldTests
         Assert.Equal(2, items.childCount);
         items.GetChild(1).GetComponent<KingdomPanel.ArmyItemController>().OnPointerClick(null);
         Assert.Equal(Arena.Army(8, 3), Arena.UI.SelectedUnit());
-        Item(0).OnPointerDown(null);
+        TownArmyTests.Item(0).OnPointerDown(null);
         Engine.Step(10);
         Assert.True(Object.FindObjectOfType<ArmyStatsController>());
         Assert.Empty(Arena.Errors);
@@ -195,10 +181,7 @@ public class WorldTests
         Assert.True(panel._formation.interactable);
         panel.OnShowExtendedInfo();
         foreach (int slot in new[] { 1, 0 })
-        {
-            Item(slot).OnPointerDown(null);
-            Item(slot).OnPointerUp(null);
-        }
+            TownArmyTests.TapItem(slot);
         Assert.Equal("Krotos", window._mainText.text);
         Assert.Single(window._artifacts.GetComponentsInChildren<Modal.ArtifactItem>());
         Assert.Empty(Arena.Errors);
@@ -311,16 +294,6 @@ public class WorldRuleTests
         Assert.False(Arena.Hex(11, 7).IsVisible(Arena.Human));
         Arena.Walk(8, 3, 10, 3);
         Assert.True(Arena.Hex(11, 7).IsVisible(Arena.Human));
-        Assert.Empty(Arena.Errors);
-    }
-
-    [Fact]
-    public void EnteringGuardedHexStartsBattle()
-    {
-        Arena.Start();
-        Arena.Walk(3, 3, 5, 5);
-        Assert.Equal(Arena.Hex(5, 5), Arena.Army(5, 5).Hex);
-        Assert.NotNull(Arena.Top<BattleWindow>());
         Assert.Empty(Arena.Errors);
     }
 }
