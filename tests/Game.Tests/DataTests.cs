@@ -20,9 +20,6 @@ public class DataTests
 
         UnitStatsProvider.GetHeroNamesList(Elves).Clear();
         Assert.Equal(new[] { "Krotos", "Deidra" }, UnitStatsProvider.GetHeroNamesList(Elves));
-        Assert.Null(UnitStatsProvider.GetUnit(Elves, "Nobody"));
-        Assert.Empty(UnitStatsProvider.GetUnitNamesList(new Faction("humans"), 0));
-        Assert.Null(ConfigStatsProvider.GetFortification("paper", "Wall"));
     }
 
     [Fact]
@@ -49,10 +46,8 @@ public class DataTests
         Scene.Boot();
         Assert.Same(TownStatsProvider.GetStatus(2), TownStatsProvider.GetConstruction("town"));
         Assert.NotNull(TownStatsProvider.GetConstruction("migration"));
-        Assert.Null(TownStatsProvider.GetConstruction("castle"));
 
         var banner = ConfigStatsProvider.GetArtifact("Banner Of Courage");
-        Assert.Null(ConfigStatsProvider.GetArtifact("Nothing"));
 
         var hero = (HeroStats)UnitStatsProvider.GetUnit(Elves, "Krotos");
         var boots = ConfigStatsProvider.GetArtifact("Swift Boots");

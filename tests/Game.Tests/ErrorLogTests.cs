@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -80,7 +79,7 @@ public class ErrorLogTests
         File.WriteAllText(Application.persistentDataPath + "/Singleplayer/autosave.dat", "<game");
         Menu();
         foreach (string button in new[] { "pages/mainPage/buttons/singlePage", "pages/singlePage/buttons/loadSingle" })
-            ExecuteEvents.Execute(SceneManager.GetActiveScene().GetRootGameObjects()[0].transform.Find(button).gameObject, new PointerEventData(), ExecuteEvents.pointerClickHandler);
+            MenuTests.Click(button);
         Menu();
         Assert.Contains("\n\nerrorLog\nXmlException: ", File.ReadAllText(Assert.Single(Directory.GetFiles(logs, "errorLog_*.txt"))));
     }

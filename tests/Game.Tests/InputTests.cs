@@ -27,6 +27,22 @@ public class InputTests
     }
 
     [Fact]
+    public void ShortPressIsClickAndHeldPressIsOneLongClick()
+    {
+        var (input, ui) = Make();
+        var data = new PointerEventData();
+        input.OnPointerDown(data);
+        Engine.Step(2);
+        input.OnPointerUp(data);
+        Assert.Equal(new[] { "click" }, ui.Calls);
+
+        input.OnPointerDown(data);
+        Engine.Step(10);
+        input.OnPointerUp(data);
+        Assert.Equal(new[] { "click", "long" }, ui.Calls);
+    }
+
+    [Fact]
     public void DragCancelsClickAndOtherPointersAreIgnored()
     {
         var (input, ui) = Make();

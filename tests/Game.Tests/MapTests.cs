@@ -124,19 +124,30 @@ public class MapTests
     }
 
     [Fact]
-    public void ForHexesAroundVisitsTheRingsAndStopsOnTrue()
+    public void MoveActionSpendsMovesAndStopsBeforeOccupiedHex()
     {
-        var map = Map(6, 6);
-        int Count(HexagonController center, int distance, int stopAt = 0)
+        var map = Map(6, 3);
+        var me = new GameObject("me").AddComponent<PlayerController>();
+        var unit = Unit(map.GetHex(0, 1), me);
+        var enemy = Unit(map.GetHex(4, 1), new GameObject("enemy").AddComponent<PlayerController>());
+        void Walk(Path path)
         {
-            int count = 0;
-            map.ForHexesAround(center, distance, hex => ++count == stopAt);
-            return count;
+            var action = new MoveAction(unit, path);
+            action.StartAction();
+            for (int i = 0; i < 200 && !action.IsFinished(); i++)
+            {
+                Engine.Step();
+                action.UpdateAction();
+            }
+            Assert.Equal(ActionState.Finished, action.GetState());
         }
-        Assert.Equal(7, Count(map.GetHex(2, 2), 1));
-        Assert.Equal(19, Count(map.GetHex(2, 2), 2));
-        Assert.Equal(19, Count(map.GetHex(3, 3), 2));
-        Assert.Equal(3, Count(map.GetHex(0, 0), 1));
-        Assert.Equal(4, Count(map.GetHex(2, 2), 2, 4));
+        Walk(map.FindPath(unit, enemy.gameObject, Path.PathType.MEELE));
+        Assert.Equal(new int2(3, 1), unit.Hex.GetCoords());
+        Assert.Equal(3, unit.Moves);
+
+        Walk(map.FindPath(unit, map.GetHex(0, 0).gameObject, Path.PathType.MOVE));
+        Assert.Equal(0, unit.Moves);
+        Assert.Equal(1, MapController.FlyDistance(unit.Hex, map.GetHex(0, 0)));
+        Assert.Equal(unit.Hex.GetPosition(), unit.transform.position);
     }
 }

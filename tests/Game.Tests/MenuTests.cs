@@ -40,7 +40,7 @@ public class MenuTests
         Engine.Step(1);
     }
 
-    static void Click(string path) => Click(At(path));
+    internal static void Click(string path) => Click(At(path));
 
     [Fact]
     public void FirstStartShowsOneAdaptedPageAndAsksForTheProfileKeptAcrossStarts()

@@ -11,7 +11,7 @@ public class SpellTests
     static SpellBookController Book => UI.GetComponentInChildren<SpellBookController>();
 
     /// The army at (x, y) attacks the guard at (6, 6) by hand; waits for the human's turn.
-    static void Battle(int x, int y)
+    internal static void Battle(int x, int y)
     {
         Arena.Walk(x, y, 6, 6);
         Arena.Top<BattleWindow>().OnManual();

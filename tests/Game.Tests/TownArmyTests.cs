@@ -9,7 +9,7 @@ using Xunit;
 public class TownArmyTests
 {
     static TownPanelController Town => Object.FindObjectOfType<TownPanelController>();
-    static ArmyPanelController Panel => Object.FindObjectOfType<ArmyPanelController>();
+    internal static ArmyPanelController Panel => Object.FindObjectOfType<ArmyPanelController>();
     static Transform Slot(int i) => Panel.transform.Find("slots").GetChild(i);
     internal static ArmyPanel.UnitItem Item(int i) => Slot(i).GetComponentInChildren<ArmyPanel.UnitItem>();
     static TownPanel.UnitItem Recruit(string name) => Town.GetComponentsInChildren<TownPanel.UnitItem>().First(i => i.GetUnit()._name == name);
@@ -264,9 +264,7 @@ public class TownArmyTests
         Start(r => At(r, "players/player/army/unit").InnerXml = "<artifact>Swift Boots</artifact>");
         Days(1);
         Assert.Equal(8 + 2, Arena.Army(3, 3).GetHero().GetMoves());
-        Arena.Walk(3, 3, 6, 6);
-        Arena.Top<BattleWindow>().OnManual();
-        Engine.Step(1);
+        SpellTests.Battle(3, 3);
         var krotos = BattleTests.Unit(Arena.Human, 0);
         Assert.Equal(8 + 2, krotos.Moves);
     }

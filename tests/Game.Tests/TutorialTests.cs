@@ -1,5 +1,4 @@
 // The tutorial (issue 11): from its menu entry through its steps, the scripted opponent, to its end.
-using System.Xml;
 using Tutorial;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,9 +19,7 @@ public class TutorialTests
 
     static void Start()
     {
-        var doc = new XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("maps/tutorial").text);
-        Arena.Start(doc.DocumentElement, GameType.Tutorial);
+        Arena.Start(XmlHelper.LoadXml("maps/tutorial"), GameType.Tutorial);
     }
 
     // The opening steps, the walk to the town and the end-turn pointer: the opponent attacks.
@@ -41,10 +38,10 @@ public class TutorialTests
     [Fact]
     public void TheMenuEntryStartsTheTutorialMapAtItsFirstStep()
     {
-        Transform pages = MenuTests.Menu()._pages;
+        MenuTests.Menu();
         GameConfiguration._simultaneousTurns = true;
-        MenuTests.Click(pages.Find("mainPage/buttons/singlePage"));
-        MenuTests.Click(pages.Find("singlePage/buttons/tutorialPage"));
+        MenuTests.Click("pages/mainPage/buttons/singlePage");
+        MenuTests.Click("pages/singlePage/buttons/tutorialPage");
         for (int i = 0; i < 200 && !Arena.Game; i++)
             Engine.Step(1);
         Engine.Step(1);

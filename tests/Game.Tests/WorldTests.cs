@@ -102,9 +102,7 @@ public class WorldTests
         Assert.False(Arena.Hex(10, 2).BasedBy);
         string save = Application.persistentDataPath + "/ship.dat";
         Arena.Game.SaveGame(save);
-        var doc = new System.Xml.XmlDocument();
-        doc.Load(save);
-        Arena.Start(doc.DocumentElement);
+        Arena.Start(XmlHelper.LoadXmlFromFile(save));
         army = Arena.Army(11, 1);
         Assert.Equal(12 - 2, army.Moves);
         Arena.Walk(11, 1, 10, 3);
@@ -174,7 +172,7 @@ public class WorldTests
         Arena.Start();
         ((HeroStats)Arena.Army(3, 3).GetHero()).AddArtifact(ConfigStatsProvider.GetArtifact("Steel Sword"));
         Arena.Tap(3, 3);
-        var panel = Object.FindObjectOfType<ArmyPanelController>();
+        var panel = TownArmyTests.Panel;
         panel.OnShowExtendedInfo();
         UnitStatsWindow window = Object.FindObjectOfType<UnitStatsWindow>();
         window.Close();
@@ -217,9 +215,7 @@ public class WorldTests
         menu._table.SelectItem(1);
         menu.OnSave();
         string path = Application.persistentDataPath + "/Singleplayer/slot1.dat";
-        var doc = new System.Xml.XmlDocument();
-        doc.LoadXml(System.IO.File.ReadAllText(path));
-        Arena.Start(doc.DocumentElement);
+        Arena.Start(XmlHelper.LoadXmlFromFile(path));
         ArmyController army = Arena.Army(5, 3);
         Assert.True(army.HasHero());
         Assert.Equal(army.GetMaxMoves() - 2, army.Moves);
