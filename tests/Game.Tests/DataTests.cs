@@ -20,6 +20,8 @@ public class DataTests
 
         UnitStatsProvider.GetHeroNamesList(Elves).Clear();
         Assert.Equal(new[] { "Krotos", "Deidra" }, UnitStatsProvider.GetHeroNamesList(Elves));
+        Assert.Null(UnitStatsProvider.GetUnit(Elves, "Nobody"));
+        Assert.Empty(UnitStatsProvider.GetUnitNamesList(new Faction("humans"), 0));
     }
 
     [Fact]
