@@ -141,6 +141,7 @@ public class WorldTests
         Assert.True(Arena.Human.GetGold() < gold);
         Assert.Empty(Arena.Errors);
     }
+
     [Fact]
     public void InfoWindowsShowEnemyArmyPlaceUnitAndIncome()
     {
