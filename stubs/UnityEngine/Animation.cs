@@ -35,7 +35,6 @@ namespace UnityEngine
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
 
-        public RuntimeAnimatorController() { }
         public RuntimeAnimatorController(params AnimationClip[] clips) { animationClips = clips; }
     }
 

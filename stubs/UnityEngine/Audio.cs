@@ -40,7 +40,6 @@ namespace UnityEngine
         public void Play() { _playing = true; _start = Time.time; }
         public void Stop() { _playing = false; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }
 

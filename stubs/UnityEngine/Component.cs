@@ -15,7 +15,6 @@ namespace UnityEngine
         public bool CompareTag(string t) { return _go.tag == t; }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }

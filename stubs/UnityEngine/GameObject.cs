@@ -13,7 +13,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -72,11 +71,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in _components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components) if (c.GetType().Name == type) return c;
             return null;
         }
         public T[] GetComponents<T>()

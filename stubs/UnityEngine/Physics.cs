@@ -30,7 +30,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-        public Transform transform { get { return collider ? collider.transform : null; } }
     }
 
     public static class Physics

@@ -164,10 +164,9 @@ namespace UnityEngine
         public Mesh mesh { get { return _mesh ? _mesh : (_mesh = new Mesh()); } set { _mesh = value; } }
     }
 
-    // A Component with its own enabled flag, as in Unity; material is this renderer's own copy, never null.
+    // A Component; material is this renderer's own copy, never null.
     public class Renderer : Component
     {
-        public bool enabled = true;
         public bool receiveShadows = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public Material sharedMaterial;

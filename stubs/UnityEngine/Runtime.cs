@@ -87,10 +87,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue) { string v; return Values().TryGetValue(key, out v) && int.TryParse(v, out int r) ? r : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v; return Values().TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
-        }
     }
 
     public static class Screen
