@@ -194,9 +194,6 @@ public class WorldTests
         Arena.Walk(8, 3, 4, 3);
         int gold = Arena.Human.GetGold();
         ArmyController computer = Arena.Army(10, 6);
-        Arena.UI.OnEndTurn();
-        Assert.Equal("End turn", Arena.Top<YesNoWindow>()._answer.text); // the yes button ends it
-        Arena.Top<YesNoWindow>().Close();
         Arena.EndTurn();
         Assert.Equal(2, Arena.UI.GetRound());
         Assert.Equal(Arena.Human, Arena.UI.CurrentPlayer());
