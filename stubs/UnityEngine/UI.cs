@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     public abstract class UIBehaviour : MonoBehaviour
     {
         protected virtual void OnEnable() { }
-        protected virtual void OnDisable() { }
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 

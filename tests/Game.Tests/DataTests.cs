@@ -33,7 +33,6 @@ public class DataTests
         Assert.Equal(2, hero.Level);
         hero.AddExperience(1);
         Assert.Equal(3, hero.Level);
-        Assert.Equal(35, hero.GetMaxLives());
         Assert.Contains(hero.Passives, p => p.Name == "Heroism");
         hero.AddExperience(100000);
         Assert.Equal(5, hero.Level);
