@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MapEditor;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static SceneUi;
 

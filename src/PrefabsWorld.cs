@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Modal;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static SceneUi;
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Object, with Unity's null rules (a destroyed object equals null).
 using System;
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine

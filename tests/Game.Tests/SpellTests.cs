@@ -1,6 +1,5 @@
 // Spells (issue 9): the spell book in battle, each spell kind's effect, and spells and mana on the world map.
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class SpellTests
