@@ -30,6 +30,9 @@ public static partial class Prefabs
         });
         Resources.RegisterPrefab("_unitsEditor/animationEventPinPrefab", () => {
             var pin = Node("pin", null, typeof(Image)).AddComponent<AnimationEventPin>();
+            // Anchored at the timeline's left edge, where time 0 is.
+            var rect = (RectTransform)pin.transform;
+            rect.anchorMin = rect.anchorMax = new Vector2(0f, 0.5f);
             pin._image = pin.GetComponent<Image>();
             pin._pinImage = Add<Image>("head", pin.transform);
             pin._positionLabel = Label("position", pin.transform);

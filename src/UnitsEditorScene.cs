@@ -55,7 +55,11 @@ public static class UnitsEditorScene
         controls._repeatIcon = Button("repeat", controls.transform, controls.Repeat).image;
         Button("addEvent", controls.transform, controls.OnCreateEvent);
         var events = Node("events", controls.transform);
-        ((RectTransform)events.transform).sizeDelta = new Vector2(600, 20);
+        var timeline = (RectTransform)events.transform;
+        timeline.sizeDelta = new Vector2(600, 20);
+        // The lower and upper marks stand at the timeline's two ends.
+        controls._lowerBound.transform.localPosition = new Vector3(timeline.rect.xMin, 0, 0);
+        controls._upperBound.transform.localPosition = new Vector3(timeline.rect.xMax, 0, 0);
         controls._events = events.transform;
         Button("save", panel.transform, panel.OnSaveAnimation);
 

@@ -284,7 +284,10 @@ public class EditorController : MonoBehaviour
         DraggerController dragController = movingObject.GetComponent<DraggerController>();
         // Dropping outside the grid puts the object back on the hexagon it came from.
         if (newPosHexagon == null)
+        {
             newPosHexagon = originHexagon;
+            worldPosition = originHexagon.GetComponent<HexagonController>().GetPosition();
+        }
         if (goc)
         {
             goc.SetField(newPosHexagon, false);

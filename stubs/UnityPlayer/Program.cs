@@ -139,9 +139,10 @@ static class Program
 
     static void Drag(string rest)
     {
-        if (!Split(rest, p => Lookup(p) != null, out string a, out string b)) throw new Exception("usage: drag <path> <toPath>, both existing");
+        if (!Split(rest, p => Lookup(p) != null || Numbers(p, out _, out _), out string a, out string b))
+            throw new Exception("usage: drag <path> <toPath> (or <toX> <toY>, a screen point), the objects existing");
         GameObject from = Find(a);
-        DragAlong(from, At(from), At(Find(b)));
+        DragAlong(from, At(from), Numbers(b, out float x, out float y) ? new Vector2(x, y) : At(Find(b)));
     }
 
     // Pointer down, begin drag, drag in 4 frames with the pointer moving from a to b, pointer up and end drag.

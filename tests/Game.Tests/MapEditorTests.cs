@@ -216,6 +216,19 @@ public class MapEditorTests
         Assert.Equal((Hex(8, 8).gameObject, (GameObjectController)null), (army.GetField(), Hex(5, 5).OccupiedBy));
         Drag(Hex(8, 8).transform.position, new Vector3(-50, 0, -50));
         Assert.Same(Hex(8, 8).gameObject, army.GetField());
+        Place("pineTree1", Hex(11, 10));
+        var pine = Hex(11, 10).GetEnvironment().GetChild(0);
+        Click("toolbar/select");
+        Drag(Hex(11, 10).transform.position, Hex(12, 10).transform.position);
+        Drag(Hex(12, 10).transform.position, new Vector3(-50, 0, -50));
+        Assert.Equal((Hex(12, 10).GetEnvironment(), Hex(12, 10).GetPosition()), (pine.parent, pine.position));
+
+        Ui<Dropdown>("toolbar/mapType").value = 1;
+        var battle = editor.GetBattleMap();
+        var marker = battle.GetHex(5, 5).GetComponentInChildren<DraggerController>().transform;
+        Drag(battle.GetHex(5, 5).transform.position, battle.GetHex(5, 8).transform.position);
+        Drag(battle.GetHex(5, 8).transform.position, new Vector3(-50, 0, -50));
+        Assert.Equal((battle.GetHex(5, 8).transform, battle.GetHex(5, 8).transform.position), (marker.parent, marker.position));
     }
 
     [Fact]

@@ -105,15 +105,14 @@ public class UnitsEditorTests
         Modal.Close();
         Engine.Step(1);
 
-        var start = sound.GetPosition();
-        Input.mousePosition = Vector3.zero;
+        Input.mousePosition = pin.transform.position;
         pin.OnPointerDown(null);
-        Input.mousePosition = new Vector3(97, 0, 0);
+        Input.mousePosition = At("Canvas/animation/controls/upper").position;
         Engine.Step(1);
+        Assert.Equal(Input.mousePosition.x, pin.transform.position.x, 2);
         pin.OnPointerUp(null);
         float t = sound.GetPosition(), length = Controls.GetAnimationLength();
-        Assert.True(t > start);
-        Assert.Equal(System.MathF.Round(t * 30), t * 30, 3);
+        Assert.Equal(System.MathF.Round(length * 30) / 30, t, 3);
         Assert.Equal(600 * t / length, ((RectTransform)pin.transform).anchoredPosition.x, 2);
 
         pin.OnPointerClick(null);
