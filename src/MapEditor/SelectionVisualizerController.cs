@@ -70,7 +70,12 @@ namespace MapEditor
 
             _target = target.GetComponent<GameObjectController>();
             if (_target == null)
+            {
+                // A target without a controller has no army or town to edit.
+                _armySelector.gameObject.SetActive(false);
+                _townSelector.gameObject.SetActive(false);
                 return;
+            }
 
             _bbox.SetTarget(_target.gameObject);
 
@@ -134,6 +139,9 @@ namespace MapEditor
 
         public void OnRotationChange()
         {
+            if (!_target)
+                return;
+
             float rotation = EditorHelper.NeedHexAlign(_target.gameObject) ? AlignRotation(_rotationSlider.value) : _rotationSlider.value;
             _target.transform.rotation = Quaternion.AngleAxis(rotation, Vector3.up);
 
@@ -143,6 +151,9 @@ namespace MapEditor
 
         public void OnScaleChange()
         {
+            if (!_target)
+                return;
+
             float scale = _scaleSlider.value;
             _target.transform.localScale = new Vector3(scale, scale, scale);
 

@@ -109,6 +109,11 @@ public class MapEditorTests
         Place("pineTree1", battle.GetHex(3, 3));
         Assert.Equal(0, editor.transform.Find("worldMap/places").childCount);
         Assert.Equal("pineTree1Prefab", battle.GetHex(3, 3).GetEnvironment().Cast<Transform>().Single().name);
+        Click("toolbar/select");
+        Tap(battle.GetHex(5, 5));
+        Ui<Slider>("selection/rotation").value = 60;
+        Ui<Slider>("selection/scale").value = 1.5f;
+        Assert.Equal((true, false, false), (Canvas.Find("selection").gameObject.activeSelf, Canvas.Find("selection/army").gameObject.activeSelf, Canvas.Find("selection/town").gameObject.activeSelf));
     }
 
     [Fact]
