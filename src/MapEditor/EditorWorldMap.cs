@@ -267,8 +267,10 @@ namespace MapEditor
                 for (int x = 0; x < _height; x++)
                 {
                     Transform env = _grid[y, x].GetEnvironment();
-                    foreach (Transform obj in env)
+                    // Backwards, because moving a child to another hex shifts the later indices.
+                    for (int i = env.childCount - 1; i >= 0; i--)
                     {
+                        Transform obj = env.GetChild(i);
                         EnvironmentController ec = obj.GetComponent<EnvironmentController>();
                         Vector3 worldPos = ec.transform.position;
                         GameObject hexOnPos = GetHexagonObject(worldPos);
