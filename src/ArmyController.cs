@@ -414,8 +414,8 @@ public class ArmyController : MovingUnitController
 
     /// <summary>
     /// Moves count units from one slot to another. A new stack made by UnitStats.Create is expected
-    /// to already hold one unit, so the added count is lowered by one. The source count is not
-    /// checked, so it can reach zero or below.
+    /// to already hold one unit, so the added count is lowered by one. A source emptied this way
+    /// leaves its slot; a larger count is not checked, so the source can go below zero.
     /// </summary>
     public void SplitUnits(int from, int to, int count)
     {
@@ -434,8 +434,8 @@ public class ArmyController : MovingUnitController
             count--;
         }
         _units[to]._desc._count += count;
-        if (_units[to]._desc._count == 0)
-            RemoveUnit(to);
+        if (ufrom._desc._count == 0)
+            RemoveUnit(from);
         WorldUIController.EventOnArmyChanged();
     }
 
