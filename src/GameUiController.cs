@@ -329,6 +329,10 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
 
         _selectedUnit = unit;
         SelectAbility(null);
+        if (moveCamera)
+        {
+            MoveCamera(_selectedUnit);
+        }
     }
 
     public void OnSelectAbility(Ability ability, GameObject unit)
@@ -613,8 +617,8 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
     }
 
     /// <summary>
-    /// MainTarget hits come before Target hits; MainTargets sort farthest first, Targets nearest
-    /// first.
+    /// MainTarget hits come before Target hits, and both before untagged hits; MainTargets sort
+    /// farthest first, Targets nearest first.
     /// </summary>
     private class RayHitsComparer : IComparer<RaycastHit> {
 
@@ -627,7 +631,7 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
             {
                 return h1.distance.CompareTo(h2.distance) * (t1 == "MainTarget" ? -1 : 1);
             }
-            if (t1 == "MainTarget")
+            if (t1 == "MainTarget" || (t1 == "Target" && t2 != "MainTarget"))
             {
                 return -1;
             }
