@@ -13,7 +13,7 @@ public class ModelObjectController : OwnedObjectController {
     /// A replaced model hands its local rotation to the new one so facing survives the swap.
     /// </summary>
     public void SetModel(GameObject model) {
-        var rot = new Quaternion();
+        var rot = Quaternion.identity;
         if (_model) {
             rot = _model.transform.localRotation;
             Destroy(_model);

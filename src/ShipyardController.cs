@@ -23,7 +23,7 @@ public class ShipyardController : VisitablePlaceController
     public void PurchaseShip() {
         // Needs Deserialize to have run first, since _landingHexagon is set only there.
         ShipController ship = ShipController.Create(_landingHexagon.transform);
-        ship.transform.rotation = Quaternion.FromToRotation(ship.transform.position, transform.position);
+        ship.transform.rotation = Quaternion.FromToRotation(Vector3.forward, transform.position - ship.transform.position);
         // Stands on the landing hex as a map ship does, so an army can board it.
         ship.SetField(_landingHexagon.gameObject, true);
     }
