@@ -178,6 +178,9 @@ class GateController : FortificationController
 
     private void Update()
     {
+        // The O, C and H keys play the gate's animations only in debug mode.
+        if (!GameController.GetInstance()._debugMode)
+            return;
         if(Input.GetKeyDown(KeyCode.O))
             GetComponent<Animator>().SetTrigger("Open");
         if (Input.GetKeyDown(KeyCode.C))

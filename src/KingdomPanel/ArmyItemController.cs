@@ -53,6 +53,12 @@ namespace KingdomPanel
                 _moveBarMaterial.SetFloat("_progress", (float)_army.Moves / (float)_army.GetMaxMoves());
         }
 
+        // The item's own material copy goes with the item.
+        private void OnDestroy()
+        {
+            Destroy(_moveBarMaterial);
+        }
+
 
         private void SetIcon(String type)
         {

@@ -34,7 +34,7 @@ namespace Modal {
         protected override void Update() {
             base.Update();
             
-            if (_checkTimeout && (_interval + _startTime < Time.time)) {
+            if (_checkTimeout && !_isClosing && (_interval + _startTime < Time.time)) {
                 Close();
                 // The flag is cleared so Close runs only once.
                 _checkTimeout = false;
