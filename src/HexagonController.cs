@@ -225,11 +225,11 @@ public class HexagonController : MonoBehaviour
         {
             writer.WriteStartElement("environment");
             writer.WriteAttributeString("name", item.name);
-            // Position and scale use Vector3.ToString, which Deserialize reads back through
-            // XmlHelper.GetAttrVector3.
-            writer.WriteAttributeString("position", item.transform.localPosition.ToString());
+            // Position and scale are written in full ("R"; the plain Vector3.ToString rounds to one
+            // decimal), and Deserialize reads them back through XmlHelper.GetAttrVector3.
+            writer.WriteAttributeString("position", item.transform.localPosition.ToString("R"));
             writer.WriteAttributeString("rotation", item.localRotation.eulerAngles.y.ToString());
-            writer.WriteAttributeString("scale", item.localScale.ToString());
+            writer.WriteAttributeString("scale", item.localScale.ToString("R"));
             writer.WriteEndElement();
         }
     }

@@ -360,6 +360,13 @@ public class MapEditorTests
         var editor = Load();
         Ui<Dropdown>("toolbar/mapType").value = 1;
         Place("pineTree1", editor.GetBattleMap().GetHex(3, 3));
+        var spot = editor.GetBattleMap().GetHex(3, 8).transform.position + new Vector3(0.123f, 0, -0.217f);
+        Tap(spot);
+        Click("toolbar/select");
+        Tap(spot);
+        Ui<Slider>("selection/scale").value = 0.66f;
+        var tree = editor.GetBattleMap().GetHex(3, 8).GetEnvironment().GetChild(0);
+        var (position, scale) = (tree.localPosition, tree.localScale);
         Ui<InputField>("mapInfo/name").text = "editorBattleTest";
         string file = Application.dataPath + "/Resources/maps/battle/editorBattleTest.xml";
         try
@@ -369,6 +376,8 @@ public class MapEditorTests
             Assert.Equal(0, editor.GetBattleMap().GetHex(3, 3).GetEnvironment().childCount);
             Click("mapInfo/load");
             Assert.Equal("pineTree1Prefab", editor.GetBattleMap().GetHex(3, 3).GetEnvironment().GetChild(0).name);
+            tree = editor.GetBattleMap().GetHex(3, 8).GetEnvironment().GetChild(0);
+            Assert.Equal((position, scale), (tree.localPosition, tree.localScale));
         }
         finally { File.Delete(file); }
     }
