@@ -40,10 +40,11 @@ public class XmlHelper
 	/// <param name="pathToNode">Path to node.</param>
 	public static XmlNode LoadXmlFromFile(string filePath, string pathToNode = "")
 	{
-		StreamReader config = new StreamReader(filePath);
-		XmlNode result = LoadXmlFromText(config.ReadToEnd(), pathToNode);
-		config.Close();
-		return result;
+		using (StreamReader config = new StreamReader(filePath))
+		{
+			XmlNode result = LoadXmlFromText(config.ReadToEnd(), pathToNode);
+			return result;
+		}
 	}
 
 	/// <summary>
@@ -126,7 +127,7 @@ public class XmlHelper
 
 	public static Color GetAttrColor(XmlNode node, string attrName)
 	{
-		string value = node.Attributes[attrName].Value;
+		string value = node.Attributes[attrName] != null ? node.Attributes[attrName].Value : null;
 		if (value != null)
 		{
 			// Drops five leading characters and the last one, so "RGBA(0.1,0.2,0.3,1)" becomes
