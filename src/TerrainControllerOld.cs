@@ -31,7 +31,7 @@ public class TerrainControllerOld : MonoBehaviour
         // create color map
         _terrains = new Color[5];
         // Index 3 is left at the default all-zero colour, so type 3 paints transparent black.
-        _terrains[0] = new Color(1.5f, 0.0f, 0.0f, 0.0f);
+        _terrains[0] = new Color(1.0f, 0.0f, 0.0f, 0.0f);
         _terrains[1] = new Color(0.0f, 1.0f, 0.0f, 0.0f);
         _terrains[2] = new Color(0.0f, 0.0f, 1.0f, 0.0f);
         _terrains[4] = new Color(0.0f, 0.0f, 0.0f, 1.0f);
