@@ -17,13 +17,17 @@ public class TreeController : EnvironmentController
     string prefabName  = GetPrefabName(treeIndex);
     GameObject tree = UnityHelper.CreatePrefab("worldMap/environment/" + prefabName, null, prefabName);
 
-    MeshFilter fromMesh = tree.GetComponent<MeshFilter>();
-    MeshFilter toMesh   = gameObject.GetComponent<MeshFilter>();
-    toMesh.mesh  = fromMesh.mesh;
-    name = tree.name;
+    // A type with no prefab variants (the deciduous tree) keeps its own mesh and name.
+    if (tree != null)
+    {
+      MeshFilter fromMesh = tree.GetComponent<MeshFilter>();
+      MeshFilter toMesh   = gameObject.GetComponent<MeshFilter>();
+      toMesh.mesh  = fromMesh.mesh;
+      name = tree.name;
 
-    // The temporary prefab only supplies its mesh and name. It is destroyed once they are copied.
-    Destroy(tree);
+      // The temporary prefab only supplies its mesh and name. It is destroyed once they are copied.
+      Destroy(tree);
+    }
 
     transform.localScale = new Vector3(scale, scale, scale);
   }
