@@ -144,8 +144,12 @@ public class SaveGameTableItem : MapTableItem
         SaveGameTableItem component2 = item.GetComponent<SaveGameTableItem>();
         if (type == TableItemController.Type.TURNS)
         {
-            // Turns are compared as strings, so "10" sorts before "9".
-            int num = string.Compare(component._textTurn.text, component2._textTurn.text);
+            // Turns are compared as numbers, so "9" sorts before "10"; text that is no number,
+            // such as "N/A", counts as 0.
+            int turn, turn2;
+            int.TryParse(component._textTurn.text, out turn);
+            int.TryParse(component2._textTurn.text, out turn2);
+            int num = turn.CompareTo(turn2);
             if (num != 0)
             {
                 return num;

@@ -35,7 +35,7 @@ public class WorldMapSize
   }
 
   /// <summary>
-  /// The size class comes from the larger side: up to 32 is S, up to 48 M, up to 64 L, up to 80 XL.
+  /// The size class comes from the larger side: up to 32 is S, up to 48 M, up to 64 L, above it XL.
   /// For example, 40x30 is M.
   /// </summary>
   public WorldMapSize(int width, int height)
@@ -56,7 +56,7 @@ public class WorldMapSize
     {
       _size = Enum.L;
     }
-    else if (maximum <= 80)
+    else
     {
       _size = Enum.XL;
     }
