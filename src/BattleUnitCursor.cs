@@ -29,7 +29,7 @@ public class BattleUnitCursor : ProgressBarCursor
 
 	Transform _countFolder;
 	/// <summary>
-	/// Three digit sprites, so counts of 1000 or more would overrun the array.
+	/// Three digit sprites, so counts of 1000 or more show as 999.
 	/// </summary>
 	SpriteRenderer[] _count = new SpriteRenderer[3];
 
@@ -109,7 +109,7 @@ public class BattleUnitCursor : ProgressBarCursor
 		_countFolder.gameObject.SetActive(value > 1);
 		if(value > 1 && _lastCount != value)
 		{
-			string valueStr = value.ToString();
+			string valueStr = Mathf.Min(value, 999).ToString();
 			int digitsNum = valueStr.Length;
 			// Two-digit numbers are centred, for example 0.7 spacing puts 42 at -0.35 and 0.35; 11
 			// uses a narrower 0.5 spacing.

@@ -71,7 +71,8 @@ public class BattleTests
     public void ArmiesMeetingOpenThePreviewThatStartsTheBattleByHand()
     {
         Arena.Start();
-        Arena.Walk(3, 3, 6, 6);
+        // A stack of 1000 or more shows 999 under it.
+        Arena.Walk(3, 3, 6, 6).GetUnit(1)._count = 1000;
         BattleWindow window = Arena.Top<BattleWindow>();
         Assert.Equal("88%", window._chance.text);
         Assert.True(window._retreatButton.gameObject.activeSelf);
