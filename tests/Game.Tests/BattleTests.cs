@@ -252,17 +252,22 @@ public class BattleTests
     public void PassivesTakeEffectAtTheirTriggers()
     {
         Arena.Start();
-        Set(ArmyOf(Computer), U("undead", "Mummy", 10));
+        Set(ArmyOf(Computer), U("undead", "Mummy", 10), U("orcs", "Efreet"));
         Fight(Set(ArmyOf(Arena.Human), ArmyOf(Arena.Human).GetUnit(0), U("dwarfs", "WyvernRider")));
-        BattleUnitController mummies = Unit(Computer, 0);
+        BattleUnitController mummies = Unit(Computer, 0), efreet = Unit(Computer, 1);
         Place(mummies, 6, 15);
         Order(5, 15, 6, 15);
         Assert.Equal(92, Lives(mummies));
         Order(6, 16, 6, 15);
         Assert.Equal(52, Lives(mummies));
         Place(mummies, 12, 1);
+        // A dead efreet's electric aura hurts nobody.
+        Place(efreet, 6, 15);
+        efreet.Damage(100);
+        int[] lives = { Lives(Unit(Arena.Human, 0)), Lives(Unit(Arena.Human, 1)) };
         EndTurn();
         Assert.Equal(55, Lives(mummies));
+        Assert.Equal(lives, new[] { Lives(Unit(Arena.Human, 0)), Lives(Unit(Arena.Human, 1)) });
     }
 
     [Fact]
