@@ -385,7 +385,10 @@ public class UnitStats : IPassiveSource, IAnnotationParser
 
     public static UnitStats Create(string faction, string type, int count = 1)
     {
-        return UnitStatsProvider.GetUnit(faction, type);
+        UnitStats unit = UnitStatsProvider.GetUnit(faction, type);
+        if (unit != null)
+            unit._count = count;
+        return unit;
     }
 
     public virtual UnitStats Clone()
