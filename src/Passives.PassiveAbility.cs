@@ -329,7 +329,7 @@ public class PassiveAbility : Ability, IPassiveSource
 	/// Helper function for creating a passive.
 	protected virtual PassiveAbility AddPassive (BattleUnitController unit, string passiveName, IPassiveSource source = null, int duration = -1)
 	{
-		var passive = PassiveAbility.Create (passiveName, null);
+		var passive = PassiveAbility.Create (passiveName, source);
 		var buff = passive as BuffPassive;
 		// The duration override is applied only to buffs with a positive duration, and only while
 		// attaching.
