@@ -4,18 +4,20 @@ using UnityEngine;
 // Passive for cowardly units so they always run from battle when they can.
 internal class FrightenedPassive : BuffPassive {
     /// <summary>
-    /// Averages hex coordinates with integer division, but divides by every child, including those
-    /// without a hex; zero children would divide by zero.
+    /// Averages the hex coordinates of the units with a hex, with integer division; with none it
+    /// gives (0, 0).
     /// </summary>
     private int2 FindEnemyCenter(PlayerController enemy) {
         var center = new int2(0,0);
+        var count = 0;
         foreach (Transform child in enemy._battleUnits.transform) {
             var unit = child.GetComponent<BattleUnitController>();
-            if (unit != null && unit.Hex != null)
+            if (unit != null && unit.Hex != null) {
                 center += unit.Hex.GetCoords();
+                count++;
+            }
         }
-        var count = enemy._battleUnits.transform.childCount;
-        return new int2(center.x/count, center.y/count);
+        return count > 0 ? new int2(center.x/count, center.y/count) : center;
     }
 
     private HexagonController FindDesiredHex(BattleUIController ui, BattleUnitController unit, int2 enemyCenter, int moves) {
