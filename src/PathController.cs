@@ -245,6 +245,11 @@ public class PathController : MonoBehaviour
         _lastMovement = 0;
         _lastPath = null;
         foreach (Transform child in transform)
+        {
+            // Move path elements hold their own material copies (CreateMovePath).
+            if (child.name == "pathElement")
+                Destroy(child.GetComponent<Renderer>().sharedMaterial);
             Destroy(child.gameObject);
+        }
     }
 }

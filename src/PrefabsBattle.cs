@@ -78,7 +78,11 @@ public static partial class Prefabs
             Add<SpriteRenderer>("icon", damage._deaths);
             return damage.gameObject;
         });
-        Resources.RegisterPrefab("fx/damage/numberPrefab", () => Node("number", null, typeof(SpriteRenderer)));
+        Resources.RegisterPrefab("fx/damage/numberPrefab", () => {
+            var go = Node("number", null, typeof(SpriteRenderer));
+            go.GetComponent<SpriteRenderer>().sharedMaterial = new Material();
+            return go;
+        });
 
         Resources.RegisterPrefab("battleMap/battleHexagonPrefab", () => {
             var hex = Node("battleHexagon", null, typeof(BattleHexagonController));

@@ -12,7 +12,12 @@ public class ProgressBarCursor : MonoBehaviour
 	{
 		Transform barParent = transform.Find ("bar");
 		MeshRenderer mr = barParent.GetComponent<MeshRenderer>();
-		_material = new Material (mr.material);
+		_material = mr.material;
 		mr.material = _material;
+	}
+
+	void OnDestroy ()
+	{
+		Destroy (_material);
 	}
 }

@@ -20,7 +20,7 @@ namespace FX {
             numberSpriteRenderer.sprite = Resources.Load("icons/numbers/" + value, typeof(Sprite)) as Sprite;
             // The material is copied per digit so that setting its colour does not change the
             // shared material.
-            numberSpriteRenderer.material = new Material(numberSpriteRenderer.material);
+            numberSpriteRenderer.material = new Material(numberSpriteRenderer.sharedMaterial);
             numberSpriteRenderer.material.SetColor("_redColor", color);
         }
         
@@ -60,7 +60,12 @@ namespace FX {
                 }
             }
 
-            // Starts the delayed removal at once, after _destroyDelay seconds.
+            // Starts the delayed removal at once, after _destroyDelay seconds; the digits' material
+            // copies go with it (child 0 of _deaths is the icon).
+            foreach (Transform number in damageEffect._lives)
+                UnityEngine.Object.Destroy(number.GetComponent<SpriteRenderer>().sharedMaterial, damageEffect._destroyDelay);
+            for (int i = 1; i < damageEffect._deaths.childCount; i++)
+                UnityEngine.Object.Destroy(damageEffect._deaths.GetChild(i).GetComponent<SpriteRenderer>().sharedMaterial, damageEffect._destroyDelay);
             damageEffect.Destroy();
             return damageEffect;
         }
