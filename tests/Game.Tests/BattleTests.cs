@@ -1,4 +1,4 @@
-// Battles (issue 8): the jobs of a battle in the arena, played through the battle UI's handlers.
+// Battles: what a battle in the arena does, played through the battle UI's handlers.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Error-log upload (issue 14): ErrorLogUploader against the FTP stand-in stubs/FtpServer, started in-process.
+// Error-log upload: ErrorLogUploader against the FTP stand-in stubs/FtpServer, started in-process.
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Map editor (issue 12): the jobs of the mapEditor scene, driven through the handlers its controls call.
+// Map editor: what the mapEditor scene does, driven through the handlers its controls call.
 using System.IO;
 using System.Linq;
 using MapEditor;

@@ -1,4 +1,4 @@
-// Main menu (issue 5): the jobs of the mainMenu scene, driven by clicks on the objects its builder makes.
+// Main menu: what the mainMenu scene does, driven by clicks on the objects its builder makes.
 using System.IO;
 using System.Linq;
 using System.Xml;

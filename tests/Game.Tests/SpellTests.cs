@@ -1,4 +1,4 @@
-// Spells (issue 9): the spell book in battle, each spell kind's effect, and spells and mana on the world map.
+// Spells: the spell book in battle, each spell kind's effect, and spells and mana on the world map.
 using UnityEngine;
 using Xunit;
 

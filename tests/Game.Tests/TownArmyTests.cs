@@ -1,4 +1,4 @@
-// Towns, armies and heroes (issue 7): the town panel, the army panel and hero growth, played in the
+// Towns, armies and heroes: the town panel, the army panel and hero growth, played in the
 // arena through the handlers the panels' buttons and items call.
 using System.Linq;
 using System.Xml;

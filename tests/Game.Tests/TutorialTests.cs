@@ -1,4 +1,4 @@
-// The tutorial (issue 11): from its menu entry through its steps, the scripted opponent, to its end.
+// The tutorial: from its menu entry through its steps, the scripted opponent, to its end.
 using Tutorial;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,4 @@
-// Units editor (issue 13): the jobs of the unitsEditor scene, driven through the handlers its controls call.
+// Units editor: what the unitsEditor scene does, driven through the handlers its controls call.
 using System.IO;
 using System.Linq;
 using UnitsEditor;
