@@ -81,7 +81,7 @@ namespace MapEditor
 
         private void OnRemoveButtonClicked(Button button)
         {
-            if (_player != false)
+            if (_player)
             {
                 _mapInfo.OnRemovePlayer(_player);
                 Destroy(gameObject);

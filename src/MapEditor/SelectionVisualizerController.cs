@@ -80,29 +80,29 @@ namespace MapEditor
             _bbox.SetTarget(_target.gameObject);
 
             var environment = _target.GetComponent<EnvironmentController>();
-            _scaleSlider.gameObject.SetActive(!!environment);
-            if (!!environment)
+            _scaleSlider.gameObject.SetActive(environment);
+            if (environment)
                 _scaleSlider.value = environment.transform.localScale.x;
 
-            var owned_unit = _target.GetComponent<OwnedObjectController>();
-            bool haveOwner = !!owned_unit && owned_unit.GetOwner() != null;
+            var ownedObject = _target.GetComponent<OwnedObjectController>();
+            bool haveOwner = ownedObject && ownedObject.GetOwner() != null;
             _ownershipDropdown.gameObject.SetActive(haveOwner);
             if (haveOwner)
             {
                 // The dropdown index is the owner's sibling index under the players parent,
                 // matching the option order built in OnPlayersChanged.
-                int ownerIndex = owned_unit.GetOwner().transform.GetSiblingIndex();
+                int ownerIndex = ownedObject.GetOwner().transform.GetSiblingIndex();
                 _ownershipDropdown.value = ownerIndex;
             }
 
             var army = _target.GetComponent<ArmyController>();
-            _armySelector.gameObject.SetActive(!!army);
-            if (!!army)
+            _armySelector.gameObject.SetActive(army);
+            if (army)
                 _armySelector.UpdateArmy(army);
 
             var town = _target.GetComponent<EditorTown>();
-            _townSelector.gameObject.SetActive(!!town);
-            if (!!town)
+            _townSelector.gameObject.SetActive(town);
+            if (town)
                 _townSelector.UpdateTown(town);
 
             // Assigning slider values here triggers OnRotationChange and OnScaleChange, which
@@ -125,12 +125,12 @@ namespace MapEditor
         private float AlignRotation(float rotation)
         {
             int numRotations = 6;
-            float rotationPerOne = 360.0f / (float)numRotations;
+            float rotationPerOne = 360.0f / numRotations;
             // Snaps to the nearest multiple of 60 from -180 to 120, with half a degree of slack.
             // Anything beyond, such as 170, falls through to 180.
             for (int i = -numRotations / 2; i < numRotations / 2; ++i)
             {
-                float deg = (float)i * rotationPerOne;
+                float deg = i * rotationPerOne;
                 if (Mathf.Abs(rotation - deg) < rotationPerOne * 0.5f + 0.5f)
                     return deg;
             }
@@ -170,7 +170,7 @@ namespace MapEditor
             var player = objPlayer.GetComponent<PlayerController>();
 
             var owned = _target.GetComponent<OwnedObjectController>();
-            if (!!owned && !!player)
+            if (owned && player)
                 owned.SetOwner(player);
         }
 

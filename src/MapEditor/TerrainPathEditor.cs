@@ -38,7 +38,7 @@ namespace MapEditor
             var world_hexagon = hexagon.GetComponent<WorldHexagonController>();
             // Only the first child under _paths is inspected, so a hexagon crossed by several
             // paths selects the first one.
-            if (!!world_hexagon && world_hexagon._paths.transform.childCount > 0)
+            if (world_hexagon && world_hexagon._paths.transform.childCount > 0)
             {
                 var path_controller = world_hexagon._paths.GetChild(0);
                 var path_element = path_controller.GetComponent<TerrainPathElement>();
