@@ -163,17 +163,17 @@ namespace MapEditor
             if (hexagon._paths.childCount > 0)
                 return;
 
-            int num = 0;
+            int treeCount = 0;
             foreach (Transform child in hexagon.GetEnvironment())
             {
                 TreeController tc = child.GetComponent<TreeController>();
                 if (tc == null)
                     continue;
-                ++num;
+                ++treeCount;
             }
             string name = GetTreeFamilyName(hexagon) + "Tree1Prefab";
             // Tops up to one tree per hex, so painting an already wooded hex adds nothing.
-            for (; num < 1; num++)
+            for (; treeCount < 1; treeCount++)
             {
                 // Offsets the tree by up to 0.35 on x and z from the hex position, always towards
                 // the positive side.

@@ -99,9 +99,9 @@ namespace MapEditor
                     foreach (var name in names)
                         _name.options.Add(new Dropdown.OptionData() { text = name });
 
-                    List<string> models = UnitStatsProvider.GetHeroNamesList(faction);
-                    foreach (var model in models)
-                        _name.options.Add(new Dropdown.OptionData() { text = model });
+                    List<string> heroes = UnitStatsProvider.GetHeroNamesList(faction);
+                    foreach (var hero in heroes)
+                        _name.options.Add(new Dropdown.OptionData() { text = hero });
                 }
 
                 // Resetting to option 0 raises a change event that runs OnTypeDropDownChange. When
@@ -119,10 +119,10 @@ namespace MapEditor
 
         private int GetTypeDropdownIndex(string type)
         {
-            foreach (var raceOption in _name.options)
+            foreach (var option in _name.options)
             {
-                if (raceOption.text == type)
-                    return _name.options.IndexOf(raceOption);
+                if (option.text == type)
+                    return _name.options.IndexOf(option);
             }
             return 0;
         }
