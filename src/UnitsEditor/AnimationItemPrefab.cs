@@ -23,18 +23,18 @@ namespace UnitsEditor
         /// </summary>
         public static AnimationItemPrefab Create(AnimationDropdown dropdown, AnimationClip clip)
         {
-            GameObject itemPrefab = UnityHelper.CreatePrefab("_unitsEditor/animationItemPrefab", dropdown._items, clip.name);
-            itemPrefab.transform.localPosition = Vector3.zero;
-            itemPrefab.transform.localScale = Vector3.one;
+            GameObject itemObject = UnityHelper.CreatePrefab("_unitsEditor/animationItemPrefab", dropdown._items, clip.name);
+            itemObject.transform.localPosition = Vector3.zero;
+            itemObject.transform.localScale = Vector3.one;
 
-            AnimationItemPrefab items = itemPrefab.GetComponent<AnimationItemPrefab>();
-            items._dropdown = dropdown;
-            items._clip = clip;
+            AnimationItemPrefab item = itemObject.GetComponent<AnimationItemPrefab>();
+            item._dropdown = dropdown;
+            item._clip = clip;
             // Valid icon starts white for every item.
-            items._iconValid.color = Color.white;
-            items._label.text = clip.name;
+            item._iconValid.color = Color.white;
+            item._label.text = clip.name;
 
-            return items;
+            return item;
         }
 
         public void OnSelect()
