@@ -22,10 +22,10 @@ namespace MapEditor
             // with the child index equal to the army slot index.
             for (int i = 0; i < ArmyController.MaxUnitCount; ++i)
             {
-                var unitController = transform.GetChild(i);
-                var unit = unitController.GetComponent<UnitSelectionController>();
+                var slot = transform.GetChild(i);
+                var selection = slot.GetComponent<UnitSelectionController>();
                 var stats = _army.GetUnit(i);
-                unit.UpdateUnit(stats);
+                selection.UpdateUnit(stats);
             }
         }
 

@@ -25,9 +25,9 @@ namespace MapEditor
         public static PlayerSlotController Create(
             Transform parent, PlayerController player, MapInfoController mapInfo)
         {
-            var objPlayer = UnityHelper.CreatePrefab("mapEditor/playerPrefab", parent, player.name);
-            objPlayer.transform.localScale = new Vector3(1, 1, 1);
-            var slot = objPlayer.GetComponent<PlayerSlotController>();
+            var slotObject = UnityHelper.CreatePrefab("mapEditor/playerPrefab", parent, player.name);
+            slotObject.transform.localScale = new Vector3(1, 1, 1);
+            var slot = slotObject.GetComponent<PlayerSlotController>();
             slot._mapInfo = mapInfo;
             // The label counts from the parent's current child count minus two. With a parent
             // holding 4 children, the label is "player2".
