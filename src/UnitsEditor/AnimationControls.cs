@@ -88,8 +88,8 @@ namespace UnitsEditor {
 			var nsURI = document.DocumentElement.NamespaceURI;
 			var eventNodes = new List<XmlNode>();
 			foreach (Transform child in _events) {
-				var animEvt = child.GetComponent<AnimationEventPin>();
-				var soundEvt = animEvt.GetEvent() as SoundEvent;
+				var pin = child.GetComponent<AnimationEventPin>();
+				var soundEvt = pin.GetEvent() as SoundEvent;
 				var childNode = document.CreateNode(XmlNodeType.Element, "sound", nsURI);
 				childNode.Attributes.Append(CreateAttribute(document, "position", soundEvt.GetPosition().ToString()));
 				// The name is saved without extension and read back through GetClip.
