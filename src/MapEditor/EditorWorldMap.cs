@@ -113,11 +113,11 @@ namespace MapEditor
 
         public void RandomizeTrees()
         {
-            for (int y = 0; y < _width; y++)
+            for (int col = 0; col < _width; col++)
             {
-                for (int x = 0; x < _height; x++)
+                for (int row = 0; row < _height; row++)
                 {
-                    WorldHexagonController hexagon = _grid[y, x].GetComponent<WorldHexagonController>();
+                    WorldHexagonController hexagon = _grid[col, row].GetComponent<WorldHexagonController>();
                     Transform environment = hexagon.GetEnvironment();
                     foreach (Transform obj in environment)
                     {
@@ -262,11 +262,11 @@ namespace MapEditor
         /// </summary>
         public void FixEnvironment()
         {
-            for (int y = 0; y < _width; y++)
+            for (int col = 0; col < _width; col++)
             {
-                for (int x = 0; x < _height; x++)
+                for (int row = 0; row < _height; row++)
                 {
-                    Transform env = _grid[y, x].GetEnvironment();
+                    Transform env = _grid[col, row].GetEnvironment();
                     // Backwards, because moving a child to another hex shifts the later indices.
                     for (int i = env.childCount - 1; i >= 0; i--)
                     {
