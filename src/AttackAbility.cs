@@ -125,9 +125,9 @@ abstract public class AttackAbility : UnitAbility
         {
             // Any occupant without a TargetController counts as blocking, and so does a living
             // target.
-            bool enemy = unit.GetComponent<TargetController>() == null || unit.GetComponent<TargetController>().IsDead() == false;
+            bool blocking = unit.GetComponent<TargetController>() == null || unit.GetComponent<TargetController>().IsDead() == false;
             bool isFirstNonFortification = isFirst && unit.GetComponent<FortificationController>() == null;
-            if (enemy == true && isFirstNonFortification == false)
+            if (blocking == true && isFirstNonFortification == false)
             {
                 return true;
             }
@@ -192,9 +192,9 @@ abstract public class AttackAbility : UnitAbility
 
     virtual public int CalcNumAttacks(BattleUnitController attacker, int additionalExhaust = 0)
     {
-        int num = attacker.GetActionPoints(additionalExhaust);
+        int attacks = attacker.GetActionPoints(additionalExhaust);
         // Double strike strikes twice for each action point.
-        return attacker.HasPassive<DoubleStrike>() ? 2 * num : num;
+        return attacker.HasPassive<DoubleStrike>() ? 2 * attacks : attacks;
     }
 
     virtual public IAction CreateAttackAction(BattleUnitController attacker, BattleUnitController target, int damage)

@@ -34,7 +34,7 @@ public class BattleDefeatWindow : CallbackWindow
     /// </summary>
     protected bool SetArmy(ArmyController army)
     {
-        bool didIsengage = false;
+        bool anyLosses = false;
         int index = 0;
         List<ArmyController.ArmyUnit> units = army.GetUnits();
         foreach (var unit in units)
@@ -61,12 +61,12 @@ public class BattleDefeatWindow : CallbackWindow
                 Text count = slot.Find("count").GetComponent<Text>();
                 count.text = "-" + delta.ToString();
 
-                didIsengage = true;
+                anyLosses = true;
 
                 index++;
             }
         }
 
-        return didIsengage;
+        return anyLosses;
     }
 }

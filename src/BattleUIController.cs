@@ -369,19 +369,19 @@ public class BattleUIController : GameUIController
 			new int2( 2, 0)
 		};
 	
-		int pos = 0;
-		List<ArmyController.ArmyUnit> lst = army.GetUnits();
-		foreach(ArmyController.ArmyUnit desc in lst)
+		int slot = 0;
+		List<ArmyController.ArmyUnit> units = army.GetUnits();
+		foreach(ArmyController.ArmyUnit desc in units)
 		{
 			if(desc != null)
 			{
-				int2 pos2 = positions[pos];
-				pos2.y *= turnOver ? -1 : 1;
+				int2 offset = positions[slot];
+				offset.y *= turnOver ? -1 : 1;
 				
-				BattleUnitController unit = BattleUnitController.CreateNew(desc._desc, _playground.GetHex(x + pos2.x, y + pos2.y), army.GetOwner());
+				BattleUnitController unit = BattleUnitController.CreateNew(desc._desc, _playground.GetHex(x + offset.x, y + offset.y), army.GetOwner());
 				unit.TurnToDirection(turnOver ? Vector3.forward : Vector3.back);
 			}
-			++pos;
+			++slot;
 		}
 	}
 

@@ -12,12 +12,12 @@ public class BattleUnitCursor : ProgressBarCursor
 		GameObject cursorPrefab = UnityHelper.CreatePrefab("cursors/battleUnitCursor/battleUnitCursorPrefab", unit.transform);
 		cursorPrefab.transform.localPosition = Vector3.zero;
 
-		BattleUnitCursor obj = cursorPrefab.GetComponent<BattleUnitCursor>();
-		obj._unit = unit;
-		obj._color = color;
-		obj._animator = cursorPrefab.GetComponent<Animator>();
-		obj.Initialize();
-		return obj;
+		BattleUnitCursor cursor = cursorPrefab.GetComponent<BattleUnitCursor>();
+		cursor._unit = unit;
+		cursor._color = color;
+		cursor._animator = cursorPrefab.GetComponent<Animator>();
+		cursor.Initialize();
+		return cursor;
 	}
 
 	BattleUnitController _unit;

@@ -23,10 +23,10 @@ public class BattleVictoryWindow : BattleDefeatWindow
     {
         BattleVictoryWindow modal = ModalWindow.CreateModal<BattleVictoryWindow>("battleVictoryWindowPrefab");
 
-        bool didEngage = modal.SetArmy(army);
+        bool anyLosses = modal.SetArmy(army);
         modal._mainText.text = Localization.Get("$GUI_MODAL_BATTLE_VICTORY", enemyArmy.GetOwner());
         // The losses text shows only when no unit lost anyone.
-        modal._lossesText.gameObject.SetActive(!didEngage);
+        modal._lossesText.gameObject.SetActive(!anyLosses);
 
         UnitStats hero = army.GetHero();
         bool hasHero = (hero != null && !hero.IsDead());

@@ -5,13 +5,13 @@ class ChargeAttackAbility : MeeleAttackAbility
 {
     private bool ChargeActive(UnitStats attacker, Path path)
     {
-        int dist = path != null ? path._path.Count : 0;
+        int pathLength = path != null ? path._path.Count : 0;
         // Speed means moves per action point, using integer division: 6 moves with 2 points gives
         // 3. The charge needs a path of at least that many hexes.
         int speed = attacker.GetMaxMoves() / attacker.GetMaxActionPoints();
-        BattleUnitController tg = Ability.GetOccupyingObject<BattleUnitController>(path != null ? path.Last() : null);
+        BattleUnitController target = Ability.GetOccupyingObject<BattleUnitController>(path != null ? path.Last() : null);
         // The charge needs a unit at the end of the path that is not the attacker itself.
-        return tg != null && tg._stats != attacker && dist >= speed;
+        return target != null && target._stats != attacker && pathLength >= speed;
     }
 
     override protected int CalcBaseDamage(AttackContext ac)
@@ -21,10 +21,10 @@ class ChargeAttackAbility : MeeleAttackAbility
         return damage + (this.ChargeActive(ac.attacker, ac.path) ? 3 : 0);
     }
 
-    override protected bool CanBeCountered(UnitStats attacker, UnitStats tg, Path path)
+    override protected bool CanBeCountered(UnitStats attacker, UnitStats target, Path path)
     {
         // A charging attack can never be countered.
-        return base.CanBeCountered(attacker, tg, path) &&
+        return base.CanBeCountered(attacker, target, path) &&
                this.ChargeActive(attacker, path) == false;
     }
 

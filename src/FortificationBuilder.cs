@@ -14,14 +14,14 @@ public class FortificationBuilder {
 
 	public GameObjectController AddStructure(string type, string name)
 	{
-		GameObject objPrefab = (GameObject)Resources.Load("battleMap/fortification/" + type + "/" + name + "Prefab");
+		GameObject prefab = (GameObject)Resources.Load("battleMap/fortification/" + type + "/" + name + "Prefab");
 
 		Transform parent = name == "gate" ? _owner._battleUnits : _owner._fortification;
 
-		GameObject gameObj = UnityHelper.CreatePrefab(objPrefab, parent);
-		GameObjectController obj = gameObj.GetComponent<GameObjectController>();
-		BattleUnitController tower = gameObj.GetComponent<BattleUnitController>();
-		if(tower != null)
+		GameObject gameObj = UnityHelper.CreatePrefab(prefab, parent);
+		GameObjectController structure = gameObj.GetComponent<GameObjectController>();
+		BattleUnitController unit = gameObj.GetComponent<BattleUnitController>();
+		if(unit != null)
 		{
 			string assetName = string.Empty;
 			if(name == "tower")
@@ -33,10 +33,10 @@ public class FortificationBuilder {
 			else if(name.StartsWith("barricade"))
 				assetName = "Wall";
 
-			tower.SetOwner(_owner);
-			tower.SetUnitStats(ConfigStatsProvider.GetFortification(type, assetName));
+			unit.SetOwner(_owner);
+			unit.SetUnitStats(ConfigStatsProvider.GetFortification(type, assetName));
 		}
-		return obj;
+		return structure;
 	}
 
 	private void ProcessHexParams(XmlNode node, MapController map)
@@ -55,20 +55,20 @@ public class FortificationBuilder {
 		{
 			string name = XmlHelper.GetAttr(child, "name", null);
 
-			GameObjectController obj = null;
+			GameObjectController structure = null;
 			if(child.Name == "structure")
-				obj = AddStructure(_name, name);
+				structure = AddStructure(_name, name);
 			else if(child.Name == "other")
-				obj = AddStructure("other", name);
+				structure = AddStructure("other", name);
 			else if (child.Name == "hexParams")
 			{
 				ProcessHexParams(child, map);
 			}
 
-			if (obj == null)
+			if (structure == null)
 				continue;
 
-			obj.Deserialize(child, map);
+			structure.Deserialize(child, map);
 		}
 
 	}

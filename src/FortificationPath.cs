@@ -34,7 +34,7 @@ public class FortificationPath : MapPath {
         // The map is expected on the grandparent of the path object.
         MapController map = transform.parent.parent.GetComponent<MapController>();
 
-        int ctr = 0;
+        int wallIndex = 0;
         for (int i = 0; i < _points.Count; ++i)
         {
             PathControlPoint prev = i > 0 ? _points[i - 1] : null;
@@ -53,16 +53,16 @@ public class FortificationPath : MapPath {
             for (int j = 1; j < path._path.Count - 1; ++j)
             {
                 // Only walls after the first in a segment are linked to the previous one.
-                CreateWall(path._path[j], direction, ctr, j > 1);
-                ++ctr;
+                CreateWall(path._path[j], direction, wallIndex, j > 1);
+                ++wallIndex;
             }
         }
     }
 
     public override void DestroyGeometry()
     {
-        foreach (FortificationController c in _walls)
-            Destroy(c.gameObject);
+        foreach (FortificationController wall in _walls)
+            Destroy(wall.gameObject);
 
         _walls.Clear();
     }

@@ -35,10 +35,10 @@ public class HeroStats : UnitStats {
     {
         switch (node.Name) {
             case "levelUp":
-                var passive = LevelBonus.Create(node);
+                var levelBonus = LevelBonus.Create(node);
                 // Dictionary.Add throws on a second levelUp node with the same level, so each
                 // level may hold one bonus only.
-                _levelBonuses.Add(XmlHelper.GetAttrInt(node, "level", 0), passive);
+                _levelBonuses.Add(XmlHelper.GetAttrInt(node, "level", 0), levelBonus);
                 break;
                 
             default:
@@ -101,8 +101,8 @@ public class HeroStats : UnitStats {
         for (int level = _level + 1; level <= 5; level++) {
             if (!_levelBonuses.ContainsKey(level))
                 continue;
-            var passive = _levelBonuses[level];
-            foreach (var passiveAbility in passive.GetPassives()) {
+            var levelBonus = _levelBonuses[level];
+            foreach (var passiveAbility in levelBonus.GetPassives()) {
                 passives.Add(new Tuple<int, PassiveAbility>(level, passiveAbility));
             }
         }

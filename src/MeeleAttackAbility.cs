@@ -128,7 +128,7 @@ public class MeeleAttackAbility : AttackAbility
         }
     }
 
-    protected virtual bool CanBeCountered(UnitStats attacker, UnitStats tg, Path path)
+    protected virtual bool CanBeCountered(UnitStats attacker, UnitStats target, Path path)
     {
         return _canBeCountered;
     }

@@ -15,10 +15,10 @@ public class EffectAction : MonoBehaviour, IAction
     /// </summary>
     public static EffectAction Create(string name, Transform parent, GameUIController.EventHandler actionCallback = null)
     {
-        GameObject obj = UnityHelper.CreatePrefab("fx/" + name + "/effectPrefab", parent);
-        obj.transform.position = parent.position;
-        EffectAction action = obj.AddComponent<EffectAction>();
-        action._animator = obj.GetComponent<Animator>();
+        GameObject effect = UnityHelper.CreatePrefab("fx/" + name + "/effectPrefab", parent);
+        effect.transform.position = parent.position;
+        EffectAction action = effect.AddComponent<EffectAction>();
+        action._animator = effect.GetComponent<Animator>();
         action._onActionCallback = actionCallback;
         return action;
     }

@@ -14,15 +14,15 @@ public class MoveOrBattleAbility : WorldMoveAbility
 			return AbilityReturn.Failed;
 
 		ArmyController selArmy = ui.SelectedUnit().GetComponent<ArmyController>();
-		ArmyController myArmy = Ability.GetOccupyingObject<ArmyController>(hex.gameObject);
+		ArmyController targetArmy = Ability.GetOccupyingObject<ArmyController>(hex.gameObject);
 		// A friendly army that cannot absorb the selected one refuses the move and posts a news
 		// item to its owner.
-		if (selArmy && myArmy)
+		if (selArmy && targetArmy)
 		{
 			// Clicking the selected army's own hex lets the UI drop the selection.
-			if (myArmy == selArmy)
+			if (targetArmy == selArmy)
 				return AbilityReturn.CanDeselect;
-			if (myArmy && myArmy.GetOwner() == ui.SelectedUnit().GetOwner() && !myArmy.CanAbsorb (selArmy))
+			if (targetArmy && targetArmy.GetOwner() == ui.SelectedUnit().GetOwner() && !targetArmy.CanAbsorb (selArmy))
 			{
 				PlayerController owner = selArmy.GetOwner ();
 				owner.AddNews(Localization.Get("$GUI_MODAL_JOIN_ARMIES_UNABLE"), owner);
@@ -31,7 +31,7 @@ public class MoveOrBattleAbility : WorldMoveAbility
 		}
 
 		// An occupied target hex is planned as a battle path, an empty one as a plain move.
-		bool result = this.FindAndAssignPath(ui, hex, myArmy != null ? Path.PathType.MEELE : Path.PathType.MOVE);
+		bool result = this.FindAndAssignPath(ui, hex, targetArmy != null ? Path.PathType.MEELE : Path.PathType.MOVE);
 		return result ? AbilityReturn.Success : AbilityReturn.CanDeselect;
 	}
 
@@ -64,23 +64,23 @@ public class MoveOrBattleAbility : WorldMoveAbility
 		WorldHexagonController hex = this.GetSelectionHex (selection);
 		MovingUnitController selUnit = ui.SelectedUnit ();
 		ArmyController selArmy = selUnit.gameObject.GetComponent<ArmyController>();
-		ArmyController myArmy = Ability.GetOccupyingObject<ArmyController>(hex.gameObject);
+		ArmyController targetArmy = Ability.GetOccupyingObject<ArmyController>(hex.gameObject);
 
 		if (!selArmy.SomeActive())
 			return AbilityReturn.Failed;
-		if (selArmy == myArmy)
+		if (selArmy == targetArmy)
 			return AbilityReturn.Failed;
 
 		// -1 marks "no target army", so the adjacency check below never passes on an empty hex.
-		float d = myArmy ? MapController.FlyDistance(selUnit.Hex, myArmy.Hex) : -1;
+		float distance = targetArmy ? MapController.FlyDistance(selUnit.Hex, targetArmy.Hex) : -1;
 
-		if (myArmy != null && d <= 1)
-			return DoActionTargetInRange (myArmy, ui);
+		if (targetArmy != null && distance <= 1)
+			return DoActionTargetInRange (targetArmy, ui);
 
 		if (selUnit.SelectedPath != null)
 		{
             GameUIController.ActionHandler onFinished = null;
-            if (myArmy)
+            if (targetArmy)
             {
                 // The last step would enter the occupied hex, so the path stops one hex short and
                 // the battle or merge runs from there.
@@ -89,13 +89,13 @@ public class MoveOrBattleAbility : WorldMoveAbility
                 {
                     // Only a move that finished next to the target triggers the battle or merge;
                     // an interrupted move does nothing more.
-                    if (state == ActionState.Finished && MapController.FlyDistance(selUnit.Hex, myArmy.Hex) <= 1)
-                        DoActionTargetInRange(myArmy, ui);
+                    if (state == ActionState.Finished && MapController.FlyDistance(selUnit.Hex, targetArmy.Hex) <= 1)
+                        DoActionTargetInRange(targetArmy, ui);
                 };
             }
 			AbilityReturn moveResult = DoMove (selUnit, selUnit.SelectedPath, ui, onFinished);
 			// With a target army the result is always Success, whatever the move returned.
-			return myArmy ? AbilityReturn.Success : moveResult;
+			return targetArmy ? AbilityReturn.Success : moveResult;
 		}
 		return AbilityReturn.Success;
 	}

@@ -66,8 +66,8 @@ public class AuraPassive : PassiveAbility {
             return;
         map.ForHexesAround<HexagonController>(center, _distance,
             hex => {
-                var go = hex.OccupiedBy;
-                var target = go ? go as BattleUnitController : null;
+                var occupant = hex.OccupiedBy;
+                var target = occupant ? occupant as BattleUnitController : null;
                 if (!target || target.IsDead())
                     return false;
                 // Range(0, 100) yields 0 to 99, so a Percentage of 100 or more always passes and 0
@@ -121,8 +121,8 @@ public class ElectricAuraPassive : AuraPassive {
             return;
         map.ForHexesAround<HexagonController>(center, 2,
             hex => {
-                var go = hex.OccupiedBy;
-                var target = go ? go as BattleUnitController : null;
+                var occupant = hex.OccupiedBy;
+                var target = occupant ? occupant as BattleUnitController : null;
                 if (!target || target.IsDead() || target.GetOwner() == unit.GetOwner())
                     return false;
                 if (UnityEngine.Random.Range(0, 100) >= _percentage)
@@ -167,8 +167,8 @@ public class NecromanticAuraPassive : AuraPassive {
                 if (hex.OccupiedBy != null)
                     return false;
                 // Assumes every hex on this map is a BattleHexagonController.
-                var corp = (hex as BattleHexagonController);
-                if (corp.GetTopCorpse() == null)
+                var battleHex = (hex as BattleHexagonController);
+                if (battleHex.GetTopCorpse() == null)
                     return false;
                 abi.DoEffect(hex.gameObject, gc._ui, () => {
                     abi.Raise(unit.GetOwner(), hex);

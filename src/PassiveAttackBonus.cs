@@ -86,8 +86,8 @@ internal class Heroism : AttackBonusPassive {
 internal class VerminHunter : AttackBonusPassive {
     public override int CalcBonusAttack(AttackContext ac, int baseAttack) {
         // Only targets of level 1 grant the flat bonus.
-        int ban = ac.target.Level == 1 ? _attackBonus : 0;
-        return base.CalcBonusAttack(ac, baseAttack) + ban;
+        int levelOneBonus = ac.target.Level == 1 ? _attackBonus : 0;
+        return base.CalcBonusAttack(ac, baseAttack) + levelOneBonus;
     }
 }
 

@@ -145,8 +145,8 @@ public class OnDamagePassive : DeepCopyPassive {
             self.Heal(_healSelf);
         }
         if (_effect != string.Empty) {
-            var e2 = FX.Effect.Create(self, _effect, "effect");
-            e2.Destroy();
+            var effect = FX.Effect.Create(self, _effect, "effect");
+            effect.Destroy();
         }
         // Triggering restarts the full cooldown.
         if (_coolDown > 0) {

@@ -18,7 +18,7 @@ public class PathController : MonoBehaviour
         int vertices = (segments + 1) * 2;
         Mesh mesh = new Mesh();
         mesh.name = "RangedPathMesh";
-        Vector3[] verticesB = new Vector3[vertices];
+        Vector3[] positions = new Vector3[vertices];
         Vector2[] uvs = new Vector2[vertices];
         int[] triangles = new int[segments * 6];
 
@@ -31,11 +31,11 @@ public class PathController : MonoBehaviour
 
             // The strip widens from a third of the radius at the shooter to the full radius at the
             // target.
-            float radiusF = Mathf.Lerp(0.33f, 1, t);
-            float radius = radiusF * _rangedPathRadius;
+            float radiusScale = Mathf.Lerp(0.33f, 1, t);
+            float radius = radiusScale * _rangedPathRadius;
             int vertex = i * 2;
-            verticesB[vertex] = new Vector3 (-radius, height, dist);
-            verticesB[vertex + 1] = new Vector3 (radius, height, dist);
+            positions[vertex] = new Vector3 (-radius, height, dist);
+            positions[vertex + 1] = new Vector3 (radius, height, dist);
             uvs[vertex] = new Vector2 (t, 0);
             uvs[vertex + 1] = new Vector2 (t, 1);
         }
@@ -50,7 +50,7 @@ public class PathController : MonoBehaviour
         }
 
 
-        mesh.vertices = verticesB;
+        mesh.vertices = positions;
         mesh.uv = uvs;
         mesh.triangles = triangles;
         mesh.RecalculateNormals ();
@@ -103,13 +103,13 @@ public class PathController : MonoBehaviour
     OwnedObjectController GetBlockingObject(HexagonController hex)
     {
         // An occupant with an owner comes first; otherwise a world hex may report its guard.
-        OwnedObjectController o = hex != null && hex.OccupiedBy != null ? hex.OccupiedBy.GetComponent<OwnedObjectController>() : null;
-        if (o == null)
+        OwnedObjectController blocker = hex != null && hex.OccupiedBy != null ? hex.OccupiedBy.GetComponent<OwnedObjectController>() : null;
+        if (blocker == null)
         {
             WorldHexagonController worldHex = hex.GetComponent<WorldHexagonController>();
-            o = worldHex != null ? worldHex.GuardedBy : null;
+            blocker = worldHex != null ? worldHex.GuardedBy : null;
         }
-        return o;
+        return blocker;
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ public class PathController : MonoBehaviour
         OwnedObjectController lastAttacked = null;
         // Holds whether the previous step was reachable; at step 1 a battle unit uses its action
         // points instead.
-        bool foundFirstBlockage = true;
+        bool previousReachable = true;
         bool moveEndBlocked = GetBlockingObject (path.Get(len - 1));
         int totalRequired = 0;
 
@@ -145,7 +145,7 @@ public class PathController : MonoBehaviour
             HexagonController hex = path.Get(i);
             OwnedObjectController blockedBy = GetBlockingObject (hex);
             bool isBlocked = blockedBy != null;
-            bool isAlive = unit.Moves - totalRequired >= 0;
+            bool isReachable = unit.Moves - totalRequired >= 0;
             // True for anything that is not an army, which is then treated as a
             // BattleUnitController.
             bool isUnit = unit.GetComponent<ArmyController>() == null;
@@ -155,7 +155,7 @@ public class PathController : MonoBehaviour
             if (i == len - 1)
             {
                 prefabName = "moveEndPrefab";
-                if (!isUnit && !isAlive && !isBlocked)
+                if (!isUnit && !isReachable && !isBlocked)
                 {
                     WoodenPinController.Create(transform, hex.GetPosition(), path.CalcNumTurns(unit));
                 }
@@ -171,27 +171,27 @@ public class PathController : MonoBehaviour
                 }
             }
 
-            GameObject e = UnityHelper.CreatePrefab("path/" + prefabName, transform, "pathElement");
-            e.transform.position = hex.GetPosition();
-            e.transform.localPosition += new Vector3(0, 0.05f, 0);
-            var renderer = e.GetComponent<Renderer>();
+            GameObject element = UnityHelper.CreatePrefab("path/" + prefabName, transform, "pathElement");
+            element.transform.position = hex.GetPosition();
+            element.transform.localPosition += new Vector3(0, 0.05f, 0);
+            var renderer = element.GetComponent<Renderer>();
             renderer.material = new Material(movePathElement);
 
-            string color = isAlive ? "Yellow" : "Gray";
+            string color = isReachable ? "Yellow" : "Gray";
 
             if (isUnit)
             {
-                e.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                var unitB = unit as BattleUnitController;
-                var mainAttackAbility = unitB.MainAttackAbility as AttackAbility;
+                element.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                var battleUnit = unit as BattleUnitController;
+                var mainAttackAbility = battleUnit.MainAttackAbility as AttackAbility;
                 if (i == 1)
-                    foundFirstBlockage = unitB.GetActionPoints(0) > 0;
+                    previousReachable = battleUnit.GetActionPoints(0) > 0;
                 bool nextIsUnit = i == len - 1 && isBlocked;
                 // When the end hex holds a unit, its own move cost is taken off before counting
                 // attacks.
                 int movesLeft = nextIsUnit ? totalRequired - hex.MoveCost(null) : totalRequired;
 
-                int numAttacks = isAlive ? mainAttackAbility.CalcNumAttacks(unitB, movesLeft) : nextIsUnit && foundFirstBlockage ? 1 : 0;
+                int numAttacks = isReachable ? mainAttackAbility.CalcNumAttacks(battleUnit, movesLeft) : nextIsUnit && previousReachable ? 1 : 0;
 
                 // 0 attacks gray, 1 orange, 3 green, anything else yellow.
                 switch(numAttacks)
@@ -208,7 +208,7 @@ public class PathController : MonoBehaviour
             }
 
             renderer.material.mainTexture = Resources.Load<Texture>("path/moveElement" + color);
-            foundFirstBlockage = isAlive;
+            previousReachable = isReachable;
         }
     }
 
@@ -223,10 +223,10 @@ public class PathController : MonoBehaviour
         {
             if (path._type == Path.PathType.RANGED)
             {
-                var unitB = unit.GetComponent<BattleUnitController>();
-                bool isBlockable = !unitB.HasPassive<GuidedArrows>() && !AttackAbility.ShootingFromHigherGround(path);
+                var battleUnit = unit.GetComponent<BattleUnitController>();
+                bool isBlockable = !battleUnit.HasPassive<GuidedArrows>() && !AttackAbility.ShootingFromHigherGround(path);
 
-                if (unitB.GetActionPoints(0) > 0)
+                if (battleUnit.GetActionPoints(0) > 0)
                     CreateRangedPath(ui, path, isBlockable);
             }
             else if (path._type == Path.PathType.MEELE || path._type == Path.PathType.MOVE)

@@ -93,8 +93,8 @@ public class RangedAttackAction : UnitAction
         bool animIsPlaying = info.IsName ("Attack") || _unit.Animator.GetBool ("Attack");
         // Requiring that the projectile was created stops the action counting as finished before
         // the attack frame fires.
-        bool pIsFinished = _projectileCreated && _projectile == null;
-        bool finished = !animIsPlaying && pIsFinished;
+        bool projectileFinished = _projectileCreated && _projectile == null;
+        bool finished = !animIsPlaying && projectileFinished;
         return finished;
     }
 }

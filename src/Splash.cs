@@ -28,8 +28,8 @@ public class Splash : PassiveAbility
 	private void SplashHexAttack (HexagonController hex, BattleUnitController attacker, BattleUnitController originalTarget, int damage, DamageType damageType)
 	{
 		var mainAttackAbility = attacker.MainAttackAbility as AttackAbility;
-		var anyObject = hex.OccupiedBy;
-		var target = anyObject ? anyObject as BattleUnitController : null;
+		var occupant = hex.OccupiedBy;
+		var target = occupant ? occupant as BattleUnitController : null;
 		// Skips empty hexes, dead units and the primary target, so the target is never hit twice.
 		if (!target || target.IsDead () || target == originalTarget) {
 			return;

@@ -19,17 +19,17 @@ public class UnitEnchantmentItem : MonoBehaviour
         GameObject gameObject = UnityHelper.CreatePrefab("gui/unitPanel/enchantmentPrefab", parent, null);
         gameObject.transform.localScale = Vector3.one;
         gameObject.transform.localPosition = Vector3.zero;
-        UnitEnchantmentItem component = gameObject.GetComponent<UnitEnchantmentItem>();
-        component._ability = ability;
+        UnitEnchantmentItem item = gameObject.GetComponent<UnitEnchantmentItem>();
+        item._ability = ability;
         string name = ability.Name.Replace(" ", string.Empty);
-        component._icon.sprite = UnityHelper.LoadSprite("icons/abilities/" + name);
+        item._icon.sprite = UnityHelper.LoadSprite("icons/abilities/" + name);
         BuffPassive buffPassive = ability as BuffPassive;
         if (buffPassive != null && buffPassive.GetDurationLeft() > 0)
         {
-            component._text.gameObject.SetActive(true);
-            component._text.text = buffPassive.GetDurationLeft().ToString();
+            item._text.gameObject.SetActive(true);
+            item._text.text = buffPassive.GetDurationLeft().ToString();
         }
-        return component;
+        return item;
     }
 
     public void OnClick()

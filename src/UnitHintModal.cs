@@ -23,10 +23,10 @@ public class UnitHintModal : HintModal {
         modal._stats = unit._stats;
         modal._unit = unit;
         int lives = unit.GetLives();
-        int max = unit.GetMaxLives();
+        int maxLives = unit.GetMaxLives();
         // For example, 3 of 4 lives shows "3/4" and fills the bar to 0.75.
-        modal._mainText.text = lives + "/" + max;
-        modal._bar.fillAmount = (float)lives / (float)max;
+        modal._mainText.text = lives + "/" + maxLives;
+        modal._bar.fillAmount = (float)lives / (float)maxLives;
 
         // Fortifications have no level, actions or enchantments. They show a town icon and their
         // capitalized object name instead.
@@ -74,15 +74,15 @@ public class UnitHintModal : HintModal {
     /// maximum are hidden.
     /// </summary>
     private void SetActions(BattleUnitController unit) {
-        int cnt = 0;
-        int act = unit.GetActionPoints(0);
-        int max = unit.GetMaxActionPoints() ;
+        int index = 0;
+        int actionPoints = unit.GetActionPoints(0);
+        int maxPoints = unit.GetMaxActionPoints() ;
         foreach (Transform child in _actions) {
-            child.gameObject.SetActive(cnt < max);
+            child.gameObject.SetActive(index < maxPoints);
             var icon = child.GetChild(0).GetComponent<Image>();
             // Pips that are spent are never reset here, so they keep their prefab colour.
-            if (cnt < act) icon.color = Color.white;
-            ++cnt;
+            if (index < actionPoints) icon.color = Color.white;
+            ++index;
         }
     }
 

@@ -51,12 +51,12 @@ public class UnitPanelController : PanelController
         _enchantments = transform.Find("enchantments");
         _cancelButton = transform.Find("cancel").gameObject;
 
-        Transform act = transform.Find("actions");
+        Transform actions = transform.Find("actions");
         _actions = new List<Image>();
 
-        foreach (Transform item in act)
+        foreach (Transform action in actions)
         {
-            _actions.Add(item.Find("icon").GetComponent<Image>());
+            _actions.Add(action.Find("icon").GetComponent<Image>());
         }
     }
 
@@ -80,15 +80,15 @@ public class UnitPanelController : PanelController
             Destroy(item.gameObject);
         }
 
-        foreach (PassiveAbility item in s.Passives)
+        foreach (PassiveAbility passive in s.Passives)
         {
-            PassiveAbility.Priority priority = item._source.GetPriority();
+            PassiveAbility.Priority priority = passive._source.GetPriority();
 
             // Only spell and fortification passives get an enchantment icon. Innate passives are
             // not listed.
             if (priority == PassiveAbility.Priority.Spell || priority == PassiveAbility.Priority.Fortification)
             {
-                UnitEnchantmentItem.Create(item, _enchantments);
+                UnitEnchantmentItem.Create(passive, _enchantments);
             }
         }
 
@@ -120,12 +120,12 @@ public class UnitPanelController : PanelController
         int actionPoints = _unit.GetActionPoints(0);
         int maxPoints = _unit.GetMaxActionPoints();
 
-        foreach (Image item in _actions)
+        foreach (Image icon in _actions)
         {
             // Slots past the unit's maximum action points are hidden. Used points are tinted dark,
             // and unused points stay white.
-            item.transform.parent.gameObject.SetActive(index < maxPoints);
-            item.color = index < actionPoints ? Color.white : new Color(0.21568628f, 0.1764706f, 0.29411766f);
+            icon.transform.parent.gameObject.SetActive(index < maxPoints);
+            icon.color = index < actionPoints ? Color.white : new Color(0.21568628f, 0.1764706f, 0.29411766f);
             index++;
         }
     }
