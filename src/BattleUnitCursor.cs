@@ -140,7 +140,7 @@ public class BattleUnitCursor : ProgressBarCursor
 		if(!_unit)
 			return;
 
-		float progressValue = (float)_unit.GetLives() / (float)_unit.GetMaxLives();
+		float progressValue = (float)_unit.GetLives() / _unit.GetMaxLives();
 		_material.SetFloat("_progress", progressValue);
 
 		int unitCount = _unit.GetUnitStats()._count;

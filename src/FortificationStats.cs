@@ -8,7 +8,7 @@ public class FortificationStats : UnitStats
     {
     }
 
-    protected FortificationStats(FortificationStats stats): base((UnitStats)stats)
+    protected FortificationStats(FortificationStats stats): base(stats)
     {
 
     }

@@ -24,7 +24,7 @@ public class PathController : MonoBehaviour
 
         for (int i = 0; i <= segments; ++i)
         {
-			float t = (float)i / (float)segments; 
+			float t = (float)i / segments; 
             float dist = t * length;
             // The arc peaks at the midpoint at length × 0.1, so longer shots rise higher.
             float height = Mathf.Sin (t * Mathf.PI) * length * _rangedPathRiseRatio;

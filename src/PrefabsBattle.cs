@@ -62,10 +62,9 @@ public static partial class Prefabs
         // Effects the data names (spell, passive and attack effects) and the damage numbers.
         foreach (string name in new[] { "heal", "shield", "thunderDamage", "slash" })
         {
-            string fx = name;
-            Resources.RegisterPrefab("fx/" + fx + "/effectPrefab", () => Effect<FX.Effect>(fx).gameObject);
-            Resources.RegisterPrefab("fx/" + fx + "/enchantmentPrefab", () => {
-                var go = Node(fx, null, typeof(FX.AnimatorEnchantment));
+            Resources.RegisterPrefab("fx/" + name + "/effectPrefab", () => Effect<FX.Effect>(name).gameObject);
+            Resources.RegisterPrefab("fx/" + name + "/enchantmentPrefab", () => {
+                var go = Node(name, null, typeof(FX.AnimatorEnchantment));
                 Anim(go, Clip("Idle", 1f), Clip("StartMoving", 0.2f), Clip("EndMoving", 0.2f), Clip("FadeOut", 0.3f, "End"), Clip("End", 1f, "End"));
                 return go;
             });

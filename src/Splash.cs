@@ -43,7 +43,7 @@ public class Splash : PassiveAbility
 			// dealt damage, e.g. 50 percent of 12 gives 6.
 			var splashDamage = 0.01f * _percentage * mainAttackAbility.CalcDamage (new AttackContext (attacker._stats, originalTarget._stats, null, false));
 			// Splash is only applied to enemies, and the cast truncates the value.
-			EventController.OnDamage (null, target, (int)(splashDamage), mainAttackAbility.GetDamageType ());
+			EventController.OnDamage (null, target, (int)splashDamage, mainAttackAbility.GetDamageType ());
 		}
 	}
 	

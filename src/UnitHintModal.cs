@@ -26,13 +26,13 @@ public class UnitHintModal : HintModal {
         int maxLives = unit.GetMaxLives();
         // For example, 3 of 4 lives shows "3/4" and fills the bar to 0.75.
         modal._mainText.text = lives + "/" + maxLives;
-        modal._bar.fillAmount = (float)lives / (float)maxLives;
+        modal._bar.fillAmount = (float)lives / maxLives;
 
         // Fortifications have no level, actions or enchantments. They show a town icon and their
         // capitalized object name instead.
         if (stats.GetUnitType() != UnitStats.Type.FORTIFICATION) {
             modal._infoText.text = unit.GetUnitStats().Level.ToString();
-            modal._icon.sprite = UnityHelper.LoadSprite("icons/other/attack_" + stats.GetAttackType().ToString());
+            modal._icon.sprite = UnityHelper.LoadSprite("icons/other/attack_" + stats.GetAttackType());
             modal.SetActions(unit);
             modal.SetEnchantments(stats);
         } else {

@@ -164,7 +164,6 @@ public class UnitPanelController : PanelController
         _count.gameObject.SetActive(s.GetCount() > 1);
         _count.text = s.GetCount().ToString();
 
-        AttackAbility ra = s.MainAttackAbility;
         UpdateActionPoints();
     }
 }

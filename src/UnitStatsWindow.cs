@@ -146,7 +146,7 @@ public class UnitStatsWindow : CallbackWindow
 
         HeroStats hero = unit as HeroStats;
 
-        _attackTypeIcon.sprite = Resources.Load("icons/other/attack_" + unit.GetAttackType().ToString(), typeof(Sprite)) as Sprite;
+        _attackTypeIcon.sprite = Resources.Load("icons/other/attack_" + unit.GetAttackType(), typeof(Sprite)) as Sprite;
         _moveTypeIcon.sprite = Resources.Load("icons/other/move_" + unit.GetMovementType().ToString(), typeof(Sprite)) as Sprite;
         _label.sprite = UnityHelper.LoadSprite("gui/labels/" + (hero != null ? "hero" : _unit.UnitFaction));
 
