@@ -213,8 +213,8 @@ abstract public class AttackAbility : UnitAbility
         }
 
         Path path = ui.SelectedUnit().SelectedPath;
-        HexagonController highlitedHex = ui.GetAbilityTarget();
-        BattleUnitController defender = Ability.GetOccupyingObject<BattleUnitController>(highlitedHex ? highlitedHex.gameObject : null);
+        HexagonController highlightedHex = ui.GetAbilityTarget();
+        BattleUnitController defender = Ability.GetOccupyingObject<BattleUnitController>(highlightedHex ? highlightedHex.gameObject : null);
         if (defender != null && path != null && path._type != Path.PathType.NONE)
         {
             int moveCost = path.GetMoveCost();

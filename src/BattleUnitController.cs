@@ -401,7 +401,7 @@ public class BattleUnitController : MovingUnitController
         }
     }
 
-    public void RemovePassiveWithSoure(IPassiveSource source)
+    public void RemovePassiveWithSource(IPassiveSource source)
     {
         // Goes backwards because RemovePassive removes entries from this same list.
         for (int i = _stats.Passives.Count - 1; i >= 0; i--)

@@ -67,11 +67,11 @@ public class DirectionCursor : MonoBehaviour {
 
         // Shown only when the target is past the screen half-size on either axis, meaning
         // off-screen.
-        bool toFarAway = _screenOffset.x < Mathf.Abs(targetPosition.x) || _screenOffset.y < Mathf.Abs(targetPosition.y);
+        bool tooFarAway = _screenOffset.x < Mathf.Abs(targetPosition.x) || _screenOffset.y < Mathf.Abs(targetPosition.y);
 
-        if (!_isVisible && toFarAway) {
+        if (!_isVisible && tooFarAway) {
             Show();
-        } else if (_isVisible && !toFarAway) {
+        } else if (_isVisible && !tooFarAway) {
             Hide();
         }
     }

@@ -55,7 +55,7 @@ public class FriendlyBuffPassive : PassiveAbility {
         foreach (Transform child in unit.GetOwner()._battleUnits) {
             var target = child.gameObject.GetComponent<BattleUnitController>();
             if (IsValidTarget(unit, target)) {
-                target.RemovePassiveWithSoure(this);
+                target.RemovePassiveWithSource(this);
             }
         }
     }

@@ -57,7 +57,7 @@ public class PathController : MonoBehaviour
         return mesh;
    }
 
-    void CreateRangedPath(GameUIController ui, Path path, bool canBeBloked)
+    void CreateRangedPath(GameUIController ui, Path path, bool canBeBlocked)
     {
         HexagonController begin = path._path [0].GetComponent<HexagonController> ();
         HexagonController end = path._path [path.GetLength () - 1].GetComponent<HexagonController> ();
@@ -85,7 +85,7 @@ public class PathController : MonoBehaviour
         mr.material = material;
 
 
-        if (canBeBloked)
+        if (canBeBlocked)
         {
             // Only the hexes between shooter and target are checked; the first step is flagged to
             // BlocksRanged separately.
