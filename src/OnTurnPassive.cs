@@ -11,9 +11,9 @@ internal class OnTurnPassive : BattleBuff {
 
     public override void Clone(PassiveAbility passive) {
         base.Clone(passive);
-        var op = passive as OnTurnPassive;
-        _addedPassive = op._addedPassive;
-        _onEnemyTurn = op._onEnemyTurn;
+        var srcOnTurn = passive as OnTurnPassive;
+        _addedPassive = srcOnTurn._addedPassive;
+        _onEnemyTurn = srcOnTurn._onEnemyTurn;
     }
 
     protected override void LoadAttribute(XmlNode node) {

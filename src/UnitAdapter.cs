@@ -35,7 +35,6 @@ public class UnitAdapter : MonoBehaviour
 	// </summary>
 	private void CreateEffect (BattleUnitController unit, string effectName, Transform bodyPart)
 	{
-		var model = unit.GetModel ();
 		FX.Effect effect = FX.Effect.Create (unit, effectName);
 		// Resets the local transform so the effect matches the bone's position, rotation and
 		// scale.
