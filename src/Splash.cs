@@ -28,8 +28,8 @@ public class Splash : PassiveAbility
 	private void SplashHexAttack (HexagonController hex, BattleUnitController attacker, BattleUnitController originalTarget, int damage, DamageType damageType)
 	{
 		var mainAttackAbility = attacker.MainAttackAbility as AttackAbility;
-		var anyObject = hex.OccupiedBy;
-		var target = anyObject ? anyObject as BattleUnitController : null;
+		var occupant = hex.OccupiedBy;
+		var target = occupant ? occupant as BattleUnitController : null;
 		// Skips empty hexes, dead units and the primary target, so the target is never hit twice.
 		if (!target || target.IsDead () || target == originalTarget) {
 			return;
@@ -43,7 +43,7 @@ public class Splash : PassiveAbility
 			// dealt damage, e.g. 50 percent of 12 gives 6.
 			var splashDamage = 0.01f * _percentage * mainAttackAbility.CalcDamage (new AttackContext (attacker._stats, originalTarget._stats, null, false));
 			// Splash is only applied to enemies, and the cast truncates the value.
-			EventController.OnDamage (null, target, (int)(splashDamage), mainAttackAbility.GetDamageType ());
+			EventController.OnDamage (null, target, (int)splashDamage, mainAttackAbility.GetDamageType ());
 		}
 	}
 	
