@@ -27,15 +27,15 @@ public class MapTableItem : TableItemController
     /// </summary>
     protected virtual void LoadPlayers(XmlNode playersNode)
     {
-        int num = 0;
-        for (XmlNode xmlNode = playersNode.FirstChild; xmlNode != null; xmlNode = xmlNode.NextSibling)
+        int count = 0;
+        for (XmlNode player = playersNode.FirstChild; player != null; player = player.NextSibling)
         {
-            if (xmlNode.Attributes["name"].Value != "Independents")
+            if (player.Attributes["name"].Value != "Independents")
             {
-                num++;
+                count++;
             }
         }
-        _textPlayers.text = num.ToString();
+        _textPlayers.text = count.ToString();
     }
 
     protected virtual void LoadFromDocument(XmlDocument xmlDocument)
@@ -45,9 +45,9 @@ public class MapTableItem : TableItemController
         // A null result from SelectSingleNode, when the document has no players element, makes
         // LoadPlayers throw.
         LoadPlayers(xmlDocument.SelectSingleNode(".//players"));
-        XmlNode node = xmlDocument.SelectSingleNode(".//map");
-        int width = XmlHelper.GetAttrInt(node, "width", 0);
-        int height = XmlHelper.GetAttrInt(node, "height", 0);
+        XmlNode mapNode = xmlDocument.SelectSingleNode(".//map");
+        int width = XmlHelper.GetAttrInt(mapNode, "width", 0);
+        int height = XmlHelper.GetAttrInt(mapNode, "height", 0);
         // A missing width or height falls back to 0 before it goes to WorldMapSize.
         WorldMapSize worldMapSize = new WorldMapSize(width, height);
         _textSize.text = worldMapSize.getSize();
@@ -74,20 +74,20 @@ public class MapTableItem : TableItemController
     /// </summary>
     public override int Compare(TableItemController item, TableItemController.Type type)
     {
-        MapTableItem component = GetComponent<MapTableItem>();
-        MapTableItem component2 = item.GetComponent<MapTableItem>();
+        MapTableItem thisItem = GetComponent<MapTableItem>();
+        MapTableItem otherItem = item.GetComponent<MapTableItem>();
         if (type == TableItemController.Type.PLAYERS)
         {
             // Player counts are compared as strings, so "10" sorts before "9".
-            int num = string.Compare(component._textPlayers.text, component2._textPlayers.text);
-            if (num != 0)
+            int result = string.Compare(thisItem._textPlayers.text, otherItem._textPlayers.text);
+            if (result != 0)
             {
-                return num;
+                return result;
             }
         }
         else if (type == TableItemController.Type.SIZE)
         {
-            List<string> list = new List<string>
+            List<string> sizes = new List<string>
             {
                 "S",
                 "M",
@@ -95,13 +95,13 @@ public class MapTableItem : TableItemController
                 "XL"
             };
             // A size label not in the list gets -1 and sorts before "S".
-            int num2 = list.IndexOf(component._textSize.text);
-            int num3 = list.IndexOf(component2._textSize.text);
-            if (num2 != num3)
+            int thisSize = sizes.IndexOf(thisItem._textSize.text);
+            int otherSize = sizes.IndexOf(otherItem._textSize.text);
+            if (thisSize != otherSize)
             {
-                return num2 - num3;
+                return thisSize - otherSize;
             }
         }
-        return string.Compare(component._textName.text, component2._textName.text);
+        return string.Compare(thisItem._textName.text, otherItem._textName.text);
     }
 }

@@ -56,12 +56,12 @@ public class SaveGameTableItem : MapTableItem
     {
         _players = 0;
         _alivePlayers = 0;
-        for (XmlNode xmlNode = playersNode.FirstChild; xmlNode != null; xmlNode = xmlNode.NextSibling)
+        for (XmlNode player = playersNode.FirstChild; player != null; player = player.NextSibling)
         {
-            if (xmlNode.Attributes["name"].Value != "Independents")
+            if (player.Attributes["name"].Value != "Independents")
             {
                 _players++;
-                if (XmlHelper.GetAttrBool(xmlNode, "isAlive", false))
+                if (XmlHelper.GetAttrBool(player, "isAlive", false))
                 {
                     _alivePlayers++;
                 }
@@ -97,9 +97,9 @@ public class SaveGameTableItem : MapTableItem
     public override void Select(bool b)
     {
         SavedGamesTable savedGamesTable = _table as SavedGamesTable;
-        Image component = base.GetComponent<Image>();
-        component.sprite = ((!b) ? savedGamesTable._itemImage : savedGamesTable._itemImageSelected);
-        component.color = ((!_isEmpty || b) ? Color.white : new Color(1f, 1f, 1f, 0f));
+        Image image = base.GetComponent<Image>();
+        image.sprite = ((!b) ? savedGamesTable._itemImage : savedGamesTable._itemImageSelected);
+        image.color = ((!_isEmpty || b) ? Color.white : new Color(1f, 1f, 1f, 0f));
         _textName.color = ((!_isEmpty || b) ? Color.white : new Color(0.25f, 0.25f, 0.15f));
     }
 
@@ -117,9 +117,9 @@ public class SaveGameTableItem : MapTableItem
     /// </summary>
     private void DeleteItem()
     {
-        string text = Application.persistentDataPath + "/" + GameConfiguration._gameType.ToString() + "/";
-        string text2 = "slot" + transform.GetSiblingIndex().ToString();
-        string[] files = Directory.GetFiles(text, text2 + "*.dat");
+        string folder = Application.persistentDataPath + "/" + GameConfiguration._gameType.ToString() + "/";
+        string slotName = "slot" + transform.GetSiblingIndex().ToString();
+        string[] files = Directory.GetFiles(folder, slotName + "*.dat");
         foreach (string path in files)
         {
             File.Delete(path);
@@ -140,19 +140,19 @@ public class SaveGameTableItem : MapTableItem
 
     public override int Compare(TableItemController item, TableItemController.Type type)
     {
-        SaveGameTableItem component = GetComponent<SaveGameTableItem>();
-        SaveGameTableItem component2 = item.GetComponent<SaveGameTableItem>();
+        SaveGameTableItem thisItem = GetComponent<SaveGameTableItem>();
+        SaveGameTableItem otherItem = item.GetComponent<SaveGameTableItem>();
         if (type == TableItemController.Type.TURNS)
         {
             // Turns are compared as numbers, so "9" sorts before "10"; text that is no number,
             // such as "N/A", counts as 0.
-            int turn, turn2;
-            int.TryParse(component._textTurn.text, out turn);
-            int.TryParse(component2._textTurn.text, out turn2);
-            int num = turn.CompareTo(turn2);
-            if (num != 0)
+            int turn, otherTurn;
+            int.TryParse(thisItem._textTurn.text, out turn);
+            int.TryParse(otherItem._textTurn.text, out otherTurn);
+            int result = turn.CompareTo(otherTurn);
+            if (result != 0)
             {
-                return num;
+                return result;
             }
         }
         return base.Compare(item, type);

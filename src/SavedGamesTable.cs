@@ -28,19 +28,19 @@ public class SavedGamesTable : TableController
     /// </summary>
     public void AddItem(int index, string path, bool deletable = true)
     {
-        SaveGameTableItem component = _items.GetChild(index).GetComponent<SaveGameTableItem>();
+        SaveGameTableItem item = _items.GetChild(index).GetComponent<SaveGameTableItem>();
         if (path != null)
         {
-            string xmlDocument = File.ReadAllText(path);
-            component.LoadFromXml(xmlDocument);
+            string xmlText = File.ReadAllText(path);
+            item.LoadFromXml(xmlText);
             if (!deletable)
             {
-                component.DisableDelete();
+                item.DisableDelete();
             }
         }
         else
         {
-            component.Clear();
+            item.Clear();
         }
     }
 }

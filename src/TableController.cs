@@ -21,12 +21,12 @@ public class TableController : MonoBehaviour
     /// </summary>
     public void AddItem(GameObject item)
     {
-        RectTransform component = item.GetComponent<RectTransform>();
-        component.SetParent(_items);
-        component.localPosition = new Vector3(0f, 0f, 0f);
-        component.localScale = new Vector3(1f, 1f, 1f);
-        TableItemController component2 = item.GetComponent<TableItemController>();
-        component2._table = this;
+        RectTransform rectTransform = item.GetComponent<RectTransform>();
+        rectTransform.SetParent(_items);
+        rectTransform.localPosition = new Vector3(0f, 0f, 0f);
+        rectTransform.localScale = new Vector3(1f, 1f, 1f);
+        TableItemController row = item.GetComponent<TableItemController>();
+        row._table = this;
     }
 
     /// <summary>
@@ -54,8 +54,8 @@ public class TableController : MonoBehaviour
         OnItemSelect(child);
         foreach (Transform item in _items)
         {
-            TableItemController component = item.GetComponent<TableItemController>();
-            component.Select(item.GetSiblingIndex() == index);
+            TableItemController row = item.GetComponent<TableItemController>();
+            row.Select(item.GetSiblingIndex() == index);
         }
     }
 
@@ -63,8 +63,8 @@ public class TableController : MonoBehaviour
     {
         foreach (Transform item in _items)
         {
-            TableItemController component = item.GetComponent<TableItemController>();
-            component.Select(false);
+            TableItemController row = item.GetComponent<TableItemController>();
+            row.Select(false);
         }
         _selection = null;
     }

@@ -41,8 +41,8 @@ public class TableItemController : MonoBehaviour, IPointerClickHandler, IEventSy
     public virtual void Select(bool b)
     {
         Color color = ((!b) ? new Color(1f, 1f, 1f, 0.5f) : new Color(1f, 1f, 1f, 1f));
-        Image component = GetComponent<Image>();
-        component.color = color;
+        Image image = GetComponent<Image>();
+        image.color = color;
     }
 
     /// <summary>

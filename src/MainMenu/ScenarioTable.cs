@@ -12,16 +12,16 @@ namespace MainMenu
 	{
 		private class ItemsSorter : IComparer<Transform>
 		{
-			private TableItemController.Type _name;
+			private TableItemController.Type _type;
 			public ItemsSorter(TableItemController.Type type)
 			{
-				this._name = type;
+				this._type = type;
 			}
 			public int Compare(Transform i1, Transform i2)
 			{
-				TableItemController component = i1.GetComponent<TableItemController>();
-				TableItemController component2 = i2.GetComponent<TableItemController>();
-				return component.Compare(component2, this._name);
+				TableItemController item1 = i1.GetComponent<TableItemController>();
+				TableItemController item2 = i2.GetComponent<TableItemController>();
+				return item1.Compare(item2, this._type);
 			}
 		}
 		public SelectScenarioPage _page;
@@ -51,11 +51,11 @@ namespace MainMenu
 		}
 		public void LayoutItems()
 		{
-			RectTransform component = this._items.GetComponent<RectTransform>();
-			component.sizeDelta = new Vector2(0f, this._itemsOffset * (float)this._items.childCount);
+			RectTransform rect = this._items.GetComponent<RectTransform>();
+			rect.sizeDelta = new Vector2(0f, this._itemsOffset * this._items.childCount);
 			// Shifts the list down by half its height; e.g. 10 items at 30 gives height 300 and y
 			// -150.
-			component.anchoredPosition = new Vector2(0f, -this._itemsOffset * ((float)this._items.childCount / 2f));
+			rect.anchoredPosition = new Vector2(0f, -this._itemsOffset * (this._items.childCount / 2f));
 		}
 		public void SortByName()
 		{
@@ -74,17 +74,17 @@ namespace MainMenu
 		}
 		public void Sort(IComparer<Transform> comparer)
 		{
-			List<Transform> list = new List<Transform>();
-			foreach (Transform transform in this._items)
+			List<Transform> items = new List<Transform>();
+			foreach (Transform item in this._items)
 			{
-				list.Add(transform);
+				items.Add(item);
 			}
-			list.Sort(comparer);
-			foreach (Transform transform2 in list)
+			items.Sort(comparer);
+			foreach (Transform item in items)
 			{
 				// Rebuilds the hierarchy order from the sorted list, because order on screen
 				// follows sibling order.
-				transform2.SetAsLastSibling();
+				item.SetAsLastSibling();
 			}
 			// Selects again at the new index so the selection state follows the item after
 			// sorting.

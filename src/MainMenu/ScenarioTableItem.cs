@@ -20,23 +20,23 @@ namespace MainMenu
 			{
 				// Places the hint at the item's bottom-right corner: half the size, with y
 				// flipped.
-				Vector2 b = (base.transform as RectTransform).sizeDelta * 0.5f;
-				b[1] *= -1f;
-				Vector2 v = global::Modal.HintableItem.GetPositionOnCanvas(base.transform, new Vector2(0.5f, 0.5f));
-				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO", null), v + b, 1f));
+				Vector2 offset = (base.transform as RectTransform).sizeDelta * 0.5f;
+				offset[1] *= -1f;
+				Vector2 position = global::Modal.HintableItem.GetPositionOnCanvas(base.transform, new Vector2(0.5f, 0.5f));
+				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO", null), position + offset, 1f));
 			}
 		}
 		public override void Select(bool b)
 		{
 			ScenarioTable scenarioTable = this._table as ScenarioTable;
-			Image component = base.GetComponent<Image>();
+			Image image = base.GetComponent<Image>();
 			if (this._disabled)
 			{
-				component.sprite = scenarioTable._imageDisabled;
+				image.sprite = scenarioTable._imageDisabled;
 			}
 			else
 			{
-				component.sprite = ((!b) ? scenarioTable._imageUnselected : scenarioTable._imageSelected);
+				image.sprite = ((!b) ? scenarioTable._imageUnselected : scenarioTable._imageSelected);
 			}
 		}
 		/// <summary>
@@ -44,13 +44,13 @@ namespace MainMenu
 		/// </summary>
 		public override int Compare(TableItemController item, TableItemController.Type type)
 		{
-			ScenarioTableItem component = base.GetComponent<ScenarioTableItem>();
-			ScenarioTableItem component2 = item.GetComponent<ScenarioTableItem>();
-			if (component._disabled && !component2._disabled)
+			ScenarioTableItem thisItem = base.GetComponent<ScenarioTableItem>();
+			ScenarioTableItem otherItem = item.GetComponent<ScenarioTableItem>();
+			if (thisItem._disabled && !otherItem._disabled)
 			{
 				return 1;
 			}
-			if (!component._disabled && component2._disabled)
+			if (!thisItem._disabled && otherItem._disabled)
 			{
 				return -1;
 			}
