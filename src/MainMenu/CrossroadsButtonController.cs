@@ -14,11 +14,11 @@ namespace MainMenu
 		protected void Awake()
 		{
 			// Expects a child named "Text" with a Text component.
-			Text component = base.transform.Find("Text").GetComponent<Text>();
-			component.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+			Text label = base.transform.Find("Text").GetComponent<Text>();
+			label.text = this._page.GetPageName(base.transform.GetSiblingIndex());
 			this._listener = new UnityEngine.Events.UnityAction(this.OnClick);
-			Button component2 = base.GetComponent<Button>();
-			component2.onClick.AddListener(this._listener);
+			Button button = base.GetComponent<Button>();
+			button.onClick.AddListener(this._listener);
 		}
 		public void OnClick()
 		{
@@ -26,8 +26,8 @@ namespace MainMenu
 		}
 		public void OnLocalizationChange()
 		{
-			Text component = base.transform.Find("Text").GetComponent<Text>();
-			component.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+			Text label = base.transform.Find("Text").GetComponent<Text>();
+			label.text = this._page.GetPageName(base.transform.GetSiblingIndex());
 		}
 	}
 }

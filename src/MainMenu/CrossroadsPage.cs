@@ -21,9 +21,9 @@ namespace MainMenu
 		{
 			if (this._pages[index] != null)
 			{
-				PageController pageController = this._pages[index];
+				PageController page = this._pages[index];
 				// An empty _name falls back to the GameObject name and is not translated.
-				return (!(pageController._name == string.Empty)) ? Localization.Get(pageController.GetName(), null) : pageController.gameObject.name;
+				return (page._name != string.Empty) ? Localization.Get(page.GetName(), null) : page.gameObject.name;
 			}
 			return string.Empty;
 		}

@@ -30,12 +30,12 @@ namespace MainMenu
 			// A missing file still adds a row, with a null path, so the table always holds five
 			// rows.
 			this._table.AddItem(0, (files.Length <= 0) ? null : files[0], false);
-			for (int i = 1; i <= 4; i++)
+			for (int i = 1; i <= SavedGamesTable.SaveSlotCount; i++)
 			{
 				// Only the first file matching "slotN*.dat" is shown for each slot.
 				string searchPattern = "slot" + i + "*.dat";
-				string[] files2 = Directory.GetFiles(path, searchPattern);
-				this._table.AddItem(i, (files2.Length <= 0) ? null : files2[0], true);
+				string[] slotFiles = Directory.GetFiles(path, searchPattern);
+				this._table.AddItem(i, (slotFiles.Length <= 0) ? null : slotFiles[0], true);
 			}
 			// Next stays disabled until Update sees a selected non-empty row.
 			this._nextButton.interactable = false;
@@ -51,12 +51,12 @@ namespace MainMenu
 		{
 			GameConfiguration._gameType = this._gameType;
 			Transform selection = this._table.GetSelection();
-			LoadGameTableItem component = selection.GetComponent<LoadGameTableItem>();
+			LoadGameTableItem item = selection.GetComponent<LoadGameTableItem>();
 			XmlDocument xmlDocument = new XmlDocument();
 			// With a null resolver, external entities and DTDs named in the save file are not
 			// fetched.
 			xmlDocument.XmlResolver = null;
-			xmlDocument.LoadXml(component.GetTextFile());
+			xmlDocument.LoadXml(item.GetTextFile());
 			XmlNode documentElement = xmlDocument.DocumentElement;
 			// Closes the page before the loading modal opens.
 			base.Close();

@@ -11,9 +11,9 @@ namespace MainMenu
 		{
 			// Hides every page and then shows only the starting one, so exactly one page is
 			// visible.
-			foreach (Transform transform in this._pages)
+			foreach (Transform page in this._pages)
 			{
-				transform.gameObject.SetActive(false);
+				page.gameObject.SetActive(false);
 			}
 			this._actualPage.gameObject.SetActive(true);
 		}

@@ -17,7 +17,7 @@ namespace MainMenu
 		public virtual void OnClickBack() {
 			// Unity's bool conversion treats a destroyed parent page as missing, so the back
 			// button then asks to quit instead.
-			if ((bool)_parentPage) {
+			if (_parentPage) {
 				_menu.ChangePage(_parentPage);
 			} else {
 				// Top-level page: the game quits only after the player confirms.

@@ -10,11 +10,11 @@ namespace MainMenu
 		public PageController _master;
 		public override void Open(PageContent content)
 		{
-			GameTypeContent content2 = new GameTypeContent
+			GameTypeContent typeContent = new GameTypeContent
 			{
 				_type = this._type
 			};
-			this._master.Open(content2);
+			this._master.Open(typeContent);
 		}
 		public override void Close()
 		{

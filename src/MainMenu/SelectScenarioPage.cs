@@ -15,14 +15,14 @@ namespace MainMenu
 		private ScenarioContent _content;
 		private void CreateItem(TextAsset mapText, bool selectable)
 		{
-			GameObject gameObject = UnityHelper.CreatePrefab("mainMenu/mapItemPrefab", this._table.transform, null);
-			MapTableItem component = gameObject.GetComponent<MapTableItem>();
-			component.LoadFromXml(mapText.text);
+			GameObject item = UnityHelper.CreatePrefab("mainMenu/mapItemPrefab", this._table.transform, null);
+			MapTableItem mapItem = item.GetComponent<MapTableItem>();
+			mapItem.LoadFromXml(mapText.text);
 			if (!selectable)
 			{
-				component.Disable();
+				mapItem.Disable();
 			}
-			this._table.AddItem(gameObject);
+			this._table.AddItem(item);
 		}
 		public override void Open(PageContent content)
 		{
@@ -34,13 +34,11 @@ namespace MainMenu
 				TextAsset mapText = UnityEngine.Resources.Load("maps/world/_demo") as TextAsset;
 				this.CreateItem(mapText, true);
 			}
-			UnityEngine.Object[] array = UnityEngine.Resources.LoadAll("maps/world");
-			UnityEngine.Object[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			UnityEngine.Object[] maps = UnityEngine.Resources.LoadAll("maps/world");
+			for (int i = 0; i < maps.Length; i++)
 			{
-				UnityEngine.Object @object = array2[i];
-				TextAsset textAsset = @object as TextAsset;
-				if (!(textAsset == null))
+				TextAsset textAsset = maps[i] as TextAsset;
+				if (textAsset != null)
 				{
 					// Maps whose names start with "disabled_" are never listed; "_demo" files are
 					// handled above.
@@ -80,28 +78,28 @@ namespace MainMenu
 		public void OnMapSelect(Transform selection)
 		{
 			this._nextButton.interactable = true;
-			MapTableItem component = selection.GetComponent<MapTableItem>();
+			MapTableItem mapItem = selection.GetComponent<MapTableItem>();
 			// Any size text other than M, L or XL counts as small.
-			string text = "$GUI_MAP_SMALL";
-			if (component._textSize.text == "M")
+			string size = "$GUI_MAP_SMALL";
+			if (mapItem._textSize.text == "M")
 			{
-				text = "$GUI_MAP_MEDIUM";
+				size = "$GUI_MAP_MEDIUM";
 			}
-			else if (component._textSize.text == "L")
+			else if (mapItem._textSize.text == "L")
 			{
-				text = "$GUI_MAP_LARGE";
+				size = "$GUI_MAP_LARGE";
 			}
-			else if (component._textSize.text == "XL")
+			else if (mapItem._textSize.text == "XL")
 			{
-				text = "$GUI_MAP_XLARGE";
+				size = "$GUI_MAP_XLARGE";
 			}
-			text = Localization.Get(text, null);
-			this._content._name = component._textName.text;
-			this._content._size = text;
-			this._content._file = component.GetTextFile();
-			this._labelName.text = component._textName.text;
-			this._labelSize.text = text;
-			this._labelPlayers.text = component._textPlayers.text;
+			size = Localization.Get(size, null);
+			this._content._name = mapItem._textName.text;
+			this._content._size = size;
+			this._content._file = mapItem.GetTextFile();
+			this._labelName.text = mapItem._textName.text;
+			this._labelSize.text = size;
+			this._labelPlayers.text = mapItem._textPlayers.text;
 		}
 		public void OnClickNext()
 		{

@@ -44,12 +44,12 @@ namespace MainMenu
 		public void UpdateDifficulty(bool showHint)
 		{
 			int difficulty = (int)GameConfiguration._difficulty;
-			foreach (Transform transform in this._difficultyStars)
+			foreach (Transform star in this._difficultyStars)
 			{
 				// Stars up to and including the difficulty level are drawn fully opaque and the
 				// rest faded; this needs one star per level.
-				bool flag = difficulty >= transform.GetSiblingIndex();
-				transform.GetComponent<Image>().color = Config.Colors.Ivory * new Color(1f, 1f, 1f, (!flag) ? 0.2f : 1f);
+				bool lit = difficulty >= star.GetSiblingIndex();
+				star.GetComponent<Image>().color = Config.Colors.Ivory * new Color(1f, 1f, 1f, (!lit) ? 0.2f : 1f);
 			}
 			if (showHint)
 				this._difficultyHint.SetText(Localization.Get("$GUI_DIFFICULTY_" + GameConfiguration._difficulty.ToString().ToUpper(), null));
