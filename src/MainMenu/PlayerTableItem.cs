@@ -90,15 +90,15 @@ namespace MainMenu
 		{
 			// Cycles through the heroes with wraparound; with a single entry the index stays 0,
 			// and after the first call it returns early.
-			int num = (this._heroIndex + 1) % this._heroes.Count;
-			if (num == this._heroIndex)
+			int nextIndex = (this._heroIndex + 1) % this._heroes.Count;
+			if (nextIndex == this._heroIndex)
 			{
 				return;
 			}
-			this._heroIndex = num;
-			string text = this._heroes[this._heroIndex];
-			this._heroImage.sprite = (Resources.Load("icons/units/" + text.ToLower(), typeof(Sprite)) as Sprite);
-			this._hint.SetText(text);
+			this._heroIndex = nextIndex;
+			string hero = this._heroes[this._heroIndex];
+			this._heroImage.sprite = (Resources.Load("icons/units/" + hero.ToLower(), typeof(Sprite)) as Sprite);
+			this._hint.SetText(hero);
 		}
 		public void OnChangeControls()
 		{
@@ -130,19 +130,19 @@ namespace MainMenu
 		{
 			// Builds a screen rect from the world position and lossy scale; it is exact only when
 			// the canvas maps world units to pixels.
-			Vector2 a = Vector2.Scale(transform.rect.size, transform.lossyScale);
-			Rect result = new Rect(transform.position.x, transform.position.y, a.x, a.y);
-			result.x -= transform.pivot.x * a.x;
+			Vector2 size = Vector2.Scale(transform.rect.size, transform.lossyScale);
+			Rect result = new Rect(transform.position.x, transform.position.y, size.x, size.y);
+			result.x -= transform.pivot.x * size.x;
 			// Subtracts (1 - pivot.y) * height, so the returned y is the top edge measured from
 			// the pivot.
-			result.y -= (1f - transform.pivot.y) * a.y;
+			result.y -= (1f - transform.pivot.y) * size.y;
 			return result;
 		}
 		public void OnClick()
 		{
 			Rect rect = PlayerTableItem.RectTransformToScreenSpace(base.transform as RectTransform);
-			bool flag = Input.mousePosition.x > rect.xMin + rect.width * 0.5f;
-			if (flag)
+			bool rightHalf = Input.mousePosition.x > rect.xMin + rect.width * 0.5f;
+			if (rightHalf)
 			{
 				this.OnChangeColor();
 			}

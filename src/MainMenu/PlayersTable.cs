@@ -22,37 +22,37 @@ namespace MainMenu
 		}
 		public void Clear()
 		{
-			foreach (Transform transform in base.transform)
+			foreach (Transform slot in base.transform)
 			{
-				UnityHelper.DestroyChildren(transform);
+				UnityHelper.DestroyChildren(slot);
 				// Empty slots stop taking raycasts; LoadItems turns them on again for slots it
 				// fills.
-				transform.GetComponent<Image>().raycastTarget = false;
+				slot.GetComponent<Image>().raycastTarget = false;
 			}
 		}
 		public void LoadItems(XmlNode scenarioNode, GameType type)
 		{
 			this.Clear();
 			this._isSinglePlayer = (type == GameType.Singleplayer);
-			int num = -1;
-			XmlNode xmlNode = scenarioNode.SelectSingleNode(".//players");
-			for (XmlNode xmlNode2 = xmlNode.FirstChild; xmlNode2 != null; xmlNode2 = xmlNode2.NextSibling)
+			int slotIndex = -1;
+			XmlNode playersNode = scenarioNode.SelectSingleNode(".//players");
+			for (XmlNode playerNode = playersNode.FirstChild; playerNode != null; playerNode = playerNode.NextSibling)
 			{
 				// The slot index counts every players child, Independents included, so a slot's
 				// index matches the node's position; nodes past the fourth are ignored.
-				if (++num >= PlayersTable.MaxPlayersCount)
+				if (++slotIndex >= PlayersTable.MaxPlayersCount)
 				{
 					break;
 				}
 				// Independents get no row, and their slot stays empty.
-				if (xmlNode2.Attributes["name"].Value != "Independents")
+				if (playerNode.Attributes["name"].Value != "Independents")
 				{
-					Transform child = base.transform.GetChild(num);
+					Transform child = base.transform.GetChild(slotIndex);
 					child.GetComponent<Image>().raycastTarget = true;
 					string str = (BuildConfiguration._gameVersion != GameVersion.Demo) ? "playerItemPrefab" : "playerDemoItemPrefab";
-					GameObject gameObject = UnityHelper.CreatePrefab("mainMenu/" + str, child, null);
-					PlayerTableItem component = gameObject.GetComponent<PlayerTableItem>();
-					component.LoadFromXml(xmlNode2);
+					GameObject item = UnityHelper.CreatePrefab("mainMenu/" + str, child, null);
+					PlayerTableItem row = item.GetComponent<PlayerTableItem>();
+					row.LoadFromXml(playerNode);
 				}
 			}
 			// Single player makes only the first filled slot human; otherwise the first two.
@@ -68,23 +68,23 @@ namespace MainMenu
 			}
 			XmlDocument ownerDocument = player.OwnerDocument;
 			string namespaceURI = ownerDocument.DocumentElement.NamespaceURI;
-			XmlNode newChild = ownerDocument.CreateNode(XmlNodeType.Element, "startBonus", namespaceURI);
-			XmlNode newChild2 = ownerDocument.CreateNode(XmlNodeType.Element, bonus.ToString().ToLower(), namespaceURI);
-			newChild.AppendChild(newChild2);
-			player.AppendChild(newChild);
+			XmlNode bonusNode = ownerDocument.CreateNode(XmlNodeType.Element, "startBonus", namespaceURI);
+			XmlNode bonusTypeNode = ownerDocument.CreateNode(XmlNodeType.Element, bonus.ToString().ToLower(), namespaceURI);
+			bonusNode.AppendChild(bonusTypeNode);
+			player.AppendChild(bonusNode);
 		}
 		private void AdaptHero(XmlNode node, string heroName)
 		{
 			// Only the first unit of type "randomHero" in an army child is replaced.
-			foreach (XmlNode xmlNode in node)
+			foreach (XmlNode child in node)
 			{
-				if (!(xmlNode.Name != "army"))
+				if (child.Name == "army")
 				{
-					foreach (XmlNode xmlNode2 in xmlNode)
+					foreach (XmlNode unit in child)
 					{
-						if (xmlNode2.Name == "unit" && XmlHelper.GetAttr(xmlNode2, "type", null) == "randomHero")
+						if (unit.Name == "unit" && XmlHelper.GetAttr(unit, "type", null) == "randomHero")
 						{
-							XmlHelper.SetAttr(xmlNode2, "type", heroName);
+							XmlHelper.SetAttr(unit, "type", heroName);
 							return;
 						}
 					}
@@ -93,47 +93,47 @@ namespace MainMenu
 		}
 		public void Adapt(XmlNode playersNode)
 		{
-			// num counts computer players, to give them numbered names like "Computer I.",
+			// computerCount counts computer players, to give them numbered names like "Computer I.",
 			// "Computer II.".
-			int num = 0;
-			int num2 = -1;
-			for (XmlNode xmlNode = playersNode.FirstChild; xmlNode != null; xmlNode = xmlNode.NextSibling)
+			int computerCount = 0;
+			int slotIndex = -1;
+			for (XmlNode playerNode = playersNode.FirstChild; playerNode != null; playerNode = playerNode.NextSibling)
 			{
 				// Walks the players nodes in the same order as LoadItems, so node index N matches
 				// slot N.
-				if (++num2 >= PlayersTable.MaxPlayersCount)
+				if (++slotIndex >= PlayersTable.MaxPlayersCount)
 				{
 					break;
 				}
-				if (xmlNode.Attributes["name"].Value != "Independents")
+				if (playerNode.Attributes["name"].Value != "Independents")
 				{
-					GameObject gameObject = base.transform.GetChild(num2).GetChild(0).gameObject;
-					PlayerTableItem component = gameObject.GetComponent<PlayerTableItem>();
-					string text = component._playerName;
-					if (!component._isHuman)
+					GameObject item = base.transform.GetChild(slotIndex).GetChild(0).gameObject;
+					PlayerTableItem row = item.GetComponent<PlayerTableItem>();
+					string playerName = row._playerName;
+					if (!row._isHuman)
 					{
-						text += string.Format(" {0}.", UnityHelper.ToRoman(++num));
+						playerName += string.Format(" {0}.", UnityHelper.ToRoman(++computerCount));
 					}
-					XmlHelper.SetAttr(xmlNode, "name", text);
-					XmlHelper.SetAttr(xmlNode, "faction", component._factionName);
-					XmlHelper.SetAttr(xmlNode, "color", component._colorIndex.ToString());
-					XmlHelper.SetAttr(xmlNode, "playerType", (!component._isHuman) ? "Computer" : "Human");
-					string hero = component.GetHero();
+					XmlHelper.SetAttr(playerNode, "name", playerName);
+					XmlHelper.SetAttr(playerNode, "faction", row._factionName);
+					XmlHelper.SetAttr(playerNode, "color", row._colorIndex.ToString());
+					XmlHelper.SetAttr(playerNode, "playerType", (!row._isHuman) ? "Computer" : "Human");
+					string hero = row.GetHero();
 					if (hero != "Random")
 					{
-						this.AdaptHero(xmlNode, hero);
+						this.AdaptHero(playerNode, hero);
 					}
 				}
 			}
 		}
 		private bool IsColorUsed(int color)
 		{
-			foreach (Transform transform in base.transform)
+			foreach (Transform slot in base.transform)
 			{
-				if (transform.childCount != 0)
+				if (slot.childCount != 0)
 				{
-					PlayerTableItem component = transform.GetChild(0).GetComponent<PlayerTableItem>();
-					if (color == component._colorIndex)
+					PlayerTableItem row = slot.GetChild(0).GetComponent<PlayerTableItem>();
+					if (color == row._colorIndex)
 					{
 						return true;
 					}
@@ -144,19 +144,19 @@ namespace MainMenu
 		private int GetNextColor(int actual)
 		{
 			// Colours cycle through 0 to 4, so 4 is followed by 0.
-			return (actual != 4) ? (actual + 1) : 0;
+			return (actual != FlagColor.Count - 1) ? (actual + 1) : 0;
 		}
 		public int FindNextColor(int index)
 		{
-			int num = index;
+			int color = index;
 			// Moves to the next free colour; if every other colour is taken, the loop wraps back
 			// to the current index and returns it.
 			do
 			{
-				num = this.GetNextColor(num);
+				color = this.GetNextColor(color);
 			}
-			while (this.IsColorUsed(num) && num != index);
-			return num;
+			while (this.IsColorUsed(color) && color != index);
+			return color;
 		}
 		public int GetHumanPlayersCount()
 		{
@@ -165,12 +165,12 @@ namespace MainMenu
 		public void UpdatePlayersCount()
 		{
 			this._humanPlayersCount = 0;
-			foreach (Transform transform in base.transform)
+			foreach (Transform slot in base.transform)
 			{
-				if (transform.childCount != 0)
+				if (slot.childCount != 0)
 				{
-					PlayerTableItem component = transform.GetChild(0).GetComponent<PlayerTableItem>();
-					if (component._isHuman)
+					PlayerTableItem row = slot.GetChild(0).GetComponent<PlayerTableItem>();
+					if (row._isHuman)
 					{
 						this._humanPlayersCount++;
 					}
@@ -179,25 +179,25 @@ namespace MainMenu
 		}
 		private void SetHumanPlayers(int count)
 		{
-			foreach (Transform transform in base.transform)
+			foreach (Transform slot in base.transform)
 			{
-				if (transform.childCount != 0)
+				if (slot.childCount != 0)
 				{
-					PlayerTableItem component = transform.GetChild(0).GetComponent<PlayerTableItem>();
+					PlayerTableItem row = slot.GetChild(0).GetComponent<PlayerTableItem>();
 					// The first count filled slots become human and the rest computer; e.g. count
 					// 2 with three players gives human, human, computer.
-					component.SetControls(count > 0);
+					row.SetControls(count > 0);
 					count--;
 				}
 			}
 		}
 		public void RandomizePlayersOrder()
 		{
-			foreach (Transform transform in base.transform)
+			foreach (Transform slot in base.transform)
 			{
 				// Random.Range with ints excludes its upper bound, so the last index is never
 				// drawn as a target.
-				transform.SetSiblingIndex(UnityEngine.Random.Range(0, base.transform.childCount - 1));
+				slot.SetSiblingIndex(UnityEngine.Random.Range(0, base.transform.childCount - 1));
 			}
 			// Moves empty slots to the end, so the filled slots come first.
 			for (int i = base.transform.childCount - 1; i >= 0; i--)
