@@ -152,10 +152,10 @@ public class Localization : MonoBehaviour
         _language = language;
 
         // Get locallized objects        
-        GameObject[] go = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
+        GameObject[] roots = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
         // Only objects under the canvas of the first root object are refreshed. The true includes
         // inactive ones.
-        Canvas canvas = go[0].transform.GetComponentInChildren<Canvas>();
+        Canvas canvas = roots[0].transform.GetComponentInChildren<Canvas>();
 
         var localized = canvas.GetComponentsInChildren<ILocalizedObject>(true);       
 

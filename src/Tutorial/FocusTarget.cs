@@ -70,8 +70,7 @@ namespace Tutorial
     {
         public static FocusTargetSimple Create(TutorialModal modal, FocusProperties props)
         {
-            FocusTargetSimple result = FocusTarget.CreateFocus<FocusTargetSimple>(modal, props, "focusSimplePrefab");
-            return result;
+            return FocusTarget.CreateFocus<FocusTargetSimple>(modal, props, "focusSimplePrefab");
         }
 
         public override void OnClick()

@@ -82,7 +82,7 @@ namespace Tutorial
         public override void Close()
         {
             // Uses Unity's object bool check, so a destroyed target counts as absent.
-            if (_currentTarget == true)
+            if (_currentTarget)
             {
                 _currentTarget.Close();
             }
@@ -94,7 +94,7 @@ namespace Tutorial
             }
             else
             {
-                if (_highlightEffect == true)
+                if (_highlightEffect)
                 {
                     _highlightEffect.Destroy();
                 }
