@@ -2,9 +2,6 @@ using UnityEngine;
 using System.IO;
 using System;
 using System.Text;
-using Random = System.Random;
-using Object = System.Object;
-using Action = System.Action;
 
 public class ErrorLogUploader {
     /// <summary>

@@ -75,7 +75,7 @@ public static class MainMenuScene
         var table = Add<LoadGameTable>("table", load.transform);
         table._loadGamePage = load;
         table._items = Node("items", table.transform).transform;
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i <= SavedGamesTable.SaveSlotCount; i++)
         {
             var row = Add<LoadGameTableItem>("slot" + i, table._items);
             row.gameObject.AddComponent<Image>();
