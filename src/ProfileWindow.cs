@@ -17,12 +17,12 @@ public class ProfileWindow : InputFieldWindow {
         var window = modal.GetComponent<ProfileWindow>();
 
         // True when a profile name was passed in. Continue is enabled only in that case.
-        bool noName = (profileName != string.Empty);
-        window._continueButton.interactable = noName;
+        bool hasName = (profileName != string.Empty);
+        window._continueButton.interactable = hasName;
         window._onCallback = callback;
 
         // assign text to the input field
-        if (noName) {
+        if (hasName) {
             window._inputField.text = profileName;
             window.ShowNameSelection();
         } else {
@@ -35,9 +35,9 @@ public class ProfileWindow : InputFieldWindow {
     private void EnableLanguage(Transform lang, bool enabled) {
         var image = lang.Find("flag").GetComponent<Image>();
         // A flag that carries a SimpleHintItem is drawn darker when not selected.
-        var isEnabled = !image.GetComponent<Modal.SimpleHintItem>();
+        var isAvailable = !image.GetComponent<Modal.SimpleHintItem>();
         image.transform.localScale = enabled ? Vector3.one : new Vector3(0.9f, 0.9f, 0.9f);
-        image.color = enabled ? Color.white : isEnabled ? new Color(0.75f, 0.75f, 0.75f) : new Color(0.4f, 0.4f, 0.4f);
+        image.color = enabled ? Color.white : isAvailable ? new Color(0.75f, 0.75f, 0.75f) : new Color(0.4f, 0.4f, 0.4f);
         var text = lang.Find("text").GetComponent<Text>();
         text.color = enabled ? Color.black : Color.grey;
     }
