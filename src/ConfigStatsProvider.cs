@@ -128,10 +128,10 @@ public class ConfigStatsProvider {
         if (_artifacts == null) {
             LoadArtifacts();
         }
-        List<string> list = new List<string>();
+        List<string> names = new List<string>();
         foreach (KeyValuePair<string, Artifact> pair in _artifacts) {
-            list.Add(pair.Value.Name);
+            names.Add(pair.Value.Name);
         }
-        return list;
+        return names;
     }
 }

@@ -34,26 +34,26 @@ public class UnitStatsProvider {
     /// Returns the names of the faction's units of the given level (0 = all), in file order.
     /// </summary>
     public static List<string> GetUnitNamesList(Faction faction, int level) {
-        List<string> list = new List<string>();
+        List<string> names = new List<string>();
         foreach (UnitStats unit in GetUnits(faction)) {
             if (unit.GetUnitType() == UnitStats.Type.UNIT && (level == 0 || unit.Level == level)) {
-                list.Add(unit.Name);
+                names.Add(unit.Name);
             }
         }
-        return list;
+        return names;
     }
 
     /// <summary>
     /// Returns the names of the faction's heroes.
     /// </summary>
     public static List<string> GetHeroNamesList(Faction faction) {
-        List<string> list = new List<string>();
+        List<string> names = new List<string>();
         foreach (UnitStats unit in GetUnits(faction)) {
             if (unit.GetUnitType() == UnitStats.Type.HERO) {
-                list.Add(unit.Name);
+                names.Add(unit.Name);
             }
         }
-        return list;
+        return names;
     }
 
     /// <summary>

@@ -40,9 +40,9 @@ public class XmlHelper
 	/// <param name="pathToNode">Path to node.</param>
 	public static XmlNode LoadXmlFromFile(string filePath, string pathToNode = "")
 	{
-		using (StreamReader config = new StreamReader(filePath))
+		using (StreamReader reader = new StreamReader(filePath))
 		{
-			XmlNode result = LoadXmlFromText(config.ReadToEnd(), pathToNode);
+			XmlNode result = LoadXmlFromText(reader.ReadToEnd(), pathToNode);
 			return result;
 		}
 	}
