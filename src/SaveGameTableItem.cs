@@ -94,13 +94,13 @@ public class SaveGameTableItem : MapTableItem
     /// Picks the sprite from the owning table, so _table must be a SavedGamesTable. An unselected
     /// empty row becomes a transparent background with dark name text.
     /// </summary>
-    public override void Select(bool b)
+    public override void Select(bool selected)
     {
         SavedGamesTable savedGamesTable = _table as SavedGamesTable;
         Image image = base.GetComponent<Image>();
-        image.sprite = ((!b) ? savedGamesTable._itemImage : savedGamesTable._itemImageSelected);
-        image.color = ((!_isEmpty || b) ? Color.white : new Color(1f, 1f, 1f, 0f));
-        _textName.color = ((!_isEmpty || b) ? Color.white : new Color(0.25f, 0.25f, 0.15f));
+        image.sprite = ((!selected) ? savedGamesTable._itemImage : savedGamesTable._itemImageSelected);
+        image.color = ((!_isEmpty || selected) ? Color.white : new Color(1f, 1f, 1f, 0f));
+        _textName.color = ((!_isEmpty || selected) ? Color.white : new Color(0.25f, 0.25f, 0.15f));
     }
 
     public void DisableDelete()

@@ -38,9 +38,9 @@ public class TableItemController : MonoBehaviour, IPointerClickHandler, IEventSy
     /// <summary>
     /// An unselected row is drawn at half opacity.
     /// </summary>
-    public virtual void Select(bool b)
+    public virtual void Select(bool selected)
     {
-        Color color = ((!b) ? new Color(1f, 1f, 1f, 0.5f) : new Color(1f, 1f, 1f, 1f));
+        Color color = ((!selected) ? new Color(1f, 1f, 1f, 0.5f) : new Color(1f, 1f, 1f, 1f));
         Image image = GetComponent<Image>();
         image.color = color;
     }

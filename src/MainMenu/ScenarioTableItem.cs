@@ -26,7 +26,7 @@ namespace MainMenu
 				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO", null), position + offset, 1f));
 			}
 		}
-		public override void Select(bool b)
+		public override void Select(bool selected)
 		{
 			ScenarioTable scenarioTable = this._table as ScenarioTable;
 			Image image = base.GetComponent<Image>();
@@ -36,7 +36,7 @@ namespace MainMenu
 			}
 			else
 			{
-				image.sprite = ((!b) ? scenarioTable._imageUnselected : scenarioTable._imageSelected);
+				image.sprite = ((!selected) ? scenarioTable._imageUnselected : scenarioTable._imageSelected);
 			}
 		}
 		/// <summary>
