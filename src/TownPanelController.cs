@@ -42,20 +42,20 @@ public class TownPanelController : PanelController
     public override void Awake()
     {
         base.Awake();
-        Transform transform = base.transform.Find("rightSide");
-        _units = transform.Find("units");
+        Transform rightSide = transform.Find("rightSide");
+        _units = rightSide.Find("units");
         _unitsLayout = _units.Find("layout");
-        _spells = transform.Find("spells");
+        _spells = rightSide.Find("spells");
         _noUnitsText = _units.Find("noUnits").GetComponent<Text>();
-        Transform transform2 = transform.Find("bookmarks");
-        _unitsBookmark = transform2.Find("bookmarkUnits").GetComponent<Image>();
-        _spellsBookmark = transform2.Find("bookmarkSpells").GetComponent<Image>();
-        Transform transform3 = base.transform.Find("leftSide");
-        _upgrade = transform3.Find("upgrade").GetComponent<TownPanel.ConstructionButton>();
-        _migrate = transform3.Find("migrate").GetComponent<TownPanel.ConstructionButton>();
-        _label = transform3.Find("label").GetComponent<Image>();
-        _blocker = base.transform.Find("blocker").GetComponent<Text>();
-        _blockerBack = base.transform.Find("blockerBack").GetComponent<Text>();
+        Transform bookmarks = rightSide.Find("bookmarks");
+        _unitsBookmark = bookmarks.Find("bookmarkUnits").GetComponent<Image>();
+        _spellsBookmark = bookmarks.Find("bookmarkSpells").GetComponent<Image>();
+        Transform leftSide = transform.Find("leftSide");
+        _upgrade = leftSide.Find("upgrade").GetComponent<TownPanel.ConstructionButton>();
+        _migrate = leftSide.Find("migrate").GetComponent<TownPanel.ConstructionButton>();
+        _label = leftSide.Find("label").GetComponent<Image>();
+        _blocker = transform.Find("blocker").GetComponent<Text>();
+        _blockerBack = transform.Find("blockerBack").GetComponent<Text>();
     }
 
     /// <summary>
@@ -114,34 +114,34 @@ public class TownPanelController : PanelController
     /// </summary>
     private void UpdateUnits()
     {
-        int num = (int)_town.GetStatus();
-        _noUnitsText.gameObject.SetActive(num == 0);
+        int status = (int)_town.GetStatus();
+        _noUnitsText.gameObject.SetActive(status == 0);
         foreach (Transform item in _unitsLayout)
         {
             item.gameObject.SetActive(false);
         }
-        int num2 = 0;
+        int shownCount = 0;
         ReadOnlyCollection<Town.Unit> producedUnits = _town.GetProducedUnits();
-        for (int num3 = producedUnits.Count - 1; num3 >= 0; num3--)
+        for (int i = producedUnits.Count - 1; i >= 0; i--)
         {
-            if (producedUnits[num3]._level > num)
+            if (producedUnits[i]._level > status)
             {
                 continue;
             }
             // Needs as many pooled children as there are visible units.
-            Transform child = _unitsLayout.GetChild(num2);
+            Transform child = _unitsLayout.GetChild(shownCount);
             child.gameObject.SetActive(true);
-            TownPanel.UnitItem item2 = child.GetComponent<TownPanel.UnitItem>();
-            // Each closure captures its own item2, so each button buys its own unit.
-            item2.Set(_town.GetFaction(), _town, producedUnits[num3], delegate
+            TownPanel.UnitItem unitItem = child.GetComponent<TownPanel.UnitItem>();
+            // Each closure captures its own unitItem, so each button buys its own unit.
+            unitItem.Set(_town.GetFaction(), _town, producedUnits[i], delegate
             {
-                BuyUnit(item2);
+                BuyUnit(unitItem);
             });
-            num2++;
+            shownCount++;
         }
-        RectTransform component = _unitsLayout.GetComponent<RectTransform>();
+        RectTransform layoutRect = _unitsLayout.GetComponent<RectTransform>();
         // Height is 155 per row plus 50; for example 3 units give 515.
-        component.sizeDelta = new Vector2(component.sizeDelta.x, (float)num2 * 155f + 50f);
+        layoutRect.sizeDelta = new Vector2(layoutRect.sizeDelta.x, shownCount * 155f + 50f);
     }
 
     /// <summary>
@@ -152,24 +152,24 @@ public class TownPanelController : PanelController
     {
         for (int i = 1; i < 4; i++)
         {
-            Transform transform = _spells.Find("level" + i);
-            foreach (Transform item in transform)
+            Transform level = _spells.Find("level" + i);
+            foreach (Transform slot in level)
             {
-                UnityHelper.DestroyChildren(item);
+                UnityHelper.DestroyChildren(slot);
             }
         }
-        int num = (int)_town.GetStatus();
+        int status = (int)_town.GetStatus();
         ReadOnlyCollection<MagicAbility> spells = _town.GetSpells();
-        foreach (MagicAbility item2 in spells)
+        foreach (MagicAbility spell in spells)
         {
-            if (item2.Level <= num)
+            if (spell.Level <= status)
             {
-                Transform transform2 = _spells.Find("level" + item2.Level);
-                foreach (Transform item3 in transform2)
+                Transform level = _spells.Find("level" + spell.Level);
+                foreach (Transform slot in level)
                 {
-                    if (item3.childCount <= 0)
+                    if (slot.childCount <= 0)
                     {
-                        Modal.SpellItem.Create(item3, item2);
+                        Modal.SpellItem.Create(slot, spell);
                         break;
                     }
                 }
