@@ -91,20 +91,20 @@ namespace TownPanel
 
         public void Update()
         {
-            float y = _scrollRectTransform.sizeDelta.y;
-            RectTransform rectTransform = transform as RectTransform;
-            RectTransform rectTransform2 = transform.parent as RectTransform;
+            float scrollHeight = _scrollRectTransform.sizeDelta.y;
+            RectTransform row = transform as RectTransform;
+            RectTransform layout = transform.parent as RectTransform;
             // Position of the row within the scroll view, offset by 100.
-            float num = rectTransform.anchoredPosition.y + rectTransform2.anchoredPosition.y - 100f;
+            float position = row.anchoredPosition.y + layout.anchoredPosition.y - 100f;
             // Fraction 0 to 1 of the scroll height; a sizeDelta.y of 0 divides by zero.
-            float num2 = Mathf.Clamp(0f - num, 0f, y) / y;
+            float fraction = Mathf.Clamp(-position, 0f, scrollHeight) / scrollHeight;
             // Ranges from -0.25 at the edges to 0.75 in the middle, so the icon shifts from -22.5
             // to 67.5.
-            float num3 = Mathf.Sin((float)Math.PI * num2) - 0.25f;
-            RectTransform rectTransform3 = _icon.transform.parent as RectTransform;
-            rectTransform3.anchoredPosition = new Vector3(num3 * 90f, 0f);
-            // Lerp clamps t at 0, so the scale stays at 0.9 while num3 is negative.
-            rectTransform3.localScale = Vector3.Lerp(new Vector3(0.9f, 0.9f, 0.9f), new Vector3(1.1f, 1.1f, 1.1f), num3);
+            float sway = Mathf.Sin((float)Math.PI * fraction) - 0.25f;
+            RectTransform iconFrame = _icon.transform.parent as RectTransform;
+            iconFrame.anchoredPosition = new Vector3(sway * 90f, 0f);
+            // Lerp clamps t at 0, so the scale stays at 0.9 while sway is negative.
+            iconFrame.localScale = Vector3.Lerp(new Vector3(0.9f, 0.9f, 0.9f), new Vector3(1.1f, 1.1f, 1.1f), sway);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace TownPanel
             bool canUpgrade = town.GetStatus().HasNext();
             Town.Construction status = TownStatsProvider.GetStatus((int)town.GetStatus());
             // Evaluated even at max status, where Next() is called without a following level.
-            Town.Construction status2 = TownStatsProvider.GetStatus((int)town.GetStatus().Next());
+            Town.Construction nextStatus = TownStatsProvider.GetStatus((int)town.GetStatus().Next());
             _text.text = ((!canUpgrade) ? Localization.Get("$GUI_TOWN_UPGRADE_UNABLE", null) : Localization.Get("$GUI_TOWN_UPGRADE", town));
             _button.image.color = ((canUpgrade && !isUnderConstruction) ? Color.white : Color.gray);
             _price.gameObject.SetActive(canUpgrade && !isUpgrading);
@@ -25,7 +25,7 @@ namespace TownPanel
             int constructionDaysLeft = town.GetConstructionDaysLeft();
             // Plural key unless at most one day is left, for example "2 days" but "1 day".
             _days.text = constructionDaysLeft + " " + Localization.Get("$DAY" + ((constructionDaysLeft <= 1) ? string.Empty : "S"), null).ToLower();
-            _price.text = status2._gold.ToString();
+            _price.text = nextStatus._gold.ToString();
         }
     }
 }
