@@ -52,7 +52,7 @@ public class ArmyBarsController : MonoBehaviour, IArmyAdapterListener
 		for (int i = 0; i < ArmyController.MaxUnitCount; ++i)
         {
 			// A missing army clears every bar.
-			UnitStats unit = (bool)army ? army.GetUnit(i) : null;
+			UnitStats unit = army ? army.GetUnit(i) : null;
             ArmyPanel.UnitBar bar = _bars[i];
             bar.SetUnit(unit);
         }

@@ -362,7 +362,7 @@ public class GameUIController : MonoBehaviour, UIController, IResolutionHandler
     /// </summary>
     public virtual void SelectAbilityTarget(HexagonController target)
     {
-        if ((bool)_targetCursor)
+        if (_targetCursor)
         {
             _targetCursor.Destroy();
         }

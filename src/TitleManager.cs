@@ -36,12 +36,11 @@ public class TitleManager : MonoBehaviour
         {
             return;
         }
-        Transform parent2 = instance.transform;
-        GameObject gameObject = UnityHelper.CreatePrefab(instance._messagePrefab, parent2, null);
+        GameObject gameObject = UnityHelper.CreatePrefab(instance._messagePrefab, instance.transform, null);
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localScale = Vector3.one;
-        Titles.Message component = gameObject.GetComponent<Titles.Message>();
-        component.Load(text, player, parent);
+        Titles.Message message = gameObject.GetComponent<Titles.Message>();
+        message.Load(text, player, parent);
     }
 
     /// <summary>

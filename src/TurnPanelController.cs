@@ -26,14 +26,14 @@ public class TurnPanelController : PanelController
 
     public void Update()
     {
-        if ((bool)_currentPlayer && IsVisible())
+        if (_currentPlayer && IsVisible())
         {
             // 1.5 steps per second cycling over 3, so 1 to 3 dots; one step takes about 0.67
             // seconds.
-            float num = (Time.time - _startTime) * 1.5f;
-            int num2 = (int)num % 3;
+            float steps = (Time.time - _startTime) * 1.5f;
+            int dots = (int)steps % 3;
             _text.text = Localization.Get("$GUI_MODAL_PLAYER_MOVING", _currentPlayer);
-            for (int i = 0; i <= num2; i++)
+            for (int i = 0; i <= dots; i++)
             {
                 _text.text += ".";
             }

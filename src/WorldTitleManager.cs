@@ -21,9 +21,9 @@ public class WorldTitleManager : TitleManager
             return;
         }
         GameObject gameObject = worldTitleManager._resourcesPanel.CreateIncomeMessage(type, value, isDaily);
-        Titles.Message component = gameObject.GetComponent<Titles.Message>();
+        Titles.Message message = gameObject.GetComponent<Titles.Message>();
         // Non-negative values get a plus sign, for example 5 becomes "+5", 0 becomes "+0", and -3
         // stays "-3".
-        component.Load((value >= 0 ? "+" : string.Empty) + value, null, null);
+        message.Load((value >= 0 ? "+" : string.Empty) + value, null, null);
     }
 }

@@ -27,12 +27,12 @@ namespace Titles
         {
             _text.text = text;
             _eventLocation = eventLocation;
-            _animator = base.GetComponent<Animator>();
+            _animator = GetComponent<Animator>();
             // The raycast target is set only when a location is given.
-            if ((bool)_eventLocation)
+            if (_eventLocation)
             {
-                Text component = base.gameObject.GetComponent<Text>();
-                component.raycastTarget = eventLocation != null;
+                Text label = gameObject.GetComponent<Text>();
+                label.raycastTarget = eventLocation != null;
             }
         }
 
@@ -49,7 +49,7 @@ namespace Titles
             // Needs _animator, which Load sets, so Load must run before the first Update.
             if (_animator.GetCurrentAnimatorStateInfo(0).IsName("End"))
             {
-                UnityEngine.Object.Destroy(base.gameObject);
+                Destroy(gameObject);
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Titles
         public override void Load(string text, PlayerController player, Transform eventLocation)
         {
             base.Load(text, player, eventLocation);
-            if ((bool)player)
+            if (player)
             {
                 _bookmark.color = player.GetColor();
             }
