@@ -612,11 +612,11 @@ public class ArmyController : MovingUnitController
 
     void OnEnterDomain(PlayerController domainOwner)
     {
-        PlayerController son = GetOwner();
-        if (domainOwner && domainOwner != son && !_enteredDomains.Contains(domainOwner.GetIndex()))
+        PlayerController owner = GetOwner();
+        if (domainOwner && domainOwner != owner && !_enteredDomains.Contains(domainOwner.GetIndex()))
         {
-            domainOwner.AddNews(Localization.Get("$NEWS_DOMAIN_ENTER_ENEMY", son), son, transform);
-            son.AddNews(Localization.Get("$NEWS_DOMAIN_ENTER", domainOwner), domainOwner, transform);
+            domainOwner.AddNews(Localization.Get("$NEWS_DOMAIN_ENTER_ENEMY", owner), owner, transform);
+            owner.AddNews(Localization.Get("$NEWS_DOMAIN_ENTER", domainOwner), domainOwner, transform);
             _enteredDomains.Add(domainOwner.GetIndex());
         }
     }

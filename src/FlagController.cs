@@ -13,14 +13,14 @@ public class FlagController : MonoBehaviour
 
 	public static FlagController Create (OwnedObjectController parent)
 	{
-		BoxCollider tmp = parent.GetComponentInChildren<BoxCollider> ();
+		BoxCollider box = parent.GetComponentInChildren<BoxCollider> ();
 		GameObject obj = UnityHelper.CreatePrefab("worldMap/flagPrefab", parent.transform);
 		obj.transform.localScale = new Vector3(1, 1, 1);
 		// The flag stands on the bottom of the parent's first box collider, raised by the parent's
 		// extra height; without a collider it sits at the origin.
-		obj.transform.localPosition = new Vector3 (tmp ? tmp.center.x : 0,
-			(tmp ? tmp.bounds.min.y : 0) + parent.AdditionalFlagHeight(),
-			tmp ? tmp.center.z : 0);
+		obj.transform.localPosition = new Vector3 (box ? box.center.x : 0,
+			(box ? box.bounds.min.y : 0) + parent.AdditionalFlagHeight(),
+			box ? box.center.z : 0);
 
 		FlagController result = obj.GetComponent<FlagController>();
 		result._animator = result.GetComponent<Animator> ();
@@ -53,12 +53,12 @@ public class FlagController : MonoBehaviour
 		// Two-digit display: 27 units give a tens digit 2 and a units digit 7; 9 units hide the
 		// tens sprite and centre the units digit. Counts of 100 or more have no tens sprite of
 		// their own.
-		int count = _lastUnitCount / 10;
-		int ost = _lastUnitCount - count * 10;
-		_number.transform.localPosition = count == 0 ? Vector3.zero : new Vector3 (0.08f, 0, 0);
-		_number.sprite = UnityHelper.LoadSprite ("icons/numbers/" + ost);
-		_number2.gameObject.SetActive (count > 0);
-		_number2.sprite = UnityHelper.LoadSprite ("icons/numbers/" + count);
+		int tens = _lastUnitCount / 10;
+		int ones = _lastUnitCount - tens * 10;
+		_number.transform.localPosition = tens == 0 ? Vector3.zero : new Vector3 (0.08f, 0, 0);
+		_number.sprite = UnityHelper.LoadSprite ("icons/numbers/" + ones);
+		_number2.gameObject.SetActive (tens > 0);
+		_number2.sprite = UnityHelper.LoadSprite ("icons/numbers/" + tens);
 	}
 
 	public void SetOwner (PlayerController owner)

@@ -26,7 +26,7 @@ public class ShipyardWindow : ModalWindow {
 
     public void OnPurchase() {
         // Shortage case: the window stays open and the resource items are flagged.
-        if (_visitor.GetGold() < 100) {
+        if (_visitor.GetGold() < _gold) {
             foreach (Transform child in _resources) {
                 var panelItem = child.GetComponent<PanelItemResource>();
                 panelItem.InsufficienceResource("gold", _visitor.GetGold());

@@ -487,8 +487,8 @@ public class WorldUIController : GameUIController
 
     protected override void ClickSelectedUnit(HexagonController hex)
     {
-        WorldHexagonController lch = hex.GetComponent<WorldHexagonController>();
-        GameObjectController go = (lch) ? lch.BasedBy : null;
+        WorldHexagonController whex = hex.GetComponent<WorldHexagonController>();
+        GameObjectController go = (whex) ? whex.BasedBy : null;
         TownController town = (go) ? go.GetComponent<TownController>() : null;
         if (town && _townPanel.IsVisible())
         {
@@ -627,11 +627,11 @@ public class WorldUIController : GameUIController
             // menu is anchored to the place, then the army, then the hex.
             if (items.Count > 1 || cancelIsVisible)
             {
-                Transform transform = (basedBy) ? basedBy.transform
+                Transform anchor = (basedBy) ? basedBy.transform
                     : (occupiedBy) ? occupiedBy.transform
                     : hex.transform;
 
-                ActionSelectionModal modal = ActionSelectionModal.Create(transform);
+                ActionSelectionModal modal = ActionSelectionModal.Create(anchor);
 
                 foreach (var item in items)
                 {
