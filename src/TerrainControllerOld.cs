@@ -65,7 +65,7 @@ public class TerrainControllerOld : MonoBehaviour
     public void Create(int width, int height, float gridOffsetX, float gridOffsetY)
     {
         // set transform
-        transform.localScale = new Vector3(gridOffsetX * ((float)width + 0.5f), 1.0f, gridOffsetY * ((float)height + 0.5f));
+        transform.localScale = new Vector3(gridOffsetX * (width + 0.5f), 1.0f, gridOffsetY * (height + 0.5f));
 
         // create texture
         _texture = new Texture2D(width * _subdivision, height * _subdivision, TextureFormat.ARGB32, false);

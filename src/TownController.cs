@@ -301,8 +301,8 @@ public class TownController : OwnedObjectController, IAnnotationParser {
 
 		// The refund is the share of days still left. For example, 100 gold with 4 of 5 days left
 		// gives back 80. The int cast truncates.
-		float spended = (float)_daysToConstruct / (float)_construction.GetDuration(this);
-		player.AddGold((int)(_construction._gold * spended));
+		float refundShare = (float)_daysToConstruct / _construction.GetDuration(this);
+		player.AddGold((int)(_construction._gold * refundShare));
 
 		_construction = null;
 		_animator.SetTrigger("HideConstruction");

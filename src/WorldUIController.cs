@@ -246,11 +246,10 @@ public class WorldUIController : GameUIController
 
     public override void NewRound()
     {
-        WorldUIController ui = this;
         // The first-round flag is read and cleared before base.NewRound runs. This way only the
         // first turn after a new game or load gets the camera snap in NewTurn.
-        bool firstRound = ui._firstRound;
-        ui._firstRound = false;
+        bool firstRound = _firstRound;
+        _firstRound = false;
 
         base.NewRound();
         _datePanel.SetRound(GetRound());

@@ -50,7 +50,7 @@ namespace KingdomPanel
         public void Update()
         {
             if (_moveBarMaterial != null)
-                _moveBarMaterial.SetFloat("_progress", (float)_army.Moves / (float)_army.GetMaxMoves());
+                _moveBarMaterial.SetFloat("_progress", (float)_army.Moves / _army.GetMaxMoves());
         }
 
         // The item's own material copy goes with the item.
