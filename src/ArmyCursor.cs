@@ -33,9 +33,9 @@ public class ArmyCursor : ProgressBarCursor
 			float angle = 220f / (maxMoves + 1);
 			for (int i = 0; i < maxMoves; ++i)
 			{
-				GameObject tmp = UnityHelper.CreatePrefab ("worldMap/cursorSectorPrefab", _sectors);
-				tmp.transform.localPosition = Vector3.zero;
-				tmp.transform.localRotation = Quaternion.Euler (0, (i + 1) * angle - 60, 0);
+				GameObject sector = UnityHelper.CreatePrefab ("worldMap/cursorSectorPrefab", _sectors);
+				sector.transform.localPosition = Vector3.zero;
+				sector.transform.localRotation = Quaternion.Euler (0, (i + 1) * angle - 60, 0);
 			}
 		}
 	}

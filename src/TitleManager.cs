@@ -36,10 +36,10 @@ public class TitleManager : MonoBehaviour
         {
             return;
         }
-        GameObject gameObject = UnityHelper.CreatePrefab(instance._messagePrefab, instance.transform, null);
-        gameObject.transform.localPosition = Vector3.zero;
-        gameObject.transform.localScale = Vector3.one;
-        Titles.Message message = gameObject.GetComponent<Titles.Message>();
+        GameObject messageObject = UnityHelper.CreatePrefab(instance._messagePrefab, instance.transform, null);
+        messageObject.transform.localPosition = Vector3.zero;
+        messageObject.transform.localScale = Vector3.one;
+        Titles.Message message = messageObject.GetComponent<Titles.Message>();
         message.Load(text, player, parent);
     }
 

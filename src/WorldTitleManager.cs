@@ -20,8 +20,8 @@ public class WorldTitleManager : TitleManager
         {
             return;
         }
-        GameObject gameObject = worldTitleManager._resourcesPanel.CreateIncomeMessage(type, value, isDaily);
-        Titles.Message message = gameObject.GetComponent<Titles.Message>();
+        GameObject messageObject = worldTitleManager._resourcesPanel.CreateIncomeMessage(type, value, isDaily);
+        Titles.Message message = messageObject.GetComponent<Titles.Message>();
         // Non-negative values get a plus sign, for example 5 becomes "+5", 0 becomes "+0", and -3
         // stays "-3".
         message.Load((value >= 0 ? "+" : string.Empty) + value, null, null);
