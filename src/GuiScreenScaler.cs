@@ -14,17 +14,17 @@ public class GuiScreenScaler : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        CanvasScaler _canvasScaler = GetComponent<CanvasScaler>();
-        Vector2 _resolution = _canvasScaler.referenceResolution;
-        int _height = Screen.height;
-        float aspectRatio = _resolution.x / (_resolution.y/Screen.height*Screen.width);
-        Vector2 _adjustedResolution = new Vector2(1920, Mathf.RoundToInt(((1080) * aspectRatio)));
+        CanvasScaler canvasScaler = GetComponent<CanvasScaler>();
+        Vector2 referenceResolution = canvasScaler.referenceResolution;
+        int height = Screen.height;
+        float aspectRatio = referenceResolution.x / (referenceResolution.y/Screen.height*Screen.width);
+        Vector2 adjustedResolution = new Vector2(1920, Mathf.RoundToInt(((1080) * aspectRatio)));
 
         foreach (GameObject handler in _handlers)
         {
             // Every listed handler must carry an IResolutionHandler component.
             IResolutionHandler handles = handler.GetComponent<IResolutionHandler>();
-            handles.OnChangeResolution(_adjustedResolution);
+            handles.OnChangeResolution(adjustedResolution);
         }
 
 	}
