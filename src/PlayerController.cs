@@ -465,8 +465,8 @@ public class PlayerController : MonoBehaviour, IAnnotationParser
         UpdateSpellPower();
 
         // Summon new wave of troops
-        bool time = round - _lastNewWeek >= GetProductionWeekLength();
-        if (time)
+        bool isNewWeek = round - _lastNewWeek >= GetProductionWeekLength();
+        if (isNewWeek)
         {
             _lastNewWeek = round;
             foreach (Transform t in _towns)

@@ -570,8 +570,8 @@ public class TownController : OwnedObjectController, IAnnotationParser {
 		writer.WriteStartElement("town");
 		SerializeBase(writer);
 
-		string fraction = _faction.GetName();
-		writer.WriteAttributeString("faction", fraction);
+		string faction = _faction.GetName();
+		writer.WriteAttributeString("faction", faction);
 
 		if (_construction != null) {
 			writer.WriteStartElement("construction");

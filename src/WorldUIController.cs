@@ -88,14 +88,14 @@ public class WorldUIController : GameUIController
 
         // While a blocking modal is open, any running action is stopped and no player thinks, so
         // the turn cannot move forward behind a window.
-        bool noPeasants = Modals.IsThereBlockingModal();
+        bool blockingModal = Modals.IsThereBlockingModal();
 
-        if (IsActionInProgress() && noPeasants)
+        if (IsActionInProgress() && blockingModal)
         {
             StopAction();
         }
 
-        if (noPeasants)
+        if (blockingModal)
         {
             return;
         }
@@ -920,7 +920,7 @@ public class WorldUIController : GameUIController
     }
 
     /// <summary>
-    /// Both armies trade turns until one is dead, with no user interface. grpTarget is the side
+    /// Both armies trade turns until one is dead, with no user interface. grpActing is the side
     /// acting this pass and grpOther is the side taking damage. They swap after each pass, so the
     /// defender acts first and the attacker acts on odd passes.
     /// </summary>
@@ -928,7 +928,7 @@ public class WorldUIController : GameUIController
         ArmyController grpDefender)
     {
 
-        ArmyController grpTarget = grpDefender;
+        ArmyController grpActing = grpDefender;
         ArmyController grpOther = grpAttacker;
 
         // The gate only soaks up attacker blows while gateHP stays above zero. It is 0 when the
@@ -944,7 +944,7 @@ public class WorldUIController : GameUIController
             // Each pass begins with one damage spell from the acting side. It picks the last
             // affordable DamageSpellAbility in GetSpells order and aims it at the weakest living
             // enemy unit.
-            PlayerController pl = grpTarget.GetOwner();
+            PlayerController pl = grpActing.GetOwner();
 
             // Cast spells
             UnitStats enemy = FindTarget(grpOther);
@@ -977,7 +977,7 @@ public class WorldUIController : GameUIController
             int numRanged = 0;
             for (int i=0; i<ArmyController.MaxUnitCount; ++i)
             {
-                UnitStats unit = grpTarget.GetUnit(i);
+                UnitStats unit = grpActing.GetUnit(i);
 
                 if (unit == null || unit.IsDead())
                     continue;
@@ -993,7 +993,7 @@ public class WorldUIController : GameUIController
                 // While the gate stands, attackers hit the gate and not units. Each unit takes
                 // away its attack minus 5, at least 1. For example, attack 8 removes 3 HP and
                 // attack 4 removes 1.
-                if (gateHP>0 && grpTarget == grpAttacker)
+                if (gateHP>0 && grpActing == grpAttacker)
                 {
                     int attack = Mathf.Max(
                         attackAbility.GetAttack(new AttackContext(unit, null, null, false)) - 5,
@@ -1002,7 +1002,7 @@ public class WorldUIController : GameUIController
                 }
                 else
                 {
-                    if (gateHP > 0 && grpTarget == grpDefender)
+                    if (gateHP > 0 && grpActing == grpDefender)
                     {
                         // Behind a standing gate, defending melee units cannot reach anyone.
                         // Ranged defenders after the third deal half damage, so numRanged 0..2 hit
@@ -1031,7 +1031,7 @@ public class WorldUIController : GameUIController
                     target.Damage(damage);
                 }
             }
-            UnityHelper.Swap(ref grpTarget, ref grpOther);
+            UnityHelper.Swap(ref grpActing, ref grpOther);
             ++count;
         }
     }
