@@ -36,12 +36,11 @@ public class TitleManager : MonoBehaviour
         {
             return;
         }
-        Transform parent2 = instance.transform;
-        GameObject gameObject = UnityHelper.CreatePrefab(instance._messagePrefab, parent2, null);
-        gameObject.transform.localPosition = Vector3.zero;
-        gameObject.transform.localScale = Vector3.one;
-        Titles.Message component = gameObject.GetComponent<Titles.Message>();
-        component.Load(text, player, parent);
+        GameObject messageObject = UnityHelper.CreatePrefab(instance._messagePrefab, instance.transform, null);
+        messageObject.transform.localPosition = Vector3.zero;
+        messageObject.transform.localScale = Vector3.one;
+        Titles.Message message = messageObject.GetComponent<Titles.Message>();
+        message.Load(text, player, parent);
     }
 
     /// <summary>

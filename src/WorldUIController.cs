@@ -88,14 +88,14 @@ public class WorldUIController : GameUIController
 
         // While a blocking modal is open, any running action is stopped and no player thinks, so
         // the turn cannot move forward behind a window.
-        bool noPeasants = Modals.IsThereBlockingModal();
+        bool blockingModal = Modals.IsThereBlockingModal();
 
-        if (IsActionInProgress() && noPeasants)
+        if (IsActionInProgress() && blockingModal)
         {
             StopAction();
         }
 
-        if (noPeasants)
+        if (blockingModal)
         {
             return;
         }
@@ -246,11 +246,10 @@ public class WorldUIController : GameUIController
 
     public override void NewRound()
     {
-        WorldUIController ui = this;
         // The first-round flag is read and cleared before base.NewRound runs. This way only the
         // first turn after a new game or load gets the camera snap in NewTurn.
-        bool firstRound = ui._firstRound;
-        ui._firstRound = false;
+        bool firstRound = _firstRound;
+        _firstRound = false;
 
         base.NewRound();
         _datePanel.SetRound(GetRound());
@@ -487,8 +486,8 @@ public class WorldUIController : GameUIController
 
     protected override void ClickSelectedUnit(HexagonController hex)
     {
-        WorldHexagonController lch = hex.GetComponent<WorldHexagonController>();
-        GameObjectController go = (lch) ? lch.BasedBy : null;
+        WorldHexagonController whex = hex.GetComponent<WorldHexagonController>();
+        GameObjectController go = (whex) ? whex.BasedBy : null;
         TownController town = (go) ? go.GetComponent<TownController>() : null;
         if (town && _townPanel.IsVisible())
         {
@@ -627,11 +626,11 @@ public class WorldUIController : GameUIController
             // menu is anchored to the place, then the army, then the hex.
             if (items.Count > 1 || cancelIsVisible)
             {
-                Transform transform = (basedBy) ? basedBy.transform
+                Transform anchor = (basedBy) ? basedBy.transform
                     : (occupiedBy) ? occupiedBy.transform
                     : hex.transform;
 
-                ActionSelectionModal modal = ActionSelectionModal.Create(transform);
+                ActionSelectionModal modal = ActionSelectionModal.Create(anchor);
 
                 foreach (var item in items)
                 {
@@ -921,7 +920,7 @@ public class WorldUIController : GameUIController
     }
 
     /// <summary>
-    /// Both armies trade turns until one is dead, with no user interface. grpTarget is the side
+    /// Both armies trade turns until one is dead, with no user interface. grpActing is the side
     /// acting this pass and grpOther is the side taking damage. They swap after each pass, so the
     /// defender acts first and the attacker acts on odd passes.
     /// </summary>
@@ -929,7 +928,7 @@ public class WorldUIController : GameUIController
         ArmyController grpDefender)
     {
 
-        ArmyController grpTarget = grpDefender;
+        ArmyController grpActing = grpDefender;
         ArmyController grpOther = grpAttacker;
 
         // The gate only soaks up attacker blows while gateHP stays above zero. It is 0 when the
@@ -945,7 +944,7 @@ public class WorldUIController : GameUIController
             // Each pass begins with one damage spell from the acting side. It picks the last
             // affordable DamageSpellAbility in GetSpells order and aims it at the weakest living
             // enemy unit.
-            PlayerController pl = grpTarget.GetOwner();
+            PlayerController pl = grpActing.GetOwner();
 
             // Cast spells
             UnitStats enemy = FindTarget(grpOther);
@@ -978,7 +977,7 @@ public class WorldUIController : GameUIController
             int numRanged = 0;
             for (int i=0; i<ArmyController.MaxUnitCount; ++i)
             {
-                UnitStats unit = grpTarget.GetUnit(i);
+                UnitStats unit = grpActing.GetUnit(i);
 
                 if (unit == null || unit.IsDead())
                     continue;
@@ -994,7 +993,7 @@ public class WorldUIController : GameUIController
                 // While the gate stands, attackers hit the gate and not units. Each unit takes
                 // away its attack minus 5, at least 1. For example, attack 8 removes 3 HP and
                 // attack 4 removes 1.
-                if (gateHP>0 && grpTarget == grpAttacker)
+                if (gateHP>0 && grpActing == grpAttacker)
                 {
                     int attack = Mathf.Max(
                         attackAbility.GetAttack(new AttackContext(unit, null, null, false)) - 5,
@@ -1003,7 +1002,7 @@ public class WorldUIController : GameUIController
                 }
                 else
                 {
-                    if (gateHP > 0 && grpTarget == grpDefender)
+                    if (gateHP > 0 && grpActing == grpDefender)
                     {
                         // Behind a standing gate, defending melee units cannot reach anyone.
                         // Ranged defenders after the third deal half damage, so numRanged 0..2 hit
@@ -1032,7 +1031,7 @@ public class WorldUIController : GameUIController
                     target.Damage(damage);
                 }
             }
-            UnityHelper.Swap(ref grpTarget, ref grpOther);
+            UnityHelper.Swap(ref grpActing, ref grpOther);
             ++count;
         }
     }
