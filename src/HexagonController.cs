@@ -8,7 +8,7 @@ public class HexagonController : MonoBehaviour
     public int _gridPositionX;
     public int _gridPositionY;
 
-    public Transform _enviromnent;
+    public Transform _environment;
 
     public GameObjectController _occupiedBy;
     protected GameObjectController _basedBy;
@@ -29,7 +29,7 @@ public class HexagonController : MonoBehaviour
 
     public virtual void Awake()
     {
-        _enviromnent = transform.Find("environment");
+        _environment = transform.Find("environment");
     }
 
     public virtual Vector3 GetPosition()
@@ -49,7 +49,7 @@ public class HexagonController : MonoBehaviour
             return BasedBy.Blocks(this); 
 
         // Direct environment on the tile
-        foreach (Transform item in _enviromnent)
+        foreach (Transform item in _environment)
         {
             EnvironmentController e = item.GetComponent<EnvironmentController>();
 
@@ -67,7 +67,7 @@ public class HexagonController : MonoBehaviour
             return BasedBy.BlocksRanged(this); 
 
         // Direct environment on the tile
-        foreach (Transform item in _enviromnent)
+        foreach (Transform item in _environment)
         {
             EnvironmentController e = item.GetComponent<EnvironmentController>();
 
@@ -123,11 +123,11 @@ public class HexagonController : MonoBehaviour
 
     public MapController GetMap() { return _map; }
     public void  SetMap(MapController map) { _map = map; }
-    public Transform GetEnvironment() { return _enviromnent; }
+    public Transform GetEnvironment() { return _environment; }
 
     public void AddEnvironment(GameObject environment, bool keepWorldPosition = true)
     {
-        environment.transform.SetParent(_enviromnent, keepWorldPosition);
+        environment.transform.SetParent(_environment, keepWorldPosition);
 
         GameObjectController fld = environment.GetComponent<GameObjectController>();
         if (fld != null)
@@ -138,7 +138,7 @@ public class HexagonController : MonoBehaviour
 
     public void RemoveEnvironment()
     {
-        foreach (Transform item in _enviromnent.transform)
+        foreach (Transform item in _environment.transform)
         {
             Destroy(item.gameObject);
         }
@@ -221,7 +221,7 @@ public class HexagonController : MonoBehaviour
         writer.WriteAttributeString("x", _gridPositionX.ToString());
         writer.WriteAttributeString("y", _gridPositionY.ToString());
 
-        foreach (Transform item in _enviromnent)
+        foreach (Transform item in _environment)
         {
             writer.WriteStartElement("environment");
             writer.WriteAttributeString("name", item.name);

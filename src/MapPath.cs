@@ -32,7 +32,7 @@ public class MapPath : MonoBehaviour
     }
 
     public void MovePoint(PathControlPoint point, HexagonController hexagon) {
-        point.SetHexegon(hexagon);
+        point.SetHexagon(hexagon);
         point.transform.position = hexagon.GetPosition();
         UpdateGeometry();
     }
@@ -63,7 +63,7 @@ public class MapPath : MonoBehaviour
     public void Deserialize(XmlNode node, MapController map, GameObject pointPrefab) {
         foreach (XmlNode child in node.ChildNodes) {
             PathControlPoint point = pointPrefab ? Instantiate(pointPrefab, transform).GetComponent<PathControlPoint>() : UnityHelper.CreateObject<PathControlPoint>(transform, "point");
-            point.SetHexegon(map.GetHex(XmlHelper.GetCoordinates(child)));
+            point.SetHexagon(map.GetHex(XmlHelper.GetCoordinates(child)));
             point.transform.position = point._hexagon.GetPosition();
             _points.Add(point);
         }

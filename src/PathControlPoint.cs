@@ -10,7 +10,7 @@ public class PathControlPoint : MonoBehaviour
     /**************
      * Public:
      *************/
-    public void SetHexegon(HexagonController hexagon)
+    public void SetHexagon(HexagonController hexagon)
     {
         // Records the hexagon this control point sits on.
         _hexagon = hexagon;

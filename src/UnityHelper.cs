@@ -94,7 +94,7 @@ public static class UnityHelper
         value |= flag;
     }
 
-    public static void ClearFLag(ref int value, byte flag)
+    public static void ClearFlag(ref int value, byte flag)
     {
         value &= ~flag;
     }

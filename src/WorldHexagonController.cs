@@ -219,7 +219,7 @@ public class WorldHexagonController : HexagonController
     }
     else
     {
-      UnityHelper.ClearFLag(ref _visibility, bit);
+      UnityHelper.ClearFlag(ref _visibility, bit);
     }
 
     if (update)
