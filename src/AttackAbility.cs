@@ -255,7 +255,7 @@ abstract public class AttackAbility : UnitAbility
         }
     }
 
-    public static new Ability Create(string name)
+    public static Ability Create(string name)
     {
         // The name is inserted into an XPath expression as is, so a quote in it breaks the query.
         XmlNode node = XmlHelper.LoadXml("spells/AttacksList", "ability[@name='" + name + "']");

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Object = System.Object;
 using Color = UnityEngine.Color;
 
 namespace FX {
