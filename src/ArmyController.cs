@@ -274,7 +274,7 @@ public class ArmyController : MovingUnitController
 
     public bool HasHero()
     {
-        return !(GetHero() == null);
+        return GetHero() != null;
     }
 
     public UnitStats GetHero()

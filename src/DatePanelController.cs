@@ -10,6 +10,6 @@ public class DatePanelController : MonoBehaviour
 
     public void SetRound(int round)
     {
-        _text.text = Localization.Get("$DAY", null) + " " + round;
+        _text.text = Localization.Get("$DAY") + " " + round;
     }
 }

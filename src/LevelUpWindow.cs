@@ -52,7 +52,7 @@ public class LevelUpWindow : CallbackWindow {
         // while every passive gets an icon in the slot.
         foreach(var passive in bonus.GetPassives()) { 
             modal._abilityName.text = passive.GetLocalizedName();
-            modal._abilityType.text = Localization.Get("$GUI_MODAL_HERO_LEVEL_UP_NEW_PASSIVE", null);
+            modal._abilityType.text = Localization.Get("$GUI_MODAL_HERO_LEVEL_UP_NEW_PASSIVE");
             Modal.AbilityItem.Create(modal._abilitySlot, passive, 0);
             hasPassives = true;
         }

@@ -66,19 +66,19 @@ public class LoadingSceneWindow : ModalWindow
 
             if (progress < 0.3f)
             {
-                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_FORM", null);
+                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_FORM");
             }
             else if (progress < 0.6f)
             {
-                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_PLANT", null);
+                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_PLANT");
             }
             else if (progress < 0.89f)
             {
-                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_BUILD", null);
+                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_BUILD");
             }
             else if (progress < 1f)
             {
-                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_SPREAD", null);
+                _mainText.text = Localization.Get("$GUI_LOAD_SCENE_HINT_SPREAD");
             }
             yield return null;
         }

@@ -33,7 +33,7 @@ public class LocalizedText : MonoBehaviour, ILocalizedObject
 		{
 			return;
 		}
-		string text = this._prefix + Localization.Get(this._key, null) + this._suffix;
+		string text = this._prefix + Localization.Get(this._key) + this._suffix;
 		if (this._style == LocalizedText.Capitals.ALL_LOWER)
 		{
 			text = text.ToLower();

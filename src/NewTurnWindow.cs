@@ -14,7 +14,7 @@ public class NewTurnWindow : TextWindow {
     public static NewTurnWindow Create(WorldUIController ui, Callback callback = null) {
         var modal = UnityHelper.CreatePrefab("gui/modals/newTurnWindowPrefab", null, null);
         var window = modal.GetComponent<NewTurnWindow>();
-        window._mainText.text = Localization.Get("$GUI_MODAL_NEW_TURN", ui.CurrentPlayer()) + " " + Localization.Get("$DAY", null) + " " + ui.GetRound() + ".";
+        window._mainText.text = Localization.Get("$GUI_MODAL_NEW_TURN", ui.CurrentPlayer()) + " " + Localization.Get("$DAY") + " " + ui.GetRound() + ".";
         window._callbacks.Add(callback);
         // The window can be broken only in single player.
         window._breakable = GameConfiguration.IsSinglePlayer();

@@ -18,7 +18,7 @@ public class ResourceWindow : TextWindow {
 
     public static ResourceWindow CreateTreasure(int gold, Artifact artifact, Callback callback = null) {
         var modal = CreateModal<ResourceWindow>("resourceTreasureWindowPrefab");
-        modal._mainText.text = Localization.Get("$GUI_MODAL_RESOURCE_WOODEN_TREASURE", null);
+        modal._mainText.text = Localization.Get("$GUI_MODAL_RESOURCE_WOODEN_TREASURE");
         modal._text.text = gold.ToString();
         // The artifact icon is placed inside the image's transform instead of replacing its
         // sprite.
@@ -33,7 +33,7 @@ public class ResourceWindow : TextWindow {
     /// </summary>
     public static ResourceWindow CreateScroll(MagicAbility spell, Callback callback) {
         var modal = CreateModal<ResourceWindow>("resourceScrollWindowPrefab");
-        modal._mainText.text = Localization.Get("$GUI_MODAL_RESOURCE_SCROLLS", null);
+        modal._mainText.text = Localization.Get("$GUI_MODAL_RESOURCE_SCROLLS");
         modal._text.text = spell.GetLocalizedName();
         modal._secondaryText.text = spell.GetSpellType();
         modal._callbacks.Add(callback);

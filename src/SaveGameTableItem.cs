@@ -42,7 +42,7 @@ public class SaveGameTableItem : MapTableItem
         }
         _textDate.text = string.Empty;
         int siblingIndex = transform.GetSiblingIndex();
-        _textName.text = ((siblingIndex <= 0) ? Localization.Get("$GUI_EMPTY_AUTOSAVE", null) : Localization.Get("$GUI_EMPTY_SLOT", new SimpleAnnotationParser("index", siblingIndex.ToString())));
+        _textName.text = ((siblingIndex <= 0) ? Localization.Get("$GUI_EMPTY_AUTOSAVE") : Localization.Get("$GUI_EMPTY_SLOT", new SimpleAnnotationParser("index", siblingIndex.ToString())));
         // Must be set before Select, because Select uses _isEmpty to fade empty rows.
         _isEmpty = true;
         Select(false);
@@ -98,7 +98,7 @@ public class SaveGameTableItem : MapTableItem
     {
         SavedGamesTable savedGamesTable = _table as SavedGamesTable;
         Image image = base.GetComponent<Image>();
-        image.sprite = ((!selected) ? savedGamesTable._itemImage : savedGamesTable._itemImageSelected);
+        image.sprite = (selected ? savedGamesTable._itemImageSelected : savedGamesTable._itemImage);
         image.color = ((!_isEmpty || selected) ? Color.white : new Color(1f, 1f, 1f, 0f));
         _textName.color = ((!_isEmpty || selected) ? Color.white : new Color(0.25f, 0.25f, 0.15f));
     }

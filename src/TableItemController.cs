@@ -40,7 +40,7 @@ public class TableItemController : MonoBehaviour, IPointerClickHandler, IEventSy
     /// </summary>
     public virtual void Select(bool selected)
     {
-        Color color = ((!selected) ? new Color(1f, 1f, 1f, 0.5f) : new Color(1f, 1f, 1f, 1f));
+        Color color = (selected ? new Color(1f, 1f, 1f, 1f) : new Color(1f, 1f, 1f, 0.5f));
         Image image = GetComponent<Image>();
         image.color = color;
     }

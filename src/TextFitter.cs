@@ -42,6 +42,6 @@ public class TextFitter : MonoBehaviour
         {
             contentSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         }
-        _background.sizeDelta = originSize + new Vector2((!_horizontal) ? 0f : (_text.preferredWidth * _text.rectTransform.localScale.x), (!_vertical) ? 0f : (_text.preferredHeight * _text.rectTransform.localScale.y));
+        _background.sizeDelta = originSize + new Vector2(_horizontal ? _text.preferredWidth * _text.rectTransform.localScale.x : 0f, _vertical ? _text.preferredHeight * _text.rectTransform.localScale.y : 0f);
     }
 }

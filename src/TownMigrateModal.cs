@@ -26,7 +26,7 @@ public class TownMigrateModal : ModalWindow {
         modal._panel = panel;
         modal._town = town;
         modal._mainText.text = Localization.Get("$GUI_TOWN_MIGRATION_LABEL", town);
-        modal._text.text = Localization.Get("$GUI_TOWN_MIGRATION_INFO", null);
+        modal._text.text = Localization.Get("$GUI_TOWN_MIGRATION_INFO");
         modal._price.text = migrateStatus._gold.ToString();
         modal._turns.text = migrateStatus.GetDuration(town).ToString();
         // A lighter tint signals that migration is not possible, but the button stays clickable.

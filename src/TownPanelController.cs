@@ -197,7 +197,7 @@ public class TownPanelController : PanelController
 
     private void OnCancelConstruction()
     {
-        Modals.Open(YesNoWindow.Create(Localization.Get("$GUI_TOWN_CANCEL_CONSTRUCTION_QUESTION", null), delegate
+        Modals.Open(YesNoWindow.Create(Localization.Get("$GUI_TOWN_CANCEL_CONSTRUCTION_QUESTION"), delegate
         {
             CancelConstruction();
         }, null, string.Empty, true));
@@ -216,7 +216,7 @@ public class TownPanelController : PanelController
         }
         else if (_town.IsUnderConstruction())
         {
-            _upgrade.ShowHint(Localization.Get("$GUI_TOWN_CANCEL_MIGRATION_FIRST", null));
+            _upgrade.ShowHint(Localization.Get("$GUI_TOWN_CANCEL_MIGRATION_FIRST"));
         }
         else
         {
@@ -245,7 +245,7 @@ public class TownPanelController : PanelController
         }
         else if (_town.IsUnderConstruction())
         {
-            _migrate.ShowHint(Localization.Get("$GUI_TOWN_CANCEL_CONSTRUCTION_FIRST", null));
+            _migrate.ShowHint(Localization.Get("$GUI_TOWN_CANCEL_CONSTRUCTION_FIRST"));
         }
         else
         {
@@ -264,7 +264,7 @@ public class TownPanelController : PanelController
         _units.gameObject.SetActive(showUnits);
         _spells.gameObject.SetActive(!showUnits);
         // The inactive tab is tinted grey.
-        _unitsBookmark.color = ((!showUnits) ? new Color(0.8f, 0.8f, 0.8f) : Color.white);
+        _unitsBookmark.color = (showUnits ? Color.white : new Color(0.8f, 0.8f, 0.8f));
         _spellsBookmark.color = ((showUnits) ? new Color(0.8f, 0.8f, 0.8f) : Color.white);
     }
 

@@ -59,7 +59,7 @@ public class TownUpgradeModal : ModalWindow {
         // shown instead, and nothing is charged.
         if (BuildConfiguration._gameVersion == GameVersion.Demo && _town.GetStatus() >= TownController.Status.Town) {
             var position = Modal.HintableItem.GetPositionOnCanvas(_buttonUpgrade.transform, new Vector2(0.5f, 0.5f));
-            Modals.Open(Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO", null), position, 0f));
+            Modals.Open(Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO"), position, 0f));
             return;
         }
 

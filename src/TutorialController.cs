@@ -91,8 +91,8 @@ public class TutorialController : MonoBehaviour, ITutorialListener
             }
         }
         TutorialModal guide = TutorialModal.Create();
-        guide.AddTarget(new FocusProperties(activeUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_START", null)));
-        FocusProperties spellBookButton = FocusTargetUiElement.CreateProps(Localization.Get("$TUTORIAL_HINT_BATTLE_MAGIC", null), new Vector2(210, -150), new Vector2(0f, 1f));
+        guide.AddTarget(new FocusProperties(activeUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_START")));
+        FocusProperties spellBookButton = FocusTargetUiElement.CreateProps(Localization.Get("$TUTORIAL_HINT_BATTLE_MAGIC"), new Vector2(210, -150), new Vector2(0f, 1f));
         spellBookButton._callback = () =>
         {
             _game._battleUI.OpenSpellbook();
@@ -120,7 +120,7 @@ public class TutorialController : MonoBehaviour, ITutorialListener
             heroArmy = _humanPlayer._armies.GetChild(0).GetComponent<ArmyController>();
         }
         TutorialModal guide = TutorialModal.Create();
-        guide.AddTarget(new FocusProperties(heroArmy.Hex, Localization.Get("$TUTORIAL_HINT_AFTER_BATTLE", null)));
+        guide.AddTarget(new FocusProperties(heroArmy.Hex, Localization.Get("$TUTORIAL_HINT_AFTER_BATTLE")));
         _humanPlayer.AddEvent(guide);
         _shownHintAfterBattle = true;
     }
@@ -161,9 +161,9 @@ public class TutorialController : MonoBehaviour, ITutorialListener
             if (selectedUnit != null)
             {
                 TutorialModal guide = TutorialModal.Create();
-                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_JOIN_ARMIES", null)));
-                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_SPLIT_ARMIES", null)));
-                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_START_EXPAND", null)));
+                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_JOIN_ARMIES")));
+                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_SPLIT_ARMIES")));
+                guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_START_EXPAND")));
                 _humanPlayer.AddEvent(guide);
                 _shownHintJoining = true;
             }
@@ -179,7 +179,7 @@ public class TutorialController : MonoBehaviour, ITutorialListener
                 if (hex && hex.GetDomainOwner() == this._computerPlayer)
                 {
                     TutorialModal guide = TutorialModal.Create();
-                    guide.AddTarget(new FocusProperties (hex, Localization.Get("$TUTORIAL_HINT_ENEMY_DOMAIN", null)));
+                    guide.AddTarget(new FocusProperties (hex, Localization.Get("$TUTORIAL_HINT_ENEMY_DOMAIN")));
                     _humanPlayer.AddEvent(guide);
                     _shownHintDomains = true;
                     break;
@@ -205,14 +205,14 @@ public class TutorialController : MonoBehaviour, ITutorialListener
                 if (_shownHintRanged == false && isHero == false && isRanged == true)
                 {
                     TutorialModal guide = TutorialModal.Create();
-                    guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_RANGED", null)));
+                    guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_RANGED")));
                     Modals.Open(guide);
                     _shownHintRanged = true;
                 }
                 if (_shownHintHero == false && isHero == true)
                 {
                     TutorialModal guide = TutorialModal.Create();
-                    guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_HERO", null)));
+                    guide.AddTarget(new FocusProperties(selectedUnit.Hex, Localization.Get("$TUTORIAL_HINT_BATTLE_HERO")));
                     Modals.Open(guide);
                     _shownHintHero = true;
                 }
@@ -220,7 +220,7 @@ public class TutorialController : MonoBehaviour, ITutorialListener
                 {
                     TutorialModal guide = TutorialModal.Create();
                     FocusProperties info = new FocusProperties(selectedUnit.Hex);
-                    info._attributes["text"] = Localization.Get("$TUTORIAL_HINT_BATTLE_ABILITIES", null);
+                    info._attributes["text"] = Localization.Get("$TUTORIAL_HINT_BATTLE_ABILITIES");
                     info._attributes["target"] = "info";
                     guide.AddTarget(info);
                     Modals.Open(guide);

@@ -18,7 +18,7 @@ public class VictoryWindow : CallbackWindow
 
         if (GameConfiguration.IsSinglePlayer())  {
             if (GameConfiguration._gameType == GameType.Tutorial)
-                window._mainText.text = Localization.Get("$GUI_GAME_VICTORY_TUTORIAL", null);
+                window._mainText.text = Localization.Get("$GUI_GAME_VICTORY_TUTORIAL");
             else
                 window._mainText.text = Localization.Get("$GUI_GAME_VICTORY_SINGLEPLAYER", player);
         }

@@ -11,7 +11,7 @@ public class YesNoWindow : ModalWindow
     {
         YesNoWindow window = UnityHelper.CreatePrefab("gui/modals/yesNoWindowPrefab", null, null).GetComponent<YesNoWindow>();
         window._mainText.text = text;
-        window._answer.text = answer != string.Empty ? answer : Localization.Get("$GUI_MODAL_YES_ANSWER", null);
+        window._answer.text = answer != string.Empty ? answer : Localization.Get("$GUI_MODAL_YES_ANSWER");
         window._onYesCallback = onYesCallback;
         window._onNoCallback = onNoCallback;
         window._breakable = breakable;

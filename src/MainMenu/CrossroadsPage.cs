@@ -23,7 +23,7 @@ namespace MainMenu
 			{
 				PageController page = this._pages[index];
 				// An empty _name falls back to the GameObject name and is not translated.
-				return (page._name != string.Empty) ? Localization.Get(page.GetName(), null) : page.gameObject.name;
+				return (page._name != string.Empty) ? Localization.Get(page.GetName()) : page.gameObject.name;
 			}
 			return string.Empty;
 		}

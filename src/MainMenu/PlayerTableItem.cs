@@ -67,7 +67,7 @@ namespace MainMenu
 		private void OnChangeFaction(string faction)
 		{
 			this._factionName = faction;
-			this._faction.text = Localization.Get("$FACTION_" + UnityHelper.MakeUpperFirstChar(faction), null);
+			this._faction.text = Localization.Get("$FACTION_" + UnityHelper.MakeUpperFirstChar(faction));
 			this._factionIcon.sprite = (Resources.Load("icons/factions/" + faction, typeof(Sprite)) as Sprite);
 			this._flag.material.SetColor("_redColor", FlagColor.GetColor(this._colorIndex));
 			// Index 0 is always "Random"; -1 makes OnChangeHero land on index 0.
@@ -115,14 +115,14 @@ namespace MainMenu
 			}
 			else
 			{
-				this.OnChangeName((!this._isHuman) ? Localization.Get("$COMPUTER_PLAYER", null) : (Localization.Get("$PLAYER", null) + " " + UnityHelper.ToRoman(this._playerIndex) + "."));
+				this.OnChangeName(this._isHuman ? (Localization.Get("$PLAYER") + " " + UnityHelper.ToRoman(this._playerIndex) + ".") : Localization.Get("$COMPUTER_PLAYER"));
 			}
 			this.UpdateControls();
 		}
 		private void UpdateControls()
 		{
-			this._controls.sprite = UnityHelper.LoadSprite("icons/other/control_" + ((!this._isHuman) ? "ai" : "human"));
-			this._background.sprite = ((!this._isHuman) ? this._table._blueBackground : this._table._redBackground);
+			this._controls.sprite = UnityHelper.LoadSprite("icons/other/control_" + (this._isHuman ? "human" : "ai"));
+			this._background.sprite = (this._isHuman ? this._table._redBackground : this._table._blueBackground);
 			// Recounts humans in the table after every control change.
 			this._table.UpdatePlayersCount();
 		}

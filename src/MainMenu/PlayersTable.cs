@@ -56,7 +56,7 @@ namespace MainMenu
 				}
 			}
 			// Single player makes only the first filled slot human; otherwise the first two.
-			this.SetHumanPlayers((!this._isSinglePlayer) ? 2 : 1);
+			this.SetHumanPlayers(this._isSinglePlayer ? 1 : 2);
 		}
 		private void AdaptBonus(XmlNode player, StartBonus bonus)
 		{

@@ -23,7 +23,7 @@ namespace MainMenu
 				Vector2 offset = (base.transform as RectTransform).sizeDelta * 0.5f;
 				offset[1] *= -1f;
 				Vector2 position = global::Modal.HintableItem.GetPositionOnCanvas(base.transform, new Vector2(0.5f, 0.5f));
-				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO", null), position + offset, 1f));
+				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO"), position + offset, 1f));
 			}
 		}
 		public override void Select(bool selected)
@@ -36,7 +36,7 @@ namespace MainMenu
 			}
 			else
 			{
-				image.sprite = ((!selected) ? scenarioTable._imageUnselected : scenarioTable._imageSelected);
+				image.sprite = (selected ? scenarioTable._imageSelected : scenarioTable._imageUnselected);
 			}
 		}
 		/// <summary>

@@ -93,7 +93,7 @@ namespace MainMenu
 			{
 				size = "$GUI_MAP_XLARGE";
 			}
-			size = Localization.Get(size, null);
+			size = Localization.Get(size);
 			this._content._name = mapItem._textName.text;
 			this._content._size = size;
 			this._content._file = mapItem.GetTextFile();

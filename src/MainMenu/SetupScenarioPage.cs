@@ -32,8 +32,8 @@ namespace MainMenu
 		}
 		public void UpdateTurnsType()
 		{
-			string text = Localization.Get("$GUI_TURNS_TYPE", null) + " ";
-			text += Localization.Get((!GameConfiguration._simultaneousTurns) ? "$GUI_TURNS_TYPE_CLASSSIC" : "$GUI_TURNS_TYPE_SIMULTANEOUS", null);
+			string text = Localization.Get("$GUI_TURNS_TYPE") + " ";
+			text += Localization.Get(GameConfiguration._simultaneousTurns ? "$GUI_TURNS_TYPE_SIMULTANEOUS" : "$GUI_TURNS_TYPE_CLASSSIC");
 			this._turnsType.text = text;
 		}
 		public void ToggleTurnsType()
@@ -52,7 +52,7 @@ namespace MainMenu
 				star.GetComponent<Image>().color = Config.Colors.Ivory * new Color(1f, 1f, 1f, (!lit) ? 0.2f : 1f);
 			}
 			if (showHint)
-				this._difficultyHint.SetText(Localization.Get("$GUI_DIFFICULTY_" + GameConfiguration._difficulty.ToString().ToUpper(), null));
+				this._difficultyHint.SetText(Localization.Get("$GUI_DIFFICULTY_" + GameConfiguration._difficulty.ToString().ToUpper()));
 			this._difficultyHint.transform.localPosition = this._difficultyStars.GetChild(difficulty).localPosition;
 		}
 		public void OnChangeDifficulty(int level)

@@ -38,7 +38,7 @@ namespace Titles
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (!(_eventLocation == null))
+            if (_eventLocation != null)
             {
                 CameraController.GetCamera().Move(_eventLocation.position);
             }

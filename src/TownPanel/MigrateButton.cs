@@ -17,7 +17,7 @@ namespace TownPanel
             bool isMigrating = migration != null;
             bool canMigrate = town.IsMigrationPossible();
             Town.Construction status = TownStatsProvider.GetStatus((int)town.GetStatus());
-            _text.text = ((!canMigrate) ? Localization.Get("$GUI_TOWN_MIGRATION_UNABLE", null) : Localization.Get("$GUI_TOWN_MIGRATION", town));
+            _text.text = (canMigrate ? Localization.Get("$GUI_TOWN_MIGRATION", town) : Localization.Get("$GUI_TOWN_MIGRATION_UNABLE"));
             // The button is greyed out during any construction, upgrade included.
             _button.image.color = ((canMigrate && !isUnderConstruction) ? Color.white : Color.gray);
             _price.gameObject.SetActive(canMigrate && !isMigrating);
@@ -25,7 +25,7 @@ namespace TownPanel
             Town.Construction migrationStatus = TownStatsProvider.GetMigrationStatus();
             int constructionDaysLeft = town.GetConstructionDaysLeft();
             // Plural key unless at most one day is left, for example "2 days" but "1 day".
-            _days.text = constructionDaysLeft + " " + Localization.Get("$DAY" + ((constructionDaysLeft <= 1) ? string.Empty : "S"), null).ToLower();
+            _days.text = constructionDaysLeft + " " + Localization.Get("$DAY" + ((constructionDaysLeft <= 1) ? string.Empty : "S")).ToLower();
             _price.text = migrationStatus._gold.ToString();
         }
     }

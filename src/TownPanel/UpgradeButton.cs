@@ -18,13 +18,13 @@ namespace TownPanel
             Town.Construction status = TownStatsProvider.GetStatus((int)town.GetStatus());
             // Evaluated even at max status, where Next() is called without a following level.
             Town.Construction nextStatus = TownStatsProvider.GetStatus((int)town.GetStatus().Next());
-            _text.text = ((!canUpgrade) ? Localization.Get("$GUI_TOWN_UPGRADE_UNABLE", null) : Localization.Get("$GUI_TOWN_UPGRADE", town));
+            _text.text = (canUpgrade ? Localization.Get("$GUI_TOWN_UPGRADE", town) : Localization.Get("$GUI_TOWN_UPGRADE_UNABLE"));
             _button.image.color = ((canUpgrade && !isUnderConstruction) ? Color.white : Color.gray);
             _price.gameObject.SetActive(canUpgrade && !isUpgrading);
             _days.gameObject.SetActive(isUpgrading);
             int constructionDaysLeft = town.GetConstructionDaysLeft();
             // Plural key unless at most one day is left, for example "2 days" but "1 day".
-            _days.text = constructionDaysLeft + " " + Localization.Get("$DAY" + ((constructionDaysLeft <= 1) ? string.Empty : "S"), null).ToLower();
+            _days.text = constructionDaysLeft + " " + Localization.Get("$DAY" + ((constructionDaysLeft <= 1) ? string.Empty : "S")).ToLower();
             _price.text = nextStatus._gold.ToString();
         }
     }
