@@ -22,7 +22,7 @@ public class LocalizedText : MonoBehaviour, ILocalizedObject
 	private Text _text;
 	private void Start()
 	{
-		this._text = base.GetComponent<Text>();
+		this._text = GetComponent<Text>();
 		this.OnLocalizationChange();
 	}
 	public void OnLocalizationChange()

@@ -97,7 +97,7 @@ public class SaveGameTableItem : MapTableItem
     public override void Select(bool selected)
     {
         SavedGamesTable savedGamesTable = _table as SavedGamesTable;
-        Image image = base.GetComponent<Image>();
+        Image image = GetComponent<Image>();
         image.sprite = (selected ? savedGamesTable._itemImageSelected : savedGamesTable._itemImage);
         image.color = ((!_isEmpty || selected) ? Color.white : new Color(1f, 1f, 1f, 0f));
         _textName.color = ((!_isEmpty || selected) ? Color.white : new Color(0.25f, 0.25f, 0.15f));

@@ -34,6 +34,6 @@ public class UnitEnchantmentItem : MonoBehaviour
 
     public void OnClick()
     {
-        Modals.Open(Modal.HintModal.CreateAbility(_ability, _icon.sprite, Modal.HintableItem.GetPositionOnCanvas(base.transform, new Vector2(0.5f, 0.5f))));
+        Modals.Open(Modal.HintModal.CreateAbility(_ability, _icon.sprite, Modal.HintableItem.GetPositionOnCanvas(transform, new Vector2(0.5f, 0.5f))));
     }
 }

@@ -14,20 +14,20 @@ namespace MainMenu
 		protected void Awake()
 		{
 			// Expects a child named "Text" with a Text component.
-			Text label = base.transform.Find("Text").GetComponent<Text>();
-			label.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+			Text label = transform.Find("Text").GetComponent<Text>();
+			label.text = this._page.GetPageName(transform.GetSiblingIndex());
 			this._listener = new UnityEngine.Events.UnityAction(this.OnClick);
-			Button button = base.GetComponent<Button>();
+			Button button = GetComponent<Button>();
 			button.onClick.AddListener(this._listener);
 		}
 		public void OnClick()
 		{
-			this._page.OnClick(base.transform.GetSiblingIndex());
+			this._page.OnClick(transform.GetSiblingIndex());
 		}
 		public void OnLocalizationChange()
 		{
-			Text label = base.transform.Find("Text").GetComponent<Text>();
-			label.text = this._page.GetPageName(base.transform.GetSiblingIndex());
+			Text label = transform.Find("Text").GetComponent<Text>();
+			label.text = this._page.GetPageName(transform.GetSiblingIndex());
 		}
 	}
 }

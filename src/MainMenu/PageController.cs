@@ -28,15 +28,15 @@ namespace MainMenu
 		}
 
 		public virtual void Open(PageContent content) {
-			base.gameObject.SetActive(value: true);
+			gameObject.SetActive(true);
 		}
 
 		public virtual void Close() {
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 
 		public virtual void OnChangeResolution(UnityEngine.Vector2 resolution) {
-			base.GetComponent<RectTransform>().sizeDelta = resolution;
+			GetComponent<RectTransform>().sizeDelta = resolution;
 		}
 	}
 }

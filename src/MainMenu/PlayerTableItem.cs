@@ -40,7 +40,7 @@ namespace MainMenu
 			base.Awake();
 			this._canvas = base.GetComponentInParent<Canvas>();
 			// Expects the hierarchy table / slot / item.
-			this._table = base.transform.parent.parent.GetComponent<PlayersTable>();
+			this._table = transform.parent.parent.GetComponent<PlayersTable>();
 			// Copies the material so changing the flag colour affects only this row and not the
 			// shared material.
 			this._flag.material = new Material(this._flag.material);
@@ -52,7 +52,7 @@ namespace MainMenu
 			this._playerName = XmlHelper.GetAttr(node, "name", null);
 			this._colorIndex = XmlHelper.GetAttrInt(node, "color", 0);
 			// Player index is 1-based, taken from the slot position.
-			this._playerIndex = base.transform.parent.GetSiblingIndex() + 1;
+			this._playerIndex = transform.parent.GetSiblingIndex() + 1;
 			this._faction.gameObject.SetActive(true);
 			this.OnChangeFaction(XmlHelper.GetAttr(node, "faction", null));
 			if (BuildConfiguration._gameVersion == GameVersion.Demo)
@@ -140,7 +140,7 @@ namespace MainMenu
 		}
 		public void OnClick()
 		{
-			Rect rect = PlayerTableItem.RectTransformToScreenSpace(base.transform as RectTransform);
+			Rect rect = PlayerTableItem.RectTransformToScreenSpace(transform as RectTransform);
 			bool rightHalf = Input.mousePosition.x > rect.xMin + rect.width * 0.5f;
 			if (rightHalf)
 			{

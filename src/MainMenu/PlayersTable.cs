@@ -22,7 +22,7 @@ namespace MainMenu
 		}
 		public void Clear()
 		{
-			foreach (Transform slot in base.transform)
+			foreach (Transform slot in transform)
 			{
 				UnityHelper.DestroyChildren(slot);
 				// Empty slots stop taking raycasts; LoadItems turns them on again for slots it
@@ -47,7 +47,7 @@ namespace MainMenu
 				// Independents get no row, and their slot stays empty.
 				if (playerNode.Attributes["name"].Value != "Independents")
 				{
-					Transform child = base.transform.GetChild(slotIndex);
+					Transform child = transform.GetChild(slotIndex);
 					child.GetComponent<Image>().raycastTarget = true;
 					string str = (BuildConfiguration._gameVersion != GameVersion.Demo) ? "playerItemPrefab" : "playerDemoItemPrefab";
 					GameObject item = UnityHelper.CreatePrefab("mainMenu/" + str, child, null);
@@ -107,7 +107,7 @@ namespace MainMenu
 				}
 				if (playerNode.Attributes["name"].Value != "Independents")
 				{
-					GameObject item = base.transform.GetChild(slotIndex).GetChild(0).gameObject;
+					GameObject item = transform.GetChild(slotIndex).GetChild(0).gameObject;
 					PlayerTableItem row = item.GetComponent<PlayerTableItem>();
 					string playerName = row._playerName;
 					if (!row._isHuman)
@@ -128,7 +128,7 @@ namespace MainMenu
 		}
 		private bool IsColorUsed(int color)
 		{
-			foreach (Transform slot in base.transform)
+			foreach (Transform slot in transform)
 			{
 				if (slot.childCount != 0)
 				{
@@ -165,7 +165,7 @@ namespace MainMenu
 		public void UpdatePlayersCount()
 		{
 			this._humanPlayersCount = 0;
-			foreach (Transform slot in base.transform)
+			foreach (Transform slot in transform)
 			{
 				if (slot.childCount != 0)
 				{
@@ -179,7 +179,7 @@ namespace MainMenu
 		}
 		private void SetHumanPlayers(int count)
 		{
-			foreach (Transform slot in base.transform)
+			foreach (Transform slot in transform)
 			{
 				if (slot.childCount != 0)
 				{
@@ -193,16 +193,16 @@ namespace MainMenu
 		}
 		public void RandomizePlayersOrder()
 		{
-			foreach (Transform slot in base.transform)
+			foreach (Transform slot in transform)
 			{
 				// Random.Range with ints excludes its upper bound, so the last index is never
 				// drawn as a target.
-				slot.SetSiblingIndex(UnityEngine.Random.Range(0, base.transform.childCount - 1));
+				slot.SetSiblingIndex(UnityEngine.Random.Range(0, transform.childCount - 1));
 			}
 			// Moves empty slots to the end, so the filled slots come first.
-			for (int i = base.transform.childCount - 1; i >= 0; i--)
+			for (int i = transform.childCount - 1; i >= 0; i--)
 			{
-				Transform child = base.transform.GetChild(i);
+				Transform child = transform.GetChild(i);
 				if (child.childCount == 0)
 				{
 					child.SetAsLastSibling();

@@ -20,16 +20,16 @@ namespace MainMenu
 			{
 				// Places the hint at the item's bottom-right corner: half the size, with y
 				// flipped.
-				Vector2 offset = (base.transform as RectTransform).sizeDelta * 0.5f;
+				Vector2 offset = (transform as RectTransform).sizeDelta * 0.5f;
 				offset[1] *= -1f;
-				Vector2 position = global::Modal.HintableItem.GetPositionOnCanvas(base.transform, new Vector2(0.5f, 0.5f));
+				Vector2 position = global::Modal.HintableItem.GetPositionOnCanvas(transform, new Vector2(0.5f, 0.5f));
 				Modals.Open(global::Modal.SimpleHint.Create(Localization.Get("$GUI_RESTRICTION_DEMO"), position + offset, 1f));
 			}
 		}
 		public override void Select(bool selected)
 		{
 			ScenarioTable scenarioTable = this._table as ScenarioTable;
-			Image image = base.GetComponent<Image>();
+			Image image = GetComponent<Image>();
 			if (this._disabled)
 			{
 				image.sprite = scenarioTable._imageDisabled;
@@ -44,7 +44,7 @@ namespace MainMenu
 		/// </summary>
 		public override int Compare(TableItemController item, TableItemController.Type type)
 		{
-			ScenarioTableItem thisItem = base.GetComponent<ScenarioTableItem>();
+			ScenarioTableItem thisItem = GetComponent<ScenarioTableItem>();
 			ScenarioTableItem otherItem = item.GetComponent<ScenarioTableItem>();
 			if (thisItem._disabled && !otherItem._disabled)
 			{
